@@ -26,7 +26,7 @@ public sealed class DynamicsRepository(ISqlConnectionFactory connectionFactory) 
         return (character, arcPoints, relationshipEvents, knowledgeItems, issues);
     }
 
-    public async Task<(CharacterRelationship? Relationship, IReadOnlyList<RelationshipProgressionPoint> ProgressionPoints, IReadOnlyList<DynamicsIssue> Issues)> GetRelationshipEvolutionAsync(int characterRelationshipId)
+    public async Task<(CharacterRelationship? Relationship, IReadOnlyList<RelationshipProgressionPoint> Points, IReadOnlyList<DynamicsIssue> Issues)> GetRelationshipEvolutionAsync(int characterRelationshipId)
     {
         using var connection = connectionFactory.CreateConnection();
         using var result = await connection.QueryMultipleAsync("dbo.Dynamics_RelationshipEvolution", new { CharacterRelationshipId = characterRelationshipId }, commandType: CommandType.StoredProcedure);
@@ -48,7 +48,7 @@ public sealed class DynamicsRepository(ISqlConnectionFactory connectionFactory) 
         return (character, knowledgeItems, issues);
     }
 
-    public async Task<(IReadOnlyList<CharacterPairingSummary> RelationshipStance, IReadOnlyList<DynamicsIssue> NeedsAttention)> GetStoryDynamicsAsync(int projectId)
+    public async Task<(IReadOnlyList<CharacterPairingSummary> Summaries, IReadOnlyList<DynamicsIssue> Issues)> GetStoryDynamicsAsync(int projectId)
     {
         using var connection = connectionFactory.CreateConnection();
         using var result = await connection.QueryMultipleAsync("dbo.Dynamics_StoryDashboard", new { ProjectId = projectId }, commandType: CommandType.StoredProcedure);

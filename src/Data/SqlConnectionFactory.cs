@@ -1,4 +1,4 @@
-using Microsoft.Data.SqlClient;
+using MySqlConnector;
 using Microsoft.Extensions.Configuration;
 using System.Data;
 
@@ -14,5 +14,5 @@ public sealed class SqlConnectionFactory : ISqlConnectionFactory
     /// <summary>
     /// Returns a new, unopened connection on each call, and the caller disposes it.
     /// </summary>
-    public IDbConnection CreateConnection() => new SqlConnection(_connectionString);
+    public IDbConnection CreateConnection() => new MySqlConnection(_connectionString);
 }

@@ -2,7 +2,7 @@ using System.Data;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Dapper;
-using Microsoft.Data.SqlClient;
+using MySqlConnector;
 
 namespace PlotLine.Models;
 

@@ -32,7 +32,7 @@ public sealed class DynamicsService(IProjectRepository projects, IDynamicsReposi
                 Character = data.Character,
                 ArcPoints = data.ArcPoints,
                 RelationshipEvents = data.RelationshipEvents,
-                KnowledgeEvents = data.KnowledgeEvents,
+                KnowledgeEvents = data.KnowledgeItems,
                 Issues = data.Issues,
             };
     }
@@ -54,7 +54,7 @@ public sealed class DynamicsService(IProjectRepository projects, IDynamicsReposi
             {
                 Project = project,
                 Relationship = data.Relationship,
-                Events = data.Events,
+                Events = data.Points,
                 Issues = data.Issues,
             };
     }
@@ -76,7 +76,7 @@ public sealed class DynamicsService(IProjectRepository projects, IDynamicsReposi
             {
                 Project = project,
                 Character = data.Character,
-                KnowledgeEvents = data.Events,
+                KnowledgeEvents = data.KnowledgeItems,
                 Issues = data.Issues,
             };
     }
@@ -94,7 +94,7 @@ public sealed class DynamicsService(IProjectRepository projects, IDynamicsReposi
         return new StoryDynamicsViewModel
         {
             Project = project,
-            Pairings = data.Pairings,
+            Pairings = data.Summaries,
             Issues = data.Issues,
         };
     }

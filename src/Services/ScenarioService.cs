@@ -111,7 +111,7 @@ public sealed class ScenarioService(
         {
             Project = project,
             Scenario = scenario,
-            MovedScenes = comparison.Moved,
+            MovedScenes = comparison.Rows,
             ScenarioWarnings = comparison.Warnings,
         };
     }

@@ -108,7 +108,7 @@ public sealed class WriterWorkspaceService : IWriterWorkspaceService
             await writerWorkspace.GetChapterGoalAsync(
                 chapterId);
 
-        IReadOnlyList<SceneWorkflow> workflow =
+        IReadOnlyList<ChapterWorkflowScene> workflow =
             await writerWorkspace.GetChapterWorkflowAsync(
                 chapterId);
 

@@ -1,0 +1,5 @@
+namespace PlotLine.Models;
+
+public sealed class AnalyticsPovSummary
+{
+}

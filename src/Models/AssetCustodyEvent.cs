@@ -1,0 +1,10 @@
+namespace PlotLine.Models;
+
+public sealed class AssetCustodyEvent
+{
+    public int AssetCustodyEventID { get; set; }
+    public int StoryAssetID { get; set; }
+    public int SceneID { get; set; }
+    public int AssetCustodyEventTypeID { get; set; }
+    public string? Description { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace PlotLine.Models;
+
+public sealed class AssetDependencyType
+{
+    public int AssetDependencyTypeID { get; set; }
+    public string TypeName { get; set; } = string.Empty;
+}

@@ -1,0 +1,13 @@
+namespace PlotLine.Models;
+
+public sealed class AssetEvent
+{
+    public int AssetEventID { get; set; }
+    public int StoryAssetID { get; set; }
+    public int SceneID { get; set; }
+    public int AssetEventTypeID { get; set; }
+    public int? FromStateID { get; set; }
+    public int? ToStateID { get; set; }
+    public string EventTitle { get; set; } = string.Empty;
+    public string? EventDescription { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace PlotLine.Models;
+
+public sealed class ContinuityValidationSummary
+{
+    public int WarningCount { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace PlotLine.Models;
+
+public sealed class Scenario
+{
+    public int ProjectID { get; set; }
+}

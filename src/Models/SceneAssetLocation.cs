@@ -1,0 +1,10 @@
+namespace PlotLine.Models;
+
+public sealed class SceneAssetLocation
+{
+    public int SceneAssetLocationID { get; set; }
+    public int SceneID { get; set; }
+    public int StoryAssetID { get; set; }
+    public int LocationID { get; set; }
+    public string? Description { get; set; }
+}

@@ -1,0 +1,8 @@
+using Markdig;
+
+namespace PlotLine.Services;
+
+public sealed class HelpMarkdownRenderer : IHelpMarkdownRenderer
+{
+    public string Render(string markdown) => Markdown.ToHtml(markdown);
+}

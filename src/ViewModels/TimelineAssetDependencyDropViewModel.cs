@@ -1,0 +1,9 @@
+using PlotLine.Models;
+
+namespace PlotLine.ViewModels;
+
+public sealed class TimelineAssetDependencyDropViewModel
+{
+    public int? ReturnProjectID { get; set; }
+    public int? ReturnBookID { get; set; }
+}

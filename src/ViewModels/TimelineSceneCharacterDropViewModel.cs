@@ -1,0 +1,10 @@
+using PlotLine.Models;
+
+namespace PlotLine.ViewModels;
+
+public sealed class TimelineSceneCharacterDropViewModel
+{
+    public int SceneID { get; set; }
+    public int? ReturnProjectID { get; set; }
+    public int? ReturnBookID { get; set; }
+}

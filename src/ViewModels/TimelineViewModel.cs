@@ -1,0 +1,7 @@
+using PlotLine.Models;
+
+namespace PlotLine.ViewModels;
+
+public sealed class TimelineViewModel
+{
+}
