@@ -1,0 +1,364 @@
+-- PlotLine core database script for MariaDB 10.11: the database `dbo`, its tables, the lookup
+-- seed rows and the stored procedures the repositories call. It can be run again: tables and
+-- seed rows already there are kept, and procedures are replaced.
+-- Setup: sudo mariadb < database/core.sql
+
+CREATE DATABASE IF NOT EXISTS dbo CHARACTER SET utf8mb4 COLLATE utf8mb4_unicode_ci;
+CREATE USER IF NOT EXISTS 'plotline'@'localhost' IDENTIFIED BY 'plotline';
+GRANT ALL PRIVILEGES ON dbo.* TO 'plotline'@'localhost';
+USE dbo;
+
+-- ---------------------------------------------------------------------------------------------
+-- Lookup tables
+-- ---------------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS RevisionStatuses (
+    RevisionStatusID INT AUTO_INCREMENT PRIMARY KEY,
+    StatusName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS TimeModes (
+    TimeModeID INT AUTO_INCREMENT PRIMARY KEY,
+    TimeModeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS DurationUnits (
+    DurationUnitID INT AUTO_INCREMENT PRIMARY KEY,
+    UnitName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS TimeConfidences (
+    TimeConfidenceID INT AUTO_INCREMENT PRIMARY KEY,
+    TimeConfidenceName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS ScenePurposeTypes (
+    ScenePurposeTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    PurposeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS GenreMetricPresets (
+    PresetKey VARCHAR(50) NOT NULL PRIMARY KEY,
+    PresetName VARCHAR(100) NOT NULL,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS GenreMetricPresetMetrics (
+    PresetKey VARCHAR(50) NOT NULL,
+    MetricName VARCHAR(100) NOT NULL,
+    Description VARCHAR(500) NULL,
+    MinValue INT NOT NULL DEFAULT 1,
+    `MaxValue` INT NOT NULL DEFAULT 10,
+    DefaultValue INT NOT NULL DEFAULT 5,
+    SortOrder INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (PresetKey, MetricName),
+    FOREIGN KEY (PresetKey) REFERENCES GenreMetricPresets (PresetKey)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
+-- Projects, books, chapters, scenes
+-- ---------------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS Projects (
+    ProjectID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectName VARCHAR(200) NOT NULL,
+    Description TEXT NULL,
+    GenreMetricPresetKey VARCHAR(50) NULL,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    INDEX IX_Projects_Name (IsArchived, ProjectName)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS SceneMetricTypes (
+    MetricTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    MetricName VARCHAR(100) NOT NULL,
+    Description VARCHAR(500) NULL,
+    MinValue INT NOT NULL,
+    `MaxValue` INT NOT NULL,
+    DefaultValue INT NOT NULL,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    UNIQUE (ProjectID, MetricName),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS Books (
+    BookID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    BookTitle VARCHAR(200) NOT NULL,
+    BookNumber INT NOT NULL,
+    SortOrder INT NOT NULL DEFAULT 0,
+    Description TEXT NULL,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    INDEX IX_Books_Project (ProjectID, SortOrder),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS Chapters (
+    ChapterID INT AUTO_INCREMENT PRIMARY KEY,
+    BookID INT NOT NULL,
+    ChapterNumber DECIMAL(9,2) NOT NULL,
+    ChapterTitle VARCHAR(200) NOT NULL,
+    Summary TEXT NULL,
+    RevisionStatusID INT NOT NULL,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    INDEX IX_Chapters_Book (BookID, SortOrder),
+    FOREIGN KEY (BookID) REFERENCES Books (BookID),
+    FOREIGN KEY (RevisionStatusID) REFERENCES RevisionStatuses (RevisionStatusID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS Scenes (
+    SceneID INT AUTO_INCREMENT PRIMARY KEY,
+    ChapterID INT NOT NULL,
+    SceneNumber DECIMAL(9,2) NOT NULL,
+    SortOrder INT NOT NULL DEFAULT 0,
+    SceneTitle VARCHAR(200) NOT NULL,
+    Summary TEXT NULL,
+    TimeModeID INT NOT NULL,
+    StartDateTime DATETIME NULL,
+    EndDateTime DATETIME NULL,
+    DurationAmount DECIMAL(10,2) NULL,
+    DurationUnitID INT NULL,
+    RelativeTimeText VARCHAR(200) NULL,
+    TimeConfidenceID INT NOT NULL,
+    ScenePurposeNotes TEXT NULL,
+    SceneOutcomeNotes TEXT NULL,
+    RevisionStatusID INT NOT NULL,
+    PrimaryLocationID INT NULL,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    UpdatedDate DATETIME(6) NULL,
+    INDEX IX_Scenes_Chapter (ChapterID, SortOrder),
+    FOREIGN KEY (ChapterID) REFERENCES Chapters (ChapterID),
+    FOREIGN KEY (TimeModeID) REFERENCES TimeModes (TimeModeID),
+    FOREIGN KEY (DurationUnitID) REFERENCES DurationUnits (DurationUnitID),
+    FOREIGN KEY (TimeConfidenceID) REFERENCES TimeConfidences (TimeConfidenceID),
+    FOREIGN KEY (RevisionStatusID) REFERENCES RevisionStatuses (RevisionStatusID)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
+-- Seed rows (names the code matches are kept exactly)
+-- ---------------------------------------------------------------------------------------------
+
+INSERT IGNORE INTO RevisionStatuses (StatusName, SortOrder) VALUES
+    ('Planned', 1), ('Outlined', 2), ('Drafted', 3), ('Revised', 4), ('Polished', 5), ('Final', 6);
+
+INSERT IGNORE INTO TimeModes (TimeModeName, SortOrder) VALUES
+    ('Exact', 1), ('Relative', 2), ('Unknown', 3);
+
+INSERT IGNORE INTO DurationUnits (UnitName, SortOrder) VALUES
+    ('Minutes', 1), ('Hours', 2), ('Days', 3), ('Weeks', 4), ('Months', 5), ('Years', 6);
+
+INSERT IGNORE INTO TimeConfidences (TimeConfidenceName, SortOrder) VALUES
+    ('Exact', 1), ('Approximate', 2), ('Unknown', 3);
+
+INSERT IGNORE INTO ScenePurposeTypes (PurposeName, SortOrder) VALUES
+    ('Advance Plot', 1), ('Introduce Character', 2), ('Develop Relationship', 3), ('Reveal Information', 4),
+    ('Build Tension', 5), ('Worldbuilding', 6), ('Setup', 7), ('Payoff', 8), ('Resolution', 9);
+
+INSERT IGNORE INTO GenreMetricPresets (PresetKey, PresetName, SortOrder) VALUES
+    ('Custom', 'Custom (core metrics only)', 1), ('Thriller', 'Thriller', 2), ('Mystery', 'Mystery', 3),
+    ('Romance', 'Romance', 4), ('Fantasy', 'Fantasy', 5);
+
+INSERT IGNORE INTO GenreMetricPresetMetrics (PresetKey, MetricName, Description, SortOrder)
+SELECT p.PresetKey, m.MetricName, m.Description, m.SortOrder
+FROM GenreMetricPresets p
+CROSS JOIN (
+    SELECT 'Overall Intensity' AS MetricName, 'How intense the scene feels overall.' AS Description, 1 AS SortOrder
+    UNION ALL SELECT 'Tension', 'Suspense and unresolved pressure.', 2
+    UNION ALL SELECT 'Emotional Weight', 'How much the scene matters emotionally.', 3
+    UNION ALL SELECT 'Action', 'Physical activity and pace.', 4
+) m;
+
+INSERT IGNORE INTO GenreMetricPresetMetrics (PresetKey, MetricName, Description, SortOrder) VALUES
+    ('Thriller', 'Danger', 'Threat to the characters.', 5),
+    ('Thriller', 'Pace', 'How fast events move.', 6),
+    ('Mystery', 'Clue Density', 'How many clues the reader is given.', 5),
+    ('Mystery', 'Suspicion', 'How strongly suspicion points somewhere.', 6),
+    ('Romance', 'Romantic Tension', 'Pull between the leads.', 5),
+    ('Romance', 'Intimacy', 'Closeness between the leads.', 6),
+    ('Fantasy', 'Wonder', 'Sense of the marvellous.', 5),
+    ('Fantasy', 'Magic Use', 'How much magic is at work.', 6);
+
+-- ---------------------------------------------------------------------------------------------
+-- Procedures. A parameter hides a column of the same name, so every column is qualified.
+-- ---------------------------------------------------------------------------------------------
+
+DELIMITER //
+
+CREATE OR REPLACE PROCEDURE Lookup_All()
+BEGIN
+    SELECT r.RevisionStatusID, r.StatusName, r.SortOrder FROM RevisionStatuses r WHERE r.IsActive = 1 ORDER BY r.SortOrder;
+    SELECT t.TimeModeID, t.TimeModeName, t.SortOrder FROM TimeModes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+    SELECT d.DurationUnitID, d.UnitName, d.SortOrder FROM DurationUnits d WHERE d.IsActive = 1 ORDER BY d.SortOrder;
+    SELECT c.TimeConfidenceID, c.TimeConfidenceName, c.SortOrder FROM TimeConfidences c WHERE c.IsActive = 1 ORDER BY c.SortOrder;
+    SELECT s.ScenePurposeTypeID, s.PurposeName, s.SortOrder FROM ScenePurposeTypes s WHERE s.IsActive = 1 ORDER BY s.SortOrder;
+END //
+
+CREATE OR REPLACE PROCEDURE Project_List()
+BEGIN
+    SELECT p.ProjectID, p.ProjectName, p.Description, p.IsArchived
+    FROM Projects p
+    WHERE p.IsArchived = 0
+    ORDER BY p.ProjectName, p.ProjectID;
+END //
+
+CREATE OR REPLACE PROCEDURE Project_Get(IN ProjectID INT)
+BEGIN
+    SELECT p.ProjectID, p.ProjectName, p.Description, p.IsArchived
+    FROM Projects p
+    WHERE p.ProjectID = ProjectID AND p.IsArchived = 0;
+END //
+
+CREATE OR REPLACE PROCEDURE GenreMetricPreset_List()
+BEGIN
+    SELECT g.PresetKey, g.PresetName
+    FROM GenreMetricPresets g
+    WHERE g.IsActive = 1
+    ORDER BY g.SortOrder, g.PresetName;
+END //
+
+-- A new project gets the scene metric types of its genre preset; an update leaves them alone.
+CREATE OR REPLACE PROCEDURE Project_Save(
+    IN ProjectID INT,
+    IN ProjectName VARCHAR(200),
+    IN Description TEXT,
+    IN GenreMetricPresetKey VARCHAR(50))
+BEGIN
+    DECLARE v_ProjectID INT DEFAULT ProjectID;
+
+    IF v_ProjectID = 0 THEN
+        INSERT INTO Projects (ProjectName, Description, GenreMetricPresetKey)
+        VALUES (ProjectName, Description, GenreMetricPresetKey);
+        SET v_ProjectID = LAST_INSERT_ID();
+
+        INSERT INTO SceneMetricTypes (ProjectID, MetricName, Description, MinValue, `MaxValue`, DefaultValue, SortOrder)
+        SELECT v_ProjectID, m.MetricName, m.Description, m.MinValue, m.`MaxValue`, m.DefaultValue, m.SortOrder
+        FROM GenreMetricPresetMetrics m
+        WHERE m.PresetKey = GenreMetricPresetKey;
+    ELSE
+        UPDATE Projects p
+        SET p.ProjectName = ProjectName, p.Description = Description
+        WHERE p.ProjectID = v_ProjectID;
+    END IF;
+
+    SELECT v_ProjectID;
+END //
+
+CREATE OR REPLACE PROCEDURE Project_Archive(IN ProjectID INT)
+BEGIN
+    UPDATE Projects p SET p.IsArchived = 1 WHERE p.ProjectID = ProjectID;
+END //
+
+CREATE OR REPLACE PROCEDURE Book_ListByProject(IN ProjectID INT)
+BEGIN
+    SELECT b.BookID, b.ProjectID, b.BookTitle, b.BookNumber, b.Description, b.SortOrder
+    FROM Books b
+    WHERE b.ProjectID = ProjectID AND b.IsArchived = 0
+    ORDER BY b.SortOrder, b.BookNumber, b.BookID;
+END //
+
+CREATE OR REPLACE PROCEDURE Book_Get(IN BookID INT)
+BEGIN
+    SELECT b.BookID, b.ProjectID, b.BookTitle, b.BookNumber, b.Description, b.SortOrder
+    FROM Books b
+    WHERE b.BookID = BookID AND b.IsArchived = 0;
+END //
+
+-- Books keep their series order in SortOrder, which follows the book number.
+CREATE OR REPLACE PROCEDURE Book_Save(
+    IN BookID INT,
+    IN ProjectID INT,
+    IN BookTitle VARCHAR(200),
+    IN BookNumber INT,
+    IN Description TEXT)
+BEGIN
+    DECLARE v_BookID INT DEFAULT BookID;
+
+    IF v_BookID = 0 THEN
+        INSERT INTO Books (ProjectID, BookTitle, BookNumber, SortOrder, Description)
+        VALUES (ProjectID, BookTitle, BookNumber, BookNumber, Description);
+        SET v_BookID = LAST_INSERT_ID();
+    ELSE
+        UPDATE Books b
+        SET b.BookTitle = BookTitle, b.BookNumber = BookNumber, b.SortOrder = BookNumber, b.Description = Description
+        WHERE b.BookID = v_BookID;
+    END IF;
+
+    SELECT v_BookID;
+END //
+
+CREATE OR REPLACE PROCEDURE Book_Archive(IN BookID INT)
+BEGIN
+    UPDATE Books b SET b.IsArchived = 1 WHERE b.BookID = BookID;
+END //
+
+CREATE OR REPLACE PROCEDURE Chapter_ListByBook(IN BookID INT)
+BEGIN
+    SELECT c.ChapterID, c.BookID, c.ChapterNumber, c.ChapterTitle, c.Summary, c.RevisionStatusID, c.SortOrder
+    FROM Chapters c
+    WHERE c.BookID = BookID AND c.IsArchived = 0
+    ORDER BY c.SortOrder, c.ChapterNumber, c.ChapterID;
+END //
+
+CREATE OR REPLACE PROCEDURE Chapter_Get(IN ChapterID INT)
+BEGIN
+    SELECT c.ChapterID, c.BookID, c.ChapterNumber, c.ChapterTitle, c.Summary, c.RevisionStatusID, c.SortOrder
+    FROM Chapters c
+    WHERE c.ChapterID = ChapterID AND c.IsArchived = 0;
+END //
+
+-- A new chapter goes after the book's last chapter.
+CREATE OR REPLACE PROCEDURE Chapter_Save(
+    IN ChapterID INT,
+    IN BookID INT,
+    IN ChapterNumber DECIMAL(9,2),
+    IN ChapterTitle VARCHAR(200),
+    IN Summary TEXT,
+    IN RevisionStatusID INT)
+BEGIN
+    DECLARE v_ChapterID INT DEFAULT ChapterID;
+
+    IF v_ChapterID = 0 THEN
+        INSERT INTO Chapters (BookID, ChapterNumber, ChapterTitle, Summary, RevisionStatusID, SortOrder)
+        SELECT BookID, ChapterNumber, ChapterTitle, Summary, RevisionStatusID, COALESCE(MAX(c.SortOrder), 0) + 1
+        FROM Chapters c
+        WHERE c.BookID = BookID;
+        SET v_ChapterID = LAST_INSERT_ID();
+    ELSE
+        UPDATE Chapters c
+        SET c.ChapterNumber = ChapterNumber, c.ChapterTitle = ChapterTitle, c.Summary = Summary,
+            c.RevisionStatusID = RevisionStatusID
+        WHERE c.ChapterID = v_ChapterID;
+    END IF;
+
+    SELECT v_ChapterID;
+END //
+
+CREATE OR REPLACE PROCEDURE Chapter_Archive(IN ChapterID INT)
+BEGIN
+    UPDATE Chapters c SET c.IsArchived = 1 WHERE c.ChapterID = ChapterID;
+END //
+
+CREATE OR REPLACE PROCEDURE Scene_ListByChapter(IN ChapterID INT)
+BEGIN
+    SELECT s.SceneID, s.ChapterID, s.SceneNumber, s.SceneTitle, s.Summary, s.TimeModeID, s.StartDateTime,
+           s.EndDateTime, s.DurationAmount, s.DurationUnitID, s.RelativeTimeText, s.TimeConfidenceID,
+           s.ScenePurposeNotes, s.SceneOutcomeNotes, s.RevisionStatusID, s.PrimaryLocationID, s.SortOrder
+    FROM Scenes s
+    WHERE s.ChapterID = ChapterID AND s.IsArchived = 0
+    ORDER BY s.SortOrder, s.SceneNumber, s.SceneID;
+END //
+
+DELIMITER ;

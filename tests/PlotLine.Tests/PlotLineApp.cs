@@ -1,0 +1,88 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using Dapper;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using MySqlConnector;
+
+namespace PlotLine.Tests;
+
+/// <summary>
+/// The program as a browser meets it, over HTTP, against the MariaDB database that the core
+/// script created. Tests make the rows they need under unique names.
+/// </summary>
+public sealed class PlotLineApp : WebApplicationFactory<Program>
+{
+    public HttpClient Browser() => CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+
+    public MySqlConnection Database() =>
+        new(Services.GetRequiredService<IConfiguration>().GetConnectionString("DefaultConnection"));
+
+    public static string Unique(string name) => $"{name} {Guid.NewGuid():N}";
+
+    /// <summary>
+    /// Opens the form page, then posts the fields with the page's antiforgery token, as a browser
+    /// submitting the form would.
+    /// </summary>
+    public static async Task<HttpResponseMessage> PostFormAsync(HttpClient client, string formPage, string action, IDictionary<string, string> fields)
+    {
+        var page = await client.GetStringAsync(formPage);
+        var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        var body = new Dictionary<string, string>(fields) { ["__RequestVerificationToken"] = token };
+        return await client.PostAsync(action, new FormUrlEncodedContent(body));
+    }
+
+    /// <summary>
+    /// The id at the end of a redirect to a Details page.
+    /// </summary>
+    public static int RedirectId(HttpResponseMessage response)
+    {
+        Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+        return int.Parse(response.Headers.Location!.OriginalString.Split('/').Last());
+    }
+
+    public async Task<int> CreateProjectAsync(HttpClient client, string name, string presetKey = "Custom") =>
+        RedirectId(await PostFormAsync(client, "/Projects/Create", "/Projects/Save", new Dictionary<string, string>
+        {
+            ["ProjectID"] = "0",
+            ["ProjectName"] = name,
+            ["GenreMetricPresetKey"] = presetKey,
+            ["Description"] = "A series"
+        }));
+
+    public async Task<int> CreateBookAsync(HttpClient client, int projectId, string title, int number = 1) =>
+        RedirectId(await PostFormAsync(client, $"/Books/Create?projectId={projectId}", "/Books/Save", new Dictionary<string, string>
+        {
+            ["BookID"] = "0",
+            ["ProjectID"] = projectId.ToString(),
+            ["BookTitle"] = title,
+            ["BookNumber"] = number.ToString(),
+            ["Description"] = "First volume"
+        }));
+
+    public async Task<int> CreateChapterAsync(HttpClient client, int bookId, string title, string status = "Planned")
+    {
+        var statusId = await RevisionStatusIdAsync(status);
+        return RedirectId(await PostFormAsync(client, $"/Chapters/Create?bookId={bookId}", "/Chapters/Save", new Dictionary<string, string>
+        {
+            ["ChapterID"] = "0",
+            ["BookID"] = bookId.ToString(),
+            ["ChapterNumber"] = "1",
+            ["ChapterTitle"] = title,
+            ["RevisionStatusID"] = statusId.ToString(),
+            ["Summary"] = "Opening"
+        }));
+    }
+
+    public async Task<int> RevisionStatusIdAsync(string name)
+    {
+        using var connection = Database();
+        return await connection.QuerySingleAsync<int>("SELECT RevisionStatusID FROM dbo.RevisionStatuses WHERE StatusName = @name", new { name });
+    }
+}
+
+[CollectionDefinition(nameof(PlotLineApp))]
+public sealed class PlotLineAppCollection : ICollectionFixture<PlotLineApp>
+{
+}
