@@ -4,5 +4,4 @@ public sealed class RevisionStatus
 {
     public int RevisionStatusID { get; set; }
     public string StatusName { get; set; } = string.Empty;
-    public int SortOrder { get; set; }
 }
