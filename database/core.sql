@@ -47,6 +47,13 @@ CREATE TABLE IF NOT EXISTS ScenePurposeTypes (
     IsActive TINYINT(1) NOT NULL DEFAULT 1
 ) ENGINE = InnoDB;
 
+CREATE TABLE IF NOT EXISTS LocationTypes (
+    LocationTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
 CREATE TABLE IF NOT EXISTS GenreMetricPresets (
     PresetKey VARCHAR(50) NOT NULL PRIMARY KEY,
     PresetName VARCHAR(100) NOT NULL,
@@ -119,6 +126,21 @@ CREATE TABLE IF NOT EXISTS Chapters (
     FOREIGN KEY (RevisionStatusID) REFERENCES RevisionStatuses (RevisionStatusID)
 ) ENGINE = InnoDB;
 
+CREATE TABLE IF NOT EXISTS Locations (
+    LocationID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    ParentLocationID INT NULL,
+    LocationName VARCHAR(200) NOT NULL,
+    LocationTypeID INT NULL,
+    Description TEXT NULL,
+    ShowInQuickAddBar TINYINT(1) NOT NULL DEFAULT 0,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    INDEX IX_Locations_Project (ProjectID, ParentLocationID),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (ParentLocationID) REFERENCES Locations (LocationID),
+    FOREIGN KEY (LocationTypeID) REFERENCES LocationTypes (LocationTypeID)
+) ENGINE = InnoDB;
+
 CREATE TABLE IF NOT EXISTS Scenes (
     SceneID INT AUTO_INCREMENT PRIMARY KEY,
     ChapterID INT NOT NULL,
@@ -144,7 +166,8 @@ CREATE TABLE IF NOT EXISTS Scenes (
     FOREIGN KEY (TimeModeID) REFERENCES TimeModes (TimeModeID),
     FOREIGN KEY (DurationUnitID) REFERENCES DurationUnits (DurationUnitID),
     FOREIGN KEY (TimeConfidenceID) REFERENCES TimeConfidences (TimeConfidenceID),
-    FOREIGN KEY (RevisionStatusID) REFERENCES RevisionStatuses (RevisionStatusID)
+    FOREIGN KEY (RevisionStatusID) REFERENCES RevisionStatuses (RevisionStatusID),
+    FOREIGN KEY (PrimaryLocationID) REFERENCES Locations (LocationID)
 ) ENGINE = InnoDB;
 
 -- ---------------------------------------------------------------------------------------------
@@ -166,6 +189,9 @@ INSERT IGNORE INTO TimeConfidences (TimeConfidenceName, SortOrder) VALUES
 INSERT IGNORE INTO ScenePurposeTypes (PurposeName, SortOrder) VALUES
     ('Advance Plot', 1), ('Introduce Character', 2), ('Develop Relationship', 3), ('Reveal Information', 4),
     ('Build Tension', 5), ('Worldbuilding', 6), ('Setup', 7), ('Payoff', 8), ('Resolution', 9);
+
+INSERT IGNORE INTO LocationTypes (TypeName, SortOrder) VALUES
+    ('Region', 1), ('City', 2), ('Building', 3), ('Room', 4), ('Landmark', 5), ('Outdoor Area', 6), ('Other', 7);
 
 INSERT IGNORE INTO GenreMetricPresets (PresetKey, PresetName, SortOrder) VALUES
     ('Custom', 'Custom (core metrics only)', 1), ('Thriller', 'Thriller', 2), ('Mystery', 'Mystery', 3),
@@ -359,6 +385,26 @@ BEGIN
     FROM Scenes s
     WHERE s.ChapterID = ChapterID AND s.IsArchived = 0
     ORDER BY s.SortOrder, s.SceneNumber, s.SceneID;
+END //
+
+-- Locations as a tree: each root, then its children depth first, ordered by name at each level.
+CREATE OR REPLACE PROCEDURE Location_ListByProject(IN ProjectID INT)
+BEGIN
+    WITH RECURSIVE tree AS (
+        SELECT l.LocationID, 0 AS Depth, CAST(CONCAT(RPAD(l.LocationName, 200, ' '), LPAD(l.LocationID, 10, '0')) AS CHAR(10000)) AS SortPath
+        FROM Locations l
+        WHERE l.ProjectID = ProjectID AND l.IsArchived = 0 AND l.ParentLocationID IS NULL
+        UNION ALL
+        SELECT c.LocationID, t.Depth + 1, CONCAT(t.SortPath, '/', RPAD(c.LocationName, 200, ' '), LPAD(c.LocationID, 10, '0'))
+        FROM Locations c
+        JOIN tree t ON c.ParentLocationID = t.LocationID
+        WHERE c.IsArchived = 0
+    )
+    SELECT l.LocationID, l.ProjectID, l.ParentLocationID, l.LocationName, l.LocationTypeID, l.Description,
+           l.ShowInQuickAddBar, t.Depth
+    FROM tree t
+    JOIN Locations l ON l.LocationID = t.LocationID
+    ORDER BY t.SortPath;
 END //
 
 DELIMITER ;
