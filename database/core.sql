@@ -54,6 +54,34 @@ CREATE TABLE IF NOT EXISTS LocationTypes (
     IsActive TINYINT(1) NOT NULL DEFAULT 1
 ) ENGINE = InnoDB;
 
+CREATE TABLE IF NOT EXISTS PlotLineTypes (
+    PlotLineTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS ThreadTypes (
+    ThreadTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS ThreadStatuses (
+    ThreadStatusID INT AUTO_INCREMENT PRIMARY KEY,
+    StatusName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS ThreadEventTypes (
+    ThreadEventTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
 CREATE TABLE IF NOT EXISTS GenreMetricPresets (
     PresetKey VARCHAR(50) NOT NULL PRIMARY KEY,
     PresetName VARCHAR(100) NOT NULL,
@@ -171,6 +199,63 @@ CREATE TABLE IF NOT EXISTS Scenes (
 ) ENGINE = InnoDB;
 
 -- ---------------------------------------------------------------------------------------------
+-- Plot lines, plot threads and thread events
+-- ---------------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS PlotLines (
+    PlotLineID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    BookID INT NULL,
+    ParentPlotLineID INT NULL,
+    PlotLineName VARCHAR(200) NOT NULL,
+    PlotLineTypeID INT NOT NULL,
+    Description TEXT NULL,
+    SortOrder INT NOT NULL DEFAULT 0,
+    Colour VARCHAR(20) NOT NULL DEFAULT '#2f6f63',
+    IsMainPlot TINYINT(1) NOT NULL DEFAULT 0,
+    IsVisibleOnTimeline TINYINT(1) NOT NULL DEFAULT 1,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    INDEX IX_PlotLines_Project (ProjectID, SortOrder),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (BookID) REFERENCES Books (BookID),
+    FOREIGN KEY (ParentPlotLineID) REFERENCES PlotLines (PlotLineID),
+    FOREIGN KEY (PlotLineTypeID) REFERENCES PlotLineTypes (PlotLineTypeID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS PlotThreads (
+    PlotThreadID INT AUTO_INCREMENT PRIMARY KEY,
+    PlotLineID INT NOT NULL,
+    ThreadTitle VARCHAR(200) NOT NULL,
+    ThreadTypeID INT NOT NULL,
+    ThreadStatusID INT NOT NULL,
+    Importance TINYINT NOT NULL DEFAULT 5,
+    Summary TEXT NULL,
+    IntroducedSceneID INT NULL,
+    PlannedResolutionSceneID INT NULL,
+    ActualResolutionSceneID INT NULL,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    FOREIGN KEY (PlotLineID) REFERENCES PlotLines (PlotLineID),
+    FOREIGN KEY (ThreadTypeID) REFERENCES ThreadTypes (ThreadTypeID),
+    FOREIGN KEY (ThreadStatusID) REFERENCES ThreadStatuses (ThreadStatusID),
+    FOREIGN KEY (IntroducedSceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (PlannedResolutionSceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (ActualResolutionSceneID) REFERENCES Scenes (SceneID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS ThreadEvents (
+    ThreadEventID INT AUTO_INCREMENT PRIMARY KEY,
+    PlotThreadID INT NOT NULL,
+    SceneID INT NOT NULL,
+    ThreadEventTypeID INT NOT NULL,
+    EventTitle VARCHAR(200) NOT NULL,
+    EventDescription TEXT NULL,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    FOREIGN KEY (PlotThreadID) REFERENCES PlotThreads (PlotThreadID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (ThreadEventTypeID) REFERENCES ThreadEventTypes (ThreadEventTypeID)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
 -- Seed rows (names the code matches are kept exactly)
 -- ---------------------------------------------------------------------------------------------
 
@@ -192,6 +277,20 @@ INSERT IGNORE INTO ScenePurposeTypes (PurposeName, SortOrder) VALUES
 
 INSERT IGNORE INTO LocationTypes (TypeName, SortOrder) VALUES
     ('Region', 1), ('City', 2), ('Building', 3), ('Room', 4), ('Landmark', 5), ('Outdoor Area', 6), ('Other', 7);
+
+INSERT IGNORE INTO PlotLineTypes (TypeName, SortOrder) VALUES
+    ('Main Plot', 1), ('Side Plot', 2), ('Mystery', 3), ('Romance', 4), ('Character Arc', 5), ('Threat', 6);
+
+INSERT IGNORE INTO ThreadTypes (TypeName, SortOrder) VALUES
+    ('Question', 1), ('Clue', 2), ('Suspicion', 3), ('Payoff Setup', 4), ('Promise', 5), ('Threat', 6);
+
+INSERT IGNORE INTO ThreadStatuses (StatusName, SortOrder) VALUES
+    ('Planned', 1), ('Introduced', 2), ('Developing', 3), ('Resolved', 4), ('Abandoned', 5);
+
+INSERT IGNORE INTO ThreadEventTypes (TypeName, SortOrder) VALUES
+    ('Mentioned', 1), ('Introduced', 2), ('Developed', 3), ('Clue Planted', 4), ('Question Raised', 5),
+    ('Question Answered', 6), ('False Lead', 7), ('Payoff', 8), ('Promise Made', 9), ('Threat Introduced', 10),
+    ('Resolved', 11);
 
 INSERT IGNORE INTO GenreMetricPresets (PresetKey, PresetName, SortOrder) VALUES
     ('Custom', 'Custom (core metrics only)', 1), ('Thriller', 'Thriller', 2), ('Mystery', 'Mystery', 3),
