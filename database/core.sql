@@ -82,6 +82,42 @@ CREATE TABLE IF NOT EXISTS ThreadEventTypes (
     IsActive TINYINT(1) NOT NULL DEFAULT 1
 ) ENGINE = InnoDB;
 
+CREATE TABLE IF NOT EXISTS CharacterRoleInSceneTypes (
+    CharacterRoleInSceneTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS PresenceTypes (
+    PresenceTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS RelationshipCategories (
+    RelationshipCategoryID INT AUTO_INCREMENT PRIMARY KEY,
+    CategoryName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS RelationshipTypes (
+    RelationshipTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    RelationshipCategoryID INT NOT NULL REFERENCES RelationshipCategories (RelationshipCategoryID),
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS RelationshipStates (
+    RelationshipStateID INT AUTO_INCREMENT PRIMARY KEY,
+    StateName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
 CREATE TABLE IF NOT EXISTS GenreMetricPresets (
     PresetKey VARCHAR(50) NOT NULL PRIMARY KEY,
     PresetName VARCHAR(100) NOT NULL,
@@ -187,6 +223,7 @@ CREATE TABLE IF NOT EXISTS Scenes (
     SceneOutcomeNotes TEXT NULL,
     RevisionStatusID INT NOT NULL,
     PrimaryLocationID INT NULL,
+    POVCharacterID INT NULL,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
     UpdatedDate DATETIME(6) NULL,
     INDEX IX_Scenes_Chapter (ChapterID, SortOrder),
@@ -196,6 +233,99 @@ CREATE TABLE IF NOT EXISTS Scenes (
     FOREIGN KEY (TimeConfidenceID) REFERENCES TimeConfidences (TimeConfidenceID),
     FOREIGN KEY (RevisionStatusID) REFERENCES RevisionStatuses (RevisionStatusID),
     FOREIGN KEY (PrimaryLocationID) REFERENCES Locations (LocationID)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
+-- Characters, their scene appearances and relationships
+-- ---------------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS Characters (
+    CharacterID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    CharacterName VARCHAR(200) NOT NULL,
+    ShortName VARCHAR(100) NULL,
+    Sex VARCHAR(50) NULL,
+    BirthDate DATE NULL,
+    AgeAtSeriesStart INT NULL,
+    AgeReferenceSceneID INT NULL,
+    Height VARCHAR(50) NULL,
+    EyeColour VARCHAR(50) NULL,
+    CharacterImportance TINYINT NULL,
+    ShowInQuickAddBar TINYINT(1) NOT NULL DEFAULT 0,
+    DefaultDescription TEXT NULL,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    INDEX IX_Characters_Project (ProjectID, CharacterName),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (AgeReferenceSceneID) REFERENCES Scenes (SceneID)
+) ENGINE = InnoDB;
+
+ALTER TABLE Scenes ADD FOREIGN KEY IF NOT EXISTS FK_Scenes_POVCharacter (POVCharacterID) REFERENCES Characters (CharacterID);
+
+CREATE TABLE IF NOT EXISTS SceneCharacters (
+    SceneCharacterID INT AUTO_INCREMENT PRIMARY KEY,
+    SceneID INT NOT NULL,
+    CharacterID INT NOT NULL,
+    RoleInSceneTypeID INT NULL,
+    PresenceTypeID INT NULL,
+    LocationID INT NULL,
+    EntryLocationID INT NULL,
+    ExitLocationID INT NULL,
+    AppearanceNotes TEXT NULL,
+    OutfitDescription TEXT NULL,
+    PhysicalCondition TEXT NULL,
+    EmotionalState TEXT NULL,
+    KnowledgeNotes TEXT NULL,
+    UNIQUE (SceneID, CharacterID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (CharacterID) REFERENCES Characters (CharacterID),
+    FOREIGN KEY (RoleInSceneTypeID) REFERENCES CharacterRoleInSceneTypes (CharacterRoleInSceneTypeID),
+    FOREIGN KEY (PresenceTypeID) REFERENCES PresenceTypes (PresenceTypeID),
+    FOREIGN KEY (LocationID) REFERENCES Locations (LocationID),
+    FOREIGN KEY (EntryLocationID) REFERENCES Locations (LocationID),
+    FOREIGN KEY (ExitLocationID) REFERENCES Locations (LocationID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS CharacterRelationships (
+    CharacterRelationshipID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    CharacterAID INT NOT NULL,
+    CharacterBID INT NOT NULL,
+    RelationshipTypeID INT NOT NULL,
+    IsPermanent TINYINT(1) NOT NULL DEFAULT 0,
+    StartSceneID INT NULL,
+    EndSceneID INT NULL,
+    IsKnownToReader TINYINT(1) NOT NULL DEFAULT 1,
+    Notes TEXT NULL,
+    IsInitialRelationship TINYINT(1) NOT NULL DEFAULT 0,
+    InitialBookID INT NULL,
+    ReaderInitiallyKnows TINYINT(1) NOT NULL DEFAULT 1,
+    InitialRelationshipStateID INT NULL,
+    InitialIntensity TINYINT NULL,
+    IsReciprocal TINYINT(1) NOT NULL DEFAULT 1,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    CHECK (CharacterAID <> CharacterBID),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (CharacterAID) REFERENCES Characters (CharacterID),
+    FOREIGN KEY (CharacterBID) REFERENCES Characters (CharacterID),
+    FOREIGN KEY (RelationshipTypeID) REFERENCES RelationshipTypes (RelationshipTypeID),
+    FOREIGN KEY (StartSceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (EndSceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (InitialBookID) REFERENCES Books (BookID),
+    FOREIGN KEY (InitialRelationshipStateID) REFERENCES RelationshipStates (RelationshipStateID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS RelationshipEvents (
+    RelationshipEventID INT AUTO_INCREMENT PRIMARY KEY,
+    CharacterRelationshipID INT NOT NULL,
+    SceneID INT NOT NULL,
+    RelationshipStateID INT NOT NULL,
+    Intensity TINYINT NULL,
+    IsKnownToOtherCharacter TINYINT(1) NOT NULL DEFAULT 1,
+    Description TEXT NULL,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    FOREIGN KEY (CharacterRelationshipID) REFERENCES CharacterRelationships (CharacterRelationshipID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (RelationshipStateID) REFERENCES RelationshipStates (RelationshipStateID)
 ) ENGINE = InnoDB;
 
 -- ---------------------------------------------------------------------------------------------
@@ -277,6 +407,34 @@ INSERT IGNORE INTO ScenePurposeTypes (PurposeName, SortOrder) VALUES
 
 INSERT IGNORE INTO LocationTypes (TypeName, SortOrder) VALUES
     ('Region', 1), ('City', 2), ('Building', 3), ('Room', 4), ('Landmark', 5), ('Outdoor Area', 6), ('Other', 7);
+
+INSERT IGNORE INTO CharacterRoleInSceneTypes (TypeName, SortOrder) VALUES
+    ('POV Character', 1), ('Main Participant', 2), ('Supporting Participant', 3), ('Antagonist', 4),
+    ('Background', 5), ('Mentioned Only', 6);
+
+INSERT IGNORE INTO PresenceTypes (TypeName, SortOrder) VALUES
+    ('Present', 1), ('Arrives', 2), ('Leaves', 3), ('Remote', 4), ('Mentioned Only', 5);
+
+INSERT IGNORE INTO RelationshipCategories (CategoryName, SortOrder) VALUES
+    ('Family', 1), ('Friendship', 2), ('Romantic / Sexual', 3), ('Hostile / Conflict', 4), ('Professional / Social', 5);
+
+INSERT IGNORE INTO RelationshipTypes (TypeName, RelationshipCategoryID, SortOrder)
+SELECT t.TypeName, c.RelationshipCategoryID, t.SortOrder
+FROM (
+    SELECT 'Parent' AS TypeName, 'Family' AS CategoryName, 1 AS SortOrder
+    UNION ALL SELECT 'Sibling', 'Family', 2
+    UNION ALL SELECT 'Friend', 'Friendship', 3
+    UNION ALL SELECT 'Lover', 'Romantic / Sexual', 4
+    UNION ALL SELECT 'Spouse', 'Romantic / Sexual', 5
+    UNION ALL SELECT 'Enemy', 'Hostile / Conflict', 6
+    UNION ALL SELECT 'Rival', 'Hostile / Conflict', 7
+    UNION ALL SELECT 'Colleague', 'Professional / Social', 8
+    UNION ALL SELECT 'Mentor', 'Professional / Social', 9
+) t
+JOIN RelationshipCategories c ON c.CategoryName = t.CategoryName;
+
+INSERT IGNORE INTO RelationshipStates (StateName, SortOrder) VALUES
+    ('Strangers', 1), ('Acquainted', 2), ('Close', 3), ('Strained', 4), ('Broken', 5), ('Reconciled', 6);
 
 INSERT IGNORE INTO PlotLineTypes (TypeName, SortOrder) VALUES
     ('Main Plot', 1), ('Side Plot', 2), ('Mystery', 3), ('Romance', 4), ('Character Arc', 5), ('Threat', 6);
