@@ -235,6 +235,17 @@ CREATE TABLE IF NOT EXISTS Scenes (
     FOREIGN KEY (PrimaryLocationID) REFERENCES Locations (LocationID)
 ) ENGINE = InnoDB;
 
+CREATE TABLE IF NOT EXISTS SceneMetricValues (
+    SceneID INT NOT NULL,
+    MetricTypeID INT NOT NULL,
+    Value INT NULL,
+    Notes VARCHAR(1000) NULL,
+    UpdatedDate DATETIME(6) NULL,
+    PRIMARY KEY (SceneID, MetricTypeID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (MetricTypeID) REFERENCES SceneMetricTypes (MetricTypeID)
+) ENGINE = InnoDB;
+
 -- ---------------------------------------------------------------------------------------------
 -- Characters, their scene appearances and relationships
 -- ---------------------------------------------------------------------------------------------
@@ -662,6 +673,263 @@ BEGIN
     FROM tree t
     JOIN Locations l ON l.LocationID = t.LocationID
     ORDER BY t.SortPath;
+END //
+
+-- ---------------------------------------------------------------------------------------------
+-- Plot lines and plot threads
+-- ---------------------------------------------------------------------------------------------
+
+CREATE OR REPLACE PROCEDURE PlotLookup_All()
+BEGIN
+    SELECT t.PlotLineTypeID, t.TypeName FROM PlotLineTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+    SELECT t.ThreadTypeID, t.TypeName FROM ThreadTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+    SELECT s.ThreadStatusID, s.StatusName FROM ThreadStatuses s WHERE s.IsActive = 1 ORDER BY s.SortOrder;
+    SELECT e.ThreadEventTypeID, e.TypeName FROM ThreadEventTypes e WHERE e.IsActive = 1 ORDER BY e.SortOrder;
+END //
+
+CREATE OR REPLACE PROCEDURE PlotLine_ListByProject(IN ProjectID INT)
+BEGIN
+    SELECT l.PlotLineID, l.ProjectID, l.BookID, l.PlotLineName, l.PlotLineTypeID, t.TypeName AS PlotLineTypeName,
+           l.Description, l.ParentPlotLineID, l.SortOrder, l.Colour, l.IsMainPlot, l.IsVisibleOnTimeline
+    FROM PlotLines l
+    JOIN PlotLineTypes t ON t.PlotLineTypeID = l.PlotLineTypeID
+    WHERE l.ProjectID = ProjectID AND l.IsArchived = 0
+    ORDER BY l.SortOrder, l.PlotLineName, l.PlotLineID;
+END //
+
+CREATE OR REPLACE PROCEDURE PlotLine_Get(IN PlotLineID INT)
+BEGIN
+    SELECT l.PlotLineID, l.ProjectID, l.BookID, l.PlotLineName, l.PlotLineTypeID, l.Description,
+           l.ParentPlotLineID, l.SortOrder, l.Colour, l.IsMainPlot, l.IsVisibleOnTimeline
+    FROM PlotLines l
+    WHERE l.PlotLineID = PlotLineID AND l.IsArchived = 0;
+END //
+
+CREATE OR REPLACE PROCEDURE PlotLine_Save(
+    IN PlotLineID INT,
+    IN ProjectID INT,
+    IN BookID INT,
+    IN PlotLineName VARCHAR(200),
+    IN PlotLineTypeID INT,
+    IN Description TEXT,
+    IN ParentPlotLineID INT,
+    IN SortOrder INT,
+    IN Colour VARCHAR(20),
+    IN IsMainPlot TINYINT(1),
+    IN IsVisibleOnTimeline TINYINT(1))
+BEGIN
+    DECLARE v_PlotLineID INT DEFAULT PlotLineID;
+
+    IF v_PlotLineID = 0 THEN
+        INSERT INTO PlotLines (ProjectID, BookID, PlotLineName, PlotLineTypeID, Description, ParentPlotLineID,
+                               SortOrder, Colour, IsMainPlot, IsVisibleOnTimeline)
+        VALUES (ProjectID, BookID, PlotLineName, PlotLineTypeID, Description, ParentPlotLineID,
+                SortOrder, Colour, IsMainPlot, IsVisibleOnTimeline);
+        SET v_PlotLineID = LAST_INSERT_ID();
+    ELSE
+        UPDATE PlotLines l
+        SET l.BookID = BookID, l.PlotLineName = PlotLineName, l.PlotLineTypeID = PlotLineTypeID,
+            l.Description = Description, l.ParentPlotLineID = ParentPlotLineID, l.SortOrder = SortOrder,
+            l.Colour = Colour, l.IsMainPlot = IsMainPlot, l.IsVisibleOnTimeline = IsVisibleOnTimeline
+        WHERE l.PlotLineID = v_PlotLineID;
+    END IF;
+
+    SELECT v_PlotLineID;
+END //
+
+CREATE OR REPLACE PROCEDURE PlotLine_Archive(IN PlotLineID INT)
+BEGIN
+    UPDATE PlotLines l SET l.IsArchived = 1 WHERE l.PlotLineID = PlotLineID;
+END //
+
+-- Threads of archived plot lines are left out with their line.
+CREATE OR REPLACE PROCEDURE PlotThread_ListByProject(IN ProjectID INT)
+BEGIN
+    SELECT pt.PlotThreadID, pt.PlotLineID, l.ProjectID, pt.ThreadTitle, pt.ThreadTypeID, pt.ThreadStatusID,
+           pt.Importance, pt.Summary, pt.IntroducedSceneID, pt.PlannedResolutionSceneID, pt.ActualResolutionSceneID,
+           l.PlotLineName, t.TypeName AS ThreadTypeName, s.StatusName AS ThreadStatusName,
+           (SELECT COUNT(*) FROM ThreadEvents e WHERE e.PlotThreadID = pt.PlotThreadID) AS EventCount
+    FROM PlotThreads pt
+    JOIN PlotLines l ON l.PlotLineID = pt.PlotLineID
+    JOIN ThreadTypes t ON t.ThreadTypeID = pt.ThreadTypeID
+    JOIN ThreadStatuses s ON s.ThreadStatusID = pt.ThreadStatusID
+    WHERE l.ProjectID = ProjectID AND l.IsArchived = 0 AND pt.IsArchived = 0
+    ORDER BY l.SortOrder, l.PlotLineName, pt.ThreadTitle, pt.PlotThreadID;
+END //
+
+CREATE OR REPLACE PROCEDURE PlotThread_Get(IN PlotThreadID INT)
+BEGIN
+    SELECT pt.PlotThreadID, pt.PlotLineID, l.ProjectID, pt.ThreadTitle, pt.ThreadTypeID, pt.ThreadStatusID,
+           pt.Importance, pt.Summary, pt.IntroducedSceneID, pt.PlannedResolutionSceneID, pt.ActualResolutionSceneID
+    FROM PlotThreads pt
+    JOIN PlotLines l ON l.PlotLineID = pt.PlotLineID
+    WHERE pt.PlotThreadID = PlotThreadID AND pt.IsArchived = 0;
+END //
+
+CREATE OR REPLACE PROCEDURE PlotThread_Save(
+    IN PlotThreadID INT,
+    IN PlotLineID INT,
+    IN ThreadTitle VARCHAR(200),
+    IN ThreadTypeID INT,
+    IN ThreadStatusID INT,
+    IN Importance INT,
+    IN Summary TEXT,
+    IN IntroducedSceneID INT,
+    IN PlannedResolutionSceneID INT,
+    IN ActualResolutionSceneID INT)
+BEGIN
+    DECLARE v_PlotThreadID INT DEFAULT PlotThreadID;
+
+    IF v_PlotThreadID = 0 THEN
+        INSERT INTO PlotThreads (PlotLineID, ThreadTitle, ThreadTypeID, ThreadStatusID, Importance, Summary,
+                                 IntroducedSceneID, PlannedResolutionSceneID, ActualResolutionSceneID)
+        VALUES (PlotLineID, ThreadTitle, ThreadTypeID, ThreadStatusID, Importance, Summary,
+                IntroducedSceneID, PlannedResolutionSceneID, ActualResolutionSceneID);
+        SET v_PlotThreadID = LAST_INSERT_ID();
+    ELSE
+        UPDATE PlotThreads pt
+        SET pt.PlotLineID = PlotLineID, pt.ThreadTitle = ThreadTitle, pt.ThreadTypeID = ThreadTypeID,
+            pt.ThreadStatusID = ThreadStatusID, pt.Importance = Importance, pt.Summary = Summary,
+            pt.IntroducedSceneID = IntroducedSceneID, pt.PlannedResolutionSceneID = PlannedResolutionSceneID,
+            pt.ActualResolutionSceneID = ActualResolutionSceneID
+        WHERE pt.PlotThreadID = v_PlotThreadID;
+    END IF;
+
+    SELECT v_PlotThreadID;
+END //
+
+CREATE OR REPLACE PROCEDURE PlotThread_Archive(IN PlotThreadID INT)
+BEGIN
+    UPDATE PlotThreads pt SET pt.IsArchived = 1 WHERE pt.PlotThreadID = PlotThreadID;
+END //
+
+-- The project's scenes in story order. The numbers come back as DOUBLE so that a label shows 3, not 3.00.
+CREATE OR REPLACE PROCEDURE SceneOption_ListByProject(IN ProjectID INT)
+BEGIN
+    SELECT s.SceneID, b.BookTitle, CAST(c.ChapterNumber AS DOUBLE) AS ChapterNumber,
+           CAST(s.SceneNumber AS DOUBLE) AS SceneNumber, s.SceneTitle
+    FROM Scenes s
+    JOIN Chapters c ON c.ChapterID = s.ChapterID
+    JOIN Books b ON b.BookID = c.BookID
+    WHERE b.ProjectID = ProjectID AND b.IsArchived = 0 AND c.IsArchived = 0 AND s.IsArchived = 0
+    ORDER BY b.SortOrder, b.BookNumber, c.SortOrder, c.ChapterNumber, s.SortOrder, s.SceneNumber, s.SceneID;
+END //
+
+-- ---------------------------------------------------------------------------------------------
+-- Scene metric types of a project. Active and inactive metrics are two groups, each in SortOrder.
+-- ---------------------------------------------------------------------------------------------
+
+CREATE OR REPLACE PROCEDURE SceneMetricType_ListForProjectManagement(IN ProjectID INT)
+BEGIN
+    SELECT m.MetricTypeID, m.ProjectID, m.MetricName, m.Description, m.MinValue, m.`MaxValue`, m.DefaultValue,
+           m.SortOrder, m.IsActive
+    FROM SceneMetricTypes m
+    WHERE m.ProjectID = ProjectID
+    ORDER BY m.IsActive DESC, m.SortOrder, m.MetricTypeID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneMetricType_GetForProject(IN MetricTypeID INT, IN ProjectID INT)
+BEGIN
+    SELECT m.MetricTypeID, m.ProjectID, m.MetricName, m.Description, m.MinValue, m.`MaxValue`, m.DefaultValue,
+           m.SortOrder, m.IsActive
+    FROM SceneMetricTypes m
+    WHERE m.MetricTypeID = MetricTypeID AND m.ProjectID = ProjectID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneMetricType_SaveForProject(
+    IN MetricTypeID INT,
+    IN ProjectID INT,
+    IN MetricName VARCHAR(100),
+    IN Description VARCHAR(500),
+    IN MinValue INT,
+    IN `MaxValue` INT,
+    IN DefaultValue INT,
+    IN SortOrder INT,
+    IN IsActive TINYINT(1))
+BEGIN
+    DECLARE v_MetricTypeID INT DEFAULT MetricTypeID;
+
+    IF v_MetricTypeID = 0 THEN
+        INSERT INTO SceneMetricTypes (ProjectID, MetricName, Description, MinValue, `MaxValue`, DefaultValue, SortOrder, IsActive)
+        VALUES (ProjectID, MetricName, Description, MinValue, `MaxValue`, DefaultValue, SortOrder, IsActive);
+        SET v_MetricTypeID = LAST_INSERT_ID();
+    ELSE
+        UPDATE SceneMetricTypes m
+        SET m.MetricName = MetricName, m.Description = Description, m.MinValue = MinValue, m.`MaxValue` = `MaxValue`,
+            m.DefaultValue = DefaultValue, m.SortOrder = SortOrder, m.IsActive = IsActive
+        WHERE m.MetricTypeID = v_MetricTypeID AND m.ProjectID = ProjectID;
+    END IF;
+
+    SELECT v_MetricTypeID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneMetricType_SetActiveForProject(IN MetricTypeID INT, IN ProjectID INT, IN IsActive TINYINT(1))
+BEGIN
+    UPDATE SceneMetricTypes m SET m.IsActive = IsActive
+    WHERE m.MetricTypeID = MetricTypeID AND m.ProjectID = ProjectID;
+
+    SELECT EXISTS (SELECT 1 FROM SceneMetricTypes m WHERE m.MetricTypeID = MetricTypeID AND m.ProjectID = ProjectID);
+END //
+
+-- The group is first numbered 10, 20, 30... in its present order, so that equal sort orders still
+-- move; then the metric swaps SortOrder with its neighbour. False at the edge of the group.
+CREATE OR REPLACE PROCEDURE SceneMetricType_MoveForProject(IN MetricTypeID INT, IN ProjectID INT, IN Direction VARCHAR(10))
+BEGIN
+    DECLARE v_IsActive TINYINT(1);
+    DECLARE v_SortOrder INT;
+    DECLARE v_NeighbourID INT;
+    DECLARE v_NeighbourSortOrder INT;
+
+    SELECT m.IsActive INTO v_IsActive
+    FROM SceneMetricTypes m
+    WHERE m.MetricTypeID = MetricTypeID AND m.ProjectID = ProjectID;
+
+    UPDATE SceneMetricTypes m
+    JOIN (
+        SELECT g.MetricTypeID, ROW_NUMBER() OVER (ORDER BY g.SortOrder, g.MetricTypeID) * 10 AS NewSortOrder
+        FROM SceneMetricTypes g
+        WHERE g.ProjectID = ProjectID AND g.IsActive = v_IsActive
+    ) n ON n.MetricTypeID = m.MetricTypeID
+    SET m.SortOrder = n.NewSortOrder;
+
+    SELECT m.SortOrder INTO v_SortOrder
+    FROM SceneMetricTypes m
+    WHERE m.MetricTypeID = MetricTypeID AND m.ProjectID = ProjectID;
+
+    SELECT m.MetricTypeID, m.SortOrder INTO v_NeighbourID, v_NeighbourSortOrder
+    FROM SceneMetricTypes m
+    WHERE m.ProjectID = ProjectID AND m.IsActive = v_IsActive
+      AND ((Direction = 'Up' AND m.SortOrder < v_SortOrder) OR (Direction = 'Down' AND m.SortOrder > v_SortOrder))
+    ORDER BY CASE WHEN Direction = 'Up' THEN -m.SortOrder ELSE m.SortOrder END
+    LIMIT 1;
+
+    IF v_NeighbourID IS NOT NULL THEN
+        UPDATE SceneMetricTypes m SET m.SortOrder = v_NeighbourSortOrder WHERE m.MetricTypeID = MetricTypeID;
+        UPDATE SceneMetricTypes m SET m.SortOrder = v_SortOrder WHERE m.MetricTypeID = v_NeighbourID;
+    END IF;
+
+    SELECT v_NeighbourID IS NOT NULL;
+END //
+
+-- The project's genre preset (Custom when it has none) supplies the defaults.
+CREATE OR REPLACE PROCEDURE SceneMetricType_AddMissingDefaultsForProject(IN ProjectID INT)
+BEGIN
+    INSERT INTO SceneMetricTypes (ProjectID, MetricName, Description, MinValue, `MaxValue`, DefaultValue, SortOrder)
+    SELECT p.ProjectID, d.MetricName, d.Description, d.MinValue, d.`MaxValue`, d.DefaultValue, d.SortOrder
+    FROM Projects p
+    JOIN GenreMetricPresetMetrics d ON d.PresetKey = COALESCE(p.GenreMetricPresetKey, 'Custom')
+    WHERE p.ProjectID = ProjectID
+      AND NOT EXISTS (SELECT 1 FROM SceneMetricTypes m WHERE m.ProjectID = p.ProjectID AND m.MetricName = d.MetricName);
+END //
+
+-- Only an inactive metric that no scene value uses is deleted.
+CREATE OR REPLACE PROCEDURE SceneMetricType_RemoveUnusedForProject(IN MetricTypeID INT, IN ProjectID INT)
+BEGIN
+    DELETE m FROM SceneMetricTypes m
+    WHERE m.MetricTypeID = MetricTypeID AND m.ProjectID = ProjectID AND m.IsActive = 0
+      AND NOT EXISTS (SELECT 1 FROM SceneMetricValues v WHERE v.MetricTypeID = m.MetricTypeID);
+
+    SELECT ROW_COUNT() > 0;
 END //
 
 DELIMITER ;

@@ -33,7 +33,15 @@ public sealed class PlotLinesController(IPlotService plots) : Controller
     {
         if (!ModelState.IsValid)
         {
-            // An invalid form is shown again with the posted values, and nothing is saved.
+            // An invalid form is shown again with the posted values, and nothing is saved. The
+            // project and the option lists are not posted, so they come from a fresh form.
+            var form = model.PlotLineID == 0 ? await plots.GetCreatePlotLineAsync(model.ProjectID) : await plots.GetEditPlotLineAsync(model.PlotLineID);
+            if (form is null)
+            {
+                return NotFound();
+            }
+
+            (model.Project, model.PlotLineTypes, model.BookOptions, model.ParentPlotLineOptions) = (form.Project, form.PlotLineTypes, form.BookOptions, form.ParentPlotLineOptions);
             return View("Edit", model);
         }
 

@@ -34,7 +34,15 @@ public sealed class PlotThreadsController(IPlotService plots) : Controller
     {
         if (!ModelState.IsValid)
         {
-            // An invalid form is shown again with the posted values, and nothing is saved.
+            // An invalid form is shown again with the posted values, and nothing is saved. The
+            // project and the option lists are not posted, so they come from a fresh form.
+            var form = await plots.GetCreatePlotThreadAsync(model.ProjectID, model.PlotLineID);
+            if (form is null)
+            {
+                return NotFound();
+            }
+
+            (model.Project, model.PlotLineOptions, model.ThreadTypeOptions, model.ThreadStatusOptions, model.SceneOptions) = (form.Project, form.PlotLineOptions, form.ThreadTypeOptions, form.ThreadStatusOptions, form.SceneOptions);
             return View("Edit", model);
         }
 

@@ -7,6 +7,7 @@ public sealed class PlotLineItem
     public int? BookID { get; set; }
     public string PlotLineName { get; set; } = string.Empty;
     public int PlotLineTypeID { get; set; }
+    public string? PlotLineTypeName { get; set; }
     public string? Description { get; set; }
     public int? ParentPlotLineID { get; set; }
     public int SortOrder { get; set; }

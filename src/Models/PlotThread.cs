@@ -13,4 +13,8 @@ public sealed class PlotThread
     public int? IntroducedSceneID { get; set; }
     public int? PlannedResolutionSceneID { get; set; }
     public int? ActualResolutionSceneID { get; set; }
+    public string? PlotLineName { get; set; }
+    public string? ThreadTypeName { get; set; }
+    public string? ThreadStatusName { get; set; }
+    public int EventCount { get; set; }
 }
