@@ -137,6 +137,28 @@ CREATE TABLE IF NOT EXISTS GenreMetricPresetMetrics (
     FOREIGN KEY (PresetKey) REFERENCES GenreMetricPresets (PresetKey)
 ) ENGINE = InnoDB;
 
+CREATE TABLE IF NOT EXISTS SceneDependencyTypes (
+    SceneDependencyTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS WarningTypes (
+    WarningTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+-- SortOrder ranks the severities, most severe first.
+CREATE TABLE IF NOT EXISTS WarningSeverities (
+    WarningSeverityID INT AUTO_INCREMENT PRIMARY KEY,
+    SeverityName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
 -- ---------------------------------------------------------------------------------------------
 -- Projects, books, chapters, scenes
 -- ---------------------------------------------------------------------------------------------
@@ -386,6 +408,86 @@ CREATE TABLE IF NOT EXISTS ThreadEvents (
 ) ENGINE = InnoDB;
 
 -- ---------------------------------------------------------------------------------------------
+-- Scene purposes, metric values and dependencies; continuity warnings and validation runs
+-- ---------------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS ScenePurposes (
+    SceneID INT NOT NULL,
+    ScenePurposeTypeID INT NOT NULL,
+    PRIMARY KEY (SceneID, ScenePurposeTypeID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (ScenePurposeTypeID) REFERENCES ScenePurposeTypes (ScenePurposeTypeID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS SceneMetricValues (
+    SceneID INT NOT NULL,
+    MetricTypeID INT NOT NULL,
+    Value INT NULL,
+    Notes TEXT NULL,
+    PRIMARY KEY (SceneID, MetricTypeID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (MetricTypeID) REFERENCES SceneMetricTypes (MetricTypeID)
+) ENGINE = InnoDB;
+
+-- The target scene needs the source scene, which must come first in story order.
+CREATE TABLE IF NOT EXISTS SceneDependencies (
+    SceneDependencyID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    SourceSceneID INT NOT NULL,
+    TargetSceneID INT NOT NULL,
+    SceneDependencyTypeID INT NOT NULL,
+    Description TEXT NULL,
+    IsHardDependency TINYINT(1) NOT NULL DEFAULT 0,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    CHECK (SourceSceneID <> TargetSceneID),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (SourceSceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (TargetSceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (SceneDependencyTypeID) REFERENCES SceneDependencyTypes (SceneDependencyTypeID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS ContinuityValidationRuns (
+    ValidationRunID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NULL,
+    BookID INT NULL,
+    SceneID INT NULL,
+    RunReason VARCHAR(50) NOT NULL,
+    StartedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    CompletedDate DATETIME(6) NULL,
+    WarningCount INT NOT NULL DEFAULT 0,
+    NewWarningCount INT NOT NULL DEFAULT 0,
+    ResolvedWarningCount INT NOT NULL DEFAULT 0
+) ENGINE = InnoDB;
+
+-- One row per finding. WarningKey names the rule and the row it was found on, so a finding seen
+-- again updates its row and keeps its dismissed and intentional flags; IsActive = 0 retires it.
+-- Source is the check that owns the row: Validation, Dynamics or Dependency.
+CREATE TABLE IF NOT EXISTS ContinuityWarnings (
+    ContinuityWarningID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    BookID INT NULL,
+    SceneID INT NULL,
+    WarningTypeID INT NOT NULL,
+    WarningSeverityID INT NOT NULL,
+    Source VARCHAR(20) NOT NULL,
+    EntityType VARCHAR(50) NOT NULL,
+    EntityID INT NULL,
+    WarningKey VARCHAR(100) NOT NULL,
+    Message TEXT NOT NULL,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    IsDismissed TINYINT(1) NOT NULL DEFAULT 0,
+    IsIntentional TINYINT(1) NOT NULL DEFAULT 0,
+    FirstDetectedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    LastDetectedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    UNIQUE (ProjectID, WarningKey),
+    INDEX IX_ContinuityWarnings_Scene (SceneID),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (WarningTypeID) REFERENCES WarningTypes (WarningTypeID),
+    FOREIGN KEY (WarningSeverityID) REFERENCES WarningSeverities (WarningSeverityID)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
 -- Seed rows (names the code matches are kept exactly)
 -- ---------------------------------------------------------------------------------------------
 
@@ -473,6 +575,16 @@ INSERT IGNORE INTO GenreMetricPresetMetrics (PresetKey, MetricName, Description,
     ('Romance', 'Intimacy', 'Closeness between the leads.', 6),
     ('Fantasy', 'Wonder', 'Sense of the marvellous.', 5),
     ('Fantasy', 'Magic Use', 'How much magic is at work.', 6);
+
+INSERT IGNORE INTO SceneDependencyTypes (TypeName, SortOrder) VALUES
+    ('Must Occur Before', 1), ('Reveal Setup', 2), ('Knowledge Dependency', 3), ('Emotional Setup', 4);
+
+INSERT IGNORE INTO WarningSeverities (SeverityName, SortOrder) VALUES
+    ('High', 1), ('Medium', 2), ('Low', 3);
+
+INSERT IGNORE INTO WarningTypes (TypeName, SortOrder) VALUES
+    ('Scene Ends Before It Starts', 1), ('Scene Out Of Date Order', 2), ('Thread Event After Resolution', 3),
+    ('Abrupt Relationship Change', 4), ('Scene Dependency Out Of Order', 5);
 
 -- ---------------------------------------------------------------------------------------------
 -- Procedures. A parameter hides a column of the same name, so every column is qualified.
@@ -662,6 +774,535 @@ BEGIN
     FROM tree t
     JOIN Locations l ON l.LocationID = t.LocationID
     ORDER BY t.SortPath;
+END //
+
+-- Scenes: the form, its purposes and metric values, order within and across chapters ------------
+
+-- A display number without trailing zeros: 2.50 reads 2.5, 3.00 reads 3.
+CREATE OR REPLACE FUNCTION DisplayNumber(Number DECIMAL(9,2)) RETURNS VARCHAR(20) DETERMINISTIC
+    RETURN TRIM(TRAILING '.' FROM TRIM(TRAILING '0' FROM Number)) //
+
+CREATE OR REPLACE FUNCTION ChapterLabel(ChapterID INT) RETURNS VARCHAR(500) READS SQL DATA
+    RETURN (SELECT CONCAT('Book ', b.BookNumber, ': ', b.BookTitle, ' / Chapter ', DisplayNumber(c.ChapterNumber), ': ', c.ChapterTitle)
+            FROM Chapters c JOIN Books b ON b.BookID = c.BookID WHERE c.ChapterID = ChapterID) //
+
+-- Story order of a project's active scenes: book number, chapter number, scene order.
+CREATE OR REPLACE VIEW SceneStoryOrder AS
+SELECT s.SceneID, s.ChapterID, c.BookID, b.ProjectID,
+       ROW_NUMBER() OVER (PARTITION BY b.ProjectID
+                          ORDER BY b.BookNumber, b.SortOrder, c.ChapterNumber, c.SortOrder, s.SortOrder, s.SceneID) AS StoryIndex,
+       CONCAT(b.BookTitle, ' / Ch ', DisplayNumber(c.ChapterNumber), ' / Scene ', DisplayNumber(s.SceneNumber), ': ', s.SceneTitle) AS SceneLabel
+FROM Scenes s
+JOIN Chapters c ON c.ChapterID = s.ChapterID
+JOIN Books b ON b.BookID = c.BookID
+WHERE s.IsArchived = 0 AND c.IsArchived = 0 AND b.IsArchived = 0 //
+
+CREATE OR REPLACE PROCEDURE Scene_Get(IN SceneID INT)
+BEGIN
+    SELECT s.SceneID, s.ChapterID, s.SceneNumber, s.SceneTitle, s.Summary, s.TimeModeID, s.StartDateTime,
+           s.EndDateTime, s.DurationAmount, s.DurationUnitID, s.RelativeTimeText, s.TimeConfidenceID,
+           s.ScenePurposeNotes, s.SceneOutcomeNotes, s.RevisionStatusID, s.PrimaryLocationID, s.SortOrder
+    FROM Scenes s
+    WHERE s.SceneID = SceneID AND s.IsArchived = 0;
+    SELECT p.ScenePurposeTypeID FROM ScenePurposes p WHERE p.SceneID = SceneID;
+    SELECT v.MetricTypeID, v.Value, v.Notes FROM SceneMetricValues v WHERE v.SceneID = SceneID;
+END //
+
+-- A new scene goes after the chapter's last scene. The chapter of a saved scene changes only by a move.
+CREATE OR REPLACE PROCEDURE Scene_Save(
+    IN SceneID INT,
+    IN ChapterID INT,
+    IN SceneNumber DECIMAL(9,2),
+    IN SceneTitle VARCHAR(200),
+    IN Summary TEXT,
+    IN TimeModeID INT,
+    IN StartDateTime DATETIME,
+    IN EndDateTime DATETIME,
+    IN DurationAmount DECIMAL(10,2),
+    IN DurationUnitID INT,
+    IN RelativeTimeText VARCHAR(200),
+    IN TimeConfidenceID INT,
+    IN ScenePurposeNotes TEXT,
+    IN SceneOutcomeNotes TEXT,
+    IN RevisionStatusID INT,
+    IN PrimaryLocationID INT)
+BEGIN
+    DECLARE v_SceneID INT DEFAULT SceneID;
+
+    IF v_SceneID = 0 THEN
+        INSERT INTO Scenes (ChapterID, SceneNumber, SortOrder, SceneTitle, Summary, TimeModeID, StartDateTime, EndDateTime,
+                            DurationAmount, DurationUnitID, RelativeTimeText, TimeConfidenceID, ScenePurposeNotes,
+                            SceneOutcomeNotes, RevisionStatusID, PrimaryLocationID, UpdatedDate)
+        SELECT ChapterID, SceneNumber, COALESCE(MAX(s.SortOrder), 0) + 1, SceneTitle, Summary, TimeModeID, StartDateTime, EndDateTime,
+               DurationAmount, DurationUnitID, RelativeTimeText, TimeConfidenceID, ScenePurposeNotes,
+               SceneOutcomeNotes, RevisionStatusID, PrimaryLocationID, UTC_TIMESTAMP(6)
+        FROM Scenes s
+        WHERE s.ChapterID = ChapterID;
+        SET v_SceneID = LAST_INSERT_ID();
+    ELSE
+        UPDATE Scenes s
+        SET s.SceneNumber = SceneNumber, s.SceneTitle = SceneTitle, s.Summary = Summary, s.TimeModeID = TimeModeID,
+            s.StartDateTime = StartDateTime, s.EndDateTime = EndDateTime, s.DurationAmount = DurationAmount,
+            s.DurationUnitID = DurationUnitID, s.RelativeTimeText = RelativeTimeText, s.TimeConfidenceID = TimeConfidenceID,
+            s.ScenePurposeNotes = ScenePurposeNotes, s.SceneOutcomeNotes = SceneOutcomeNotes,
+            s.RevisionStatusID = RevisionStatusID, s.PrimaryLocationID = PrimaryLocationID, s.UpdatedDate = UTC_TIMESTAMP(6)
+        WHERE s.SceneID = v_SceneID;
+    END IF;
+
+    SELECT v_SceneID;
+END //
+
+-- PurposeTypeIDs is a comma-separated list such as '3,5', or '' for none.
+CREATE OR REPLACE PROCEDURE Scene_SavePurposes(IN SceneID INT, IN PurposeTypeIDs VARCHAR(1000))
+BEGIN
+    DELETE FROM ScenePurposes WHERE ScenePurposes.SceneID = SceneID;
+    INSERT INTO ScenePurposes (SceneID, ScenePurposeTypeID)
+    SELECT SceneID, t.ScenePurposeTypeID
+    FROM ScenePurposeTypes t
+    WHERE FIND_IN_SET(t.ScenePurposeTypeID, PurposeTypeIDs) > 0;
+END //
+
+-- An empty value and note remove the scene's value for the metric.
+CREATE OR REPLACE PROCEDURE SceneMetric_SaveValue(IN SceneID INT, IN MetricTypeID INT, IN Value INT, IN Notes TEXT)
+BEGIN
+    IF Value IS NULL AND NULLIF(TRIM(Notes), '') IS NULL THEN
+        DELETE FROM SceneMetricValues WHERE SceneMetricValues.SceneID = SceneID AND SceneMetricValues.MetricTypeID = MetricTypeID;
+    ELSE
+        INSERT INTO SceneMetricValues (SceneID, MetricTypeID, Value, Notes)
+        VALUES (SceneID, MetricTypeID, Value, Notes)
+        ON DUPLICATE KEY UPDATE Value = VALUES(Value), Notes = VALUES(Notes);
+    END IF;
+END //
+
+-- The project's active metric types, one input each on the scene form.
+CREATE OR REPLACE PROCEDURE SceneMetric_ListByProject(IN ProjectID INT)
+BEGIN
+    SELECT m.MetricTypeID, m.ProjectID, m.MetricName, m.Description, m.MinValue, m.`MaxValue`, m.DefaultValue,
+           m.SortOrder, m.IsActive
+    FROM SceneMetricTypes m
+    WHERE m.ProjectID = ProjectID AND m.IsActive = 1
+    ORDER BY m.SortOrder, m.MetricName;
+END //
+
+CREATE OR REPLACE PROCEDURE Scene_Archive(IN SceneID INT)
+BEGIN
+    UPDATE Scenes s SET s.IsArchived = 1, s.UpdatedDate = UTC_TIMESTAMP(6) WHERE s.SceneID = SceneID;
+END //
+
+-- Rewrites the SortOrder of a chapter's active scenes as 1..n in their current order, and their
+-- scene numbers the same way when Renumber is set.
+CREATE OR REPLACE PROCEDURE Scene_Resequence(IN ChapterID INT, IN Renumber TINYINT(1))
+BEGIN
+    UPDATE Scenes s
+    JOIN (SELECT x.SceneID, ROW_NUMBER() OVER (ORDER BY x.SortOrder, x.SceneID) AS Position
+          FROM Scenes x
+          WHERE x.ChapterID = ChapterID AND x.IsArchived = 0) o ON o.SceneID = s.SceneID
+    SET s.SortOrder = o.Position,
+        s.SceneNumber = IF(Renumber, o.Position, s.SceneNumber);
+END //
+
+CREATE OR REPLACE PROCEDURE Scene_RenumberChapter(IN ChapterID INT)
+BEGIN
+    CALL Scene_Resequence(ChapterID, 1);
+END //
+
+-- Swaps the scene with its neighbour above ('Up') or below ('Down'); at the edge nothing changes.
+CREATE OR REPLACE PROCEDURE Scene_Move(IN SceneID INT, IN Direction VARCHAR(10))
+BEGIN
+    DECLARE v_ChapterID INT;
+    DECLARE v_SortOrder INT;
+    DECLARE v_OtherSceneID INT;
+
+    SELECT s.ChapterID INTO v_ChapterID FROM Scenes s WHERE s.SceneID = SceneID AND s.IsArchived = 0;
+    CALL Scene_Resequence(v_ChapterID, 0);
+    SELECT s.SortOrder INTO v_SortOrder FROM Scenes s WHERE s.SceneID = SceneID;
+    SELECT s.SceneID INTO v_OtherSceneID
+    FROM Scenes s
+    WHERE s.ChapterID = v_ChapterID AND s.IsArchived = 0
+      AND s.SortOrder = v_SortOrder + CASE Direction WHEN 'Up' THEN -1 WHEN 'Down' THEN 1 END;
+
+    IF v_OtherSceneID IS NOT NULL THEN
+        UPDATE Scenes s
+        SET s.SortOrder = IF(s.SceneID = v_OtherSceneID, v_SortOrder, s.SortOrder + CASE Direction WHEN 'Up' THEN -1 ELSE 1 END)
+        WHERE s.SceneID IN (SceneID, v_OtherSceneID);
+    END IF;
+END //
+
+CREATE OR REPLACE PROCEDURE ChapterOption_ListByProject(IN ProjectID INT)
+BEGIN
+    SELECT c.ChapterID, c.BookID, ChapterLabel(c.ChapterID) AS ChapterLabel
+    FROM Chapters c
+    JOIN Books b ON b.BookID = c.BookID
+    WHERE b.ProjectID = ProjectID AND b.IsArchived = 0 AND c.IsArchived = 0
+    ORDER BY b.BookNumber, b.SortOrder, c.ChapterNumber, c.SortOrder, c.ChapterID;
+END //
+
+-- What a move to the start or end of a chapter of the same project would change: the new place,
+-- the scenes pushed down, and the scene's dependencies that would then run out of order. No row
+-- when the scene or the chapter is not found.
+CREATE OR REPLACE PROCEDURE SceneMovePreview_Get(IN SceneID INT, IN TargetChapterID INT, IN Position VARCHAR(10))
+BEGIN
+    SELECT s.SceneID, s.SceneTitle, cb.ProjectID,
+           s.ChapterID AS CurrentChapterID, cc.BookID AS CurrentBookID, ChapterLabel(cc.ChapterID) AS CurrentChapterLabel,
+           s.SceneNumber AS CurrentSceneNumber,
+           tc.ChapterID AS TargetChapterID, tc.BookID AS TargetBookID, ChapterLabel(tc.ChapterID) AS TargetChapterLabel,
+           IF(Position = 'Start', 'Start', 'End') AS Position,
+           IF(Position = 'Start', 1, n.SceneCount + 1) AS NewPosition,
+           IF(Position = 'Start', n.SceneCount, 0) AS ScenesShifted,
+           cc.BookID <> tc.BookID AS IsCrossBook,
+           (SELECT COUNT(*)
+            FROM SceneDependencies d
+            JOIN Scenes os ON os.SceneID = IF(d.TargetSceneID = s.SceneID, d.SourceSceneID, d.TargetSceneID) AND os.IsArchived = 0
+            JOIN Chapters oc ON oc.ChapterID = os.ChapterID AND oc.IsArchived = 0
+            JOIN Books ob ON ob.BookID = oc.BookID AND ob.IsArchived = 0
+            WHERE d.IsArchived = 0 AND s.SceneID IN (d.SourceSceneID, d.TargetSceneID)
+              AND ((ob.BookNumber, oc.ChapterNumber, oc.SortOrder, os.SortOrder)
+                   > (tb.BookNumber, tc.ChapterNumber, tc.SortOrder, IF(Position = 'Start', 0, 2147483647)))
+                  = (d.TargetSceneID = s.SceneID)) AS DependencyConflictCount
+    FROM Scenes s
+    JOIN Chapters cc ON cc.ChapterID = s.ChapterID
+    JOIN Books cb ON cb.BookID = cc.BookID
+    JOIN Chapters tc ON tc.ChapterID = TargetChapterID AND tc.IsArchived = 0
+    JOIN Books tb ON tb.BookID = tc.BookID AND tb.ProjectID = cb.ProjectID AND tb.IsArchived = 0
+    JOIN (SELECT COUNT(*) AS SceneCount FROM Scenes x
+          WHERE x.ChapterID = TargetChapterID AND x.SceneID <> SceneID AND x.IsArchived = 0) n
+    WHERE s.SceneID = SceneID AND s.IsArchived = 0;
+END //
+
+-- Moves the scene to the start or end of the chapter and closes the gap it leaves; with Renumber,
+-- both chapters' scenes are numbered 1..n.
+CREATE OR REPLACE PROCEDURE Scene_MoveToChapter(IN SceneID INT, IN TargetChapterID INT, IN Position VARCHAR(10), IN Renumber TINYINT(1))
+BEGIN
+    DECLARE v_SourceChapterID INT;
+
+    SELECT s.ChapterID INTO v_SourceChapterID FROM Scenes s WHERE s.SceneID = SceneID AND s.IsArchived = 0;
+    IF v_SourceChapterID IS NOT NULL AND EXISTS (SELECT 1 FROM Chapters c WHERE c.ChapterID = TargetChapterID AND c.IsArchived = 0) THEN
+        UPDATE Scenes s
+        SET s.ChapterID = TargetChapterID, s.SortOrder = IF(Position = 'Start', 0, 2147483647), s.UpdatedDate = UTC_TIMESTAMP(6)
+        WHERE s.SceneID = SceneID;
+        CALL Scene_Resequence(v_SourceChapterID, Renumber);
+        CALL Scene_Resequence(TargetChapterID, Renumber);
+    END IF;
+END //
+
+-- Places the scene just before or after the anchor scene, in the anchor's chapter.
+CREATE OR REPLACE PROCEDURE Scene_MoveRelative(IN SceneID INT, IN AnchorSceneID INT, IN Position VARCHAR(10))
+BEGIN
+    DECLARE v_SourceChapterID INT;
+    DECLARE v_ChapterID INT;
+
+    SELECT s.ChapterID INTO v_SourceChapterID FROM Scenes s WHERE s.SceneID = SceneID AND s.IsArchived = 0;
+    SELECT a.ChapterID INTO v_ChapterID FROM Scenes a WHERE a.SceneID = AnchorSceneID AND a.IsArchived = 0;
+    IF v_SourceChapterID IS NOT NULL AND v_ChapterID IS NOT NULL AND SceneID <> AnchorSceneID THEN
+        UPDATE Scenes s SET s.SortOrder = s.SortOrder * 2 WHERE s.ChapterID = v_ChapterID;
+        UPDATE Scenes s
+        JOIN Scenes a ON a.SceneID = AnchorSceneID
+        SET s.ChapterID = v_ChapterID, s.SortOrder = a.SortOrder + IF(Position = 'Before', -1, 1), s.UpdatedDate = UTC_TIMESTAMP(6)
+        WHERE s.SceneID = SceneID;
+        CALL Scene_Resequence(v_SourceChapterID, 0);
+        CALL Scene_Resequence(v_ChapterID, 0);
+    END IF;
+END //
+
+-- Scene dependencies ---------------------------------------------------------------------------
+
+CREATE OR REPLACE PROCEDURE SceneDependencyLookup_All()
+BEGIN
+    SELECT t.SceneDependencyTypeID, t.TypeName FROM SceneDependencyTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+END //
+
+-- Active dependencies with their type and scene labels, in the story order of the scene that needs.
+CREATE OR REPLACE VIEW SceneDependencyDetails AS
+SELECT d.SceneDependencyID, d.ProjectID, d.SourceSceneID, d.TargetSceneID, d.SceneDependencyTypeID, t.TypeName,
+       d.Description, d.IsHardDependency, so.SceneLabel AS SourceSceneLabel, ta.SceneLabel AS TargetSceneLabel,
+       so.BookID AS SourceBookID, ta.BookID AS TargetBookID, ta.StoryIndex
+FROM SceneDependencies d
+JOIN SceneDependencyTypes t ON t.SceneDependencyTypeID = d.SceneDependencyTypeID
+JOIN SceneStoryOrder so ON so.SceneID = d.SourceSceneID
+JOIN SceneStoryOrder ta ON ta.SceneID = d.TargetSceneID
+WHERE d.IsArchived = 0 //
+
+CREATE OR REPLACE PROCEDURE SceneDependency_ListByScene(IN SceneID INT)
+BEGIN
+    SELECT d.* FROM SceneDependencyDetails d WHERE SceneID IN (d.SourceSceneID, d.TargetSceneID) ORDER BY d.StoryIndex, d.SceneDependencyID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneDependency_ListByProject(IN ProjectID INT, IN BookID INT)
+BEGIN
+    SELECT d.*
+    FROM SceneDependencyDetails d
+    WHERE d.ProjectID = ProjectID AND (BookID IS NULL OR BookID IN (d.SourceBookID, d.TargetBookID))
+    ORDER BY d.StoryIndex, d.SceneDependencyID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneDependency_Counts(IN ProjectID INT, IN BookID INT)
+BEGIN
+    SELECT o.SceneID,
+           (SELECT COUNT(*) FROM SceneDependencies d WHERE d.TargetSceneID = o.SceneID AND d.IsArchived = 0) AS DependsOnCount,
+           (SELECT COUNT(*) FROM SceneDependencies d WHERE d.SourceSceneID = o.SceneID AND d.IsArchived = 0) AS DependedOnByCount
+    FROM SceneStoryOrder o
+    WHERE o.ProjectID = ProjectID AND (BookID IS NULL OR o.BookID = BookID)
+    HAVING DependsOnCount + DependedOnByCount > 0
+    ORDER BY o.StoryIndex;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneDependency_Save(
+    IN SceneDependencyID INT,
+    IN ProjectID INT,
+    IN SourceSceneID INT,
+    IN TargetSceneID INT,
+    IN SceneDependencyTypeID INT,
+    IN Description TEXT,
+    IN IsHardDependency TINYINT(1))
+BEGIN
+    DECLARE v_SceneDependencyID INT DEFAULT SceneDependencyID;
+
+    IF v_SceneDependencyID = 0 THEN
+        INSERT INTO SceneDependencies (ProjectID, SourceSceneID, TargetSceneID, SceneDependencyTypeID, Description, IsHardDependency)
+        VALUES (ProjectID, SourceSceneID, TargetSceneID, SceneDependencyTypeID, Description, IsHardDependency);
+        SET v_SceneDependencyID = LAST_INSERT_ID();
+    ELSE
+        UPDATE SceneDependencies d
+        SET d.SourceSceneID = SourceSceneID, d.TargetSceneID = TargetSceneID, d.SceneDependencyTypeID = SceneDependencyTypeID,
+            d.Description = Description, d.IsHardDependency = IsHardDependency
+        WHERE d.SceneDependencyID = v_SceneDependencyID;
+    END IF;
+
+    SELECT v_SceneDependencyID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneDependency_Archive(IN SceneDependencyID INT)
+BEGIN
+    UPDATE SceneDependencies d SET d.IsArchived = 1 WHERE d.SceneDependencyID = SceneDependencyID;
+END //
+
+-- Continuity warnings ---------------------------------------------------------------------------
+
+CREATE OR REPLACE PROCEDURE WarningLookup_All()
+BEGIN
+    SELECT t.WarningTypeID, t.TypeName FROM WarningTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+    SELECT v.WarningSeverityID, v.SeverityName FROM WarningSeverities v WHERE v.IsActive = 1 ORDER BY v.SortOrder;
+END //
+
+-- Starts an empty list of findings for one check, which ContinuityWarning_Merge then stores.
+CREATE OR REPLACE PROCEDURE ContinuityFinding_Begin()
+BEGIN
+    CREATE OR REPLACE TEMPORARY TABLE ContinuityFindings (
+        WarningKey VARCHAR(100) NOT NULL PRIMARY KEY,
+        TypeName VARCHAR(100) NOT NULL,
+        SeverityName VARCHAR(100) NOT NULL,
+        BookID INT NULL,
+        SceneID INT NULL,
+        EntityType VARCHAR(50) NOT NULL,
+        EntityID INT NULL,
+        Message TEXT NOT NULL);
+END //
+
+-- Stores one check's findings for its scope: a finding already stored is refreshed and keeps its
+-- dismissed and intentional flags, a new one is added, and the check's stored findings in the
+-- scope that were not found again are retired.
+CREATE OR REPLACE PROCEDURE ContinuityWarning_Merge(
+    IN ScopeProjectID INT, IN ScopeBookID INT, IN ScopeSceneID INT, IN CheckSource VARCHAR(20),
+    OUT NewCount INT, OUT ResolvedCount INT)
+BEGIN
+    SELECT COUNT(*) INTO NewCount
+    FROM ContinuityFindings f
+    WHERE NOT EXISTS (SELECT 1 FROM ContinuityWarnings w
+                      WHERE w.ProjectID = ScopeProjectID AND w.WarningKey = f.WarningKey AND w.IsActive = 1);
+
+    UPDATE ContinuityWarnings w
+    SET w.IsActive = 0
+    WHERE w.ProjectID = ScopeProjectID AND w.Source = CheckSource AND w.IsActive = 1
+      AND (ScopeBookID IS NULL OR w.BookID = ScopeBookID)
+      AND (ScopeSceneID IS NULL OR w.SceneID = ScopeSceneID)
+      AND w.WarningKey NOT IN (SELECT f.WarningKey FROM ContinuityFindings f);
+    SET ResolvedCount = ROW_COUNT();
+
+    INSERT INTO ContinuityWarnings (ProjectID, BookID, SceneID, WarningTypeID, WarningSeverityID, Source, EntityType,
+                                    EntityID, WarningKey, Message)
+    SELECT ScopeProjectID, f.BookID, f.SceneID, t.WarningTypeID, v.WarningSeverityID, CheckSource, f.EntityType,
+           f.EntityID, f.WarningKey, f.Message
+    FROM ContinuityFindings f
+    JOIN WarningTypes t ON t.TypeName = f.TypeName
+    JOIN WarningSeverities v ON v.SeverityName = f.SeverityName
+    ON DUPLICATE KEY UPDATE BookID = VALUES(BookID), SceneID = VALUES(SceneID), WarningSeverityID = VALUES(WarningSeverityID),
+                            Message = VALUES(Message), IsActive = 1, LastDetectedDate = UTC_TIMESTAMP(6);
+END //
+
+-- The validation rules over the scenes in scope (a project, one of its books, or one scene),
+-- recorded as a validation run, with one summary row.
+CREATE OR REPLACE PROCEDURE ContinuityValidation_Run(IN ScopeProjectID INT, IN ScopeBookID INT, IN ScopeSceneID INT, IN Reason VARCHAR(50))
+BEGIN
+    DECLARE v_RunID INT;
+    DECLARE v_Count INT;
+    DECLARE v_New INT;
+    DECLARE v_Resolved INT;
+
+    INSERT INTO ContinuityValidationRuns (ProjectID, BookID, SceneID, RunReason) VALUES (ScopeProjectID, ScopeBookID, ScopeSceneID, Reason);
+    SET v_RunID = LAST_INSERT_ID();
+    CALL ContinuityFinding_Begin();
+
+    INSERT INTO ContinuityFindings (WarningKey, TypeName, SeverityName, BookID, SceneID, EntityType, EntityID, Message)
+    SELECT CONCAT('SceneEndsBeforeStart:', s.SceneID), 'Scene Ends Before It Starts', 'High', o.BookID, s.SceneID, 'Scene', s.SceneID,
+           CONCAT('Scene "', o.SceneLabel, '" ends (', s.EndDateTime, ') before it starts (', s.StartDateTime, ').')
+    FROM SceneStoryOrder o
+    JOIN Scenes s ON s.SceneID = o.SceneID
+    WHERE o.ProjectID = ScopeProjectID AND (ScopeBookID IS NULL OR o.BookID = ScopeBookID) AND (ScopeSceneID IS NULL OR o.SceneID = ScopeSceneID)
+      AND s.EndDateTime < s.StartDateTime;
+
+    INSERT INTO ContinuityFindings (WarningKey, TypeName, SeverityName, BookID, SceneID, EntityType, EntityID, Message)
+    SELECT CONCAT('SceneDateOrder:', d.SceneID), 'Scene Out Of Date Order', 'Medium', d.BookID, d.SceneID, 'Scene', d.SceneID,
+           CONCAT('Scene "', d.SceneLabel, '" starts (', d.StartDateTime, ') before the previous dated scene "', d.PreviousLabel,
+                  '" (', d.PreviousStart, '). If it is a flashback, mark this warning intentional.')
+    FROM (SELECT o.SceneID, o.BookID, o.SceneLabel, s.StartDateTime,
+                 LAG(s.StartDateTime) OVER (PARTITION BY o.BookID ORDER BY o.StoryIndex) AS PreviousStart,
+                 LAG(o.SceneLabel) OVER (PARTITION BY o.BookID ORDER BY o.StoryIndex) AS PreviousLabel
+          FROM SceneStoryOrder o
+          JOIN Scenes s ON s.SceneID = o.SceneID
+          JOIN TimeModes m ON m.TimeModeID = s.TimeModeID
+          WHERE o.ProjectID = ScopeProjectID AND m.TimeModeName = 'Exact' AND s.StartDateTime IS NOT NULL) d
+    WHERE d.StartDateTime < d.PreviousStart
+      AND (ScopeBookID IS NULL OR d.BookID = ScopeBookID) AND (ScopeSceneID IS NULL OR d.SceneID = ScopeSceneID);
+
+    INSERT INTO ContinuityFindings (WarningKey, TypeName, SeverityName, BookID, SceneID, EntityType, EntityID, Message)
+    SELECT CONCAT('ThreadEventAfterResolution:', e.ThreadEventID), 'Thread Event After Resolution', 'Medium', o.BookID, o.SceneID,
+           'ThreadEvent', e.ThreadEventID,
+           CONCAT('Scene "', o.SceneLabel, '" has the event "', e.EventTitle, '" of the thread "', t.ThreadTitle,
+                  '", which was already resolved in "', r.SceneLabel, '".')
+    FROM ThreadEvents e
+    JOIN PlotThreads t ON t.PlotThreadID = e.PlotThreadID AND t.IsArchived = 0
+    JOIN PlotLines l ON l.PlotLineID = t.PlotLineID AND l.IsArchived = 0
+    JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+    JOIN SceneStoryOrder r ON r.SceneID = t.ActualResolutionSceneID
+    WHERE o.ProjectID = ScopeProjectID AND (ScopeBookID IS NULL OR o.BookID = ScopeBookID) AND (ScopeSceneID IS NULL OR o.SceneID = ScopeSceneID)
+      AND o.StoryIndex > r.StoryIndex;
+
+    SELECT COUNT(*) INTO v_Count FROM ContinuityFindings;
+    CALL ContinuityWarning_Merge(ScopeProjectID, ScopeBookID, ScopeSceneID, 'Validation', v_New, v_Resolved);
+    UPDATE ContinuityValidationRuns r
+    SET r.CompletedDate = UTC_TIMESTAMP(6), r.WarningCount = v_Count, r.NewWarningCount = v_New, r.ResolvedWarningCount = v_Resolved
+    WHERE r.ValidationRunID = v_RunID;
+
+    SELECT v_RunID AS ValidationRunID, v_Count AS WarningCount, v_New AS NewWarningCount, v_Resolved AS ResolvedWarningCount;
+END //
+
+CREATE OR REPLACE PROCEDURE ContinuityValidation_ValidateProject(IN ProjectID INT, IN RunReason VARCHAR(50))
+BEGIN
+    CALL ContinuityValidation_Run(ProjectID, NULL, NULL, RunReason);
+END //
+
+CREATE OR REPLACE PROCEDURE ContinuityValidation_ValidateBook(IN BookID INT, IN RunReason VARCHAR(50))
+BEGIN
+    CALL ContinuityValidation_Run((SELECT b.ProjectID FROM Books b WHERE b.BookID = BookID), BookID, NULL, RunReason);
+END //
+
+CREATE OR REPLACE PROCEDURE ContinuityValidation_ValidateScene(IN SceneID INT, IN RunReason VARCHAR(50))
+BEGIN
+    CALL ContinuityValidation_Run((SELECT o.ProjectID FROM SceneStoryOrder o WHERE o.SceneID = SceneID),
+                                  (SELECT o.BookID FROM SceneStoryOrder o WHERE o.SceneID = SceneID), SceneID, RunReason);
+END //
+
+-- Advisory dynamics findings: consecutive events of one relationship, in story order, whose
+-- intensity jumps by 5 or more. The finding belongs to the scene of the later event.
+CREATE OR REPLACE PROCEDURE Dynamics_RunContinuityChecks(IN ProjectId INT, IN BookId INT, IN SceneId INT)
+BEGIN
+    DECLARE v_New INT;
+    DECLARE v_Resolved INT;
+
+    CALL ContinuityFinding_Begin();
+    INSERT INTO ContinuityFindings (WarningKey, TypeName, SeverityName, BookID, SceneID, EntityType, EntityID, Message)
+    SELECT CONCAT('RelationshipIntensityJump:', j.RelationshipEventID), 'Abrupt Relationship Change', 'Low', j.BookID, j.SceneID,
+           'Relationship', j.CharacterRelationshipID,
+           CONCAT('Scene "', j.SceneLabel, '": the relationship between ', a.CharacterName, ' and ', b.CharacterName,
+                  ' jumps in intensity from ', j.PreviousIntensity, ' to ', j.Intensity, '.')
+    FROM (SELECT e.RelationshipEventID, e.CharacterRelationshipID, e.Intensity, o.SceneID, o.BookID, o.SceneLabel,
+                 LAG(e.Intensity) OVER (PARTITION BY e.CharacterRelationshipID ORDER BY o.StoryIndex, e.RelationshipEventID) AS PreviousIntensity
+          FROM RelationshipEvents e
+          JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+          WHERE o.ProjectID = ProjectId AND e.Intensity IS NOT NULL) j
+    JOIN CharacterRelationships r ON r.CharacterRelationshipID = j.CharacterRelationshipID AND r.IsArchived = 0
+    JOIN Characters a ON a.CharacterID = r.CharacterAID
+    JOIN Characters b ON b.CharacterID = r.CharacterBID
+    WHERE ABS(j.Intensity - j.PreviousIntensity) >= 5
+      AND (BookId IS NULL OR j.BookID = BookId) AND (SceneId IS NULL OR j.SceneID = SceneId);
+    CALL ContinuityWarning_Merge(ProjectId, BookId, SceneId, 'Dynamics', v_New, v_Resolved);
+END //
+
+-- A dependency whose required scene now comes after the scene that needs it: high when the
+-- dependency is hard, medium otherwise. The finding belongs to the scene that needs.
+CREATE OR REPLACE PROCEDURE SceneDependency_FinaliseWarnings(IN ProjectID INT, IN BookID INT)
+BEGIN
+    DECLARE v_New INT;
+    DECLARE v_Resolved INT;
+
+    CALL ContinuityFinding_Begin();
+    INSERT INTO ContinuityFindings (WarningKey, TypeName, SeverityName, BookID, SceneID, EntityType, EntityID, Message)
+    SELECT CONCAT('SceneDependencyOrder:', d.SceneDependencyID), 'Scene Dependency Out Of Order', IF(d.IsHardDependency, 'High', 'Medium'),
+           d.TargetBookID, d.TargetSceneID, 'SceneDependency', d.SceneDependencyID,
+           CONCAT('Scene "', d.TargetSceneLabel, '" needs "', d.SourceSceneLabel, '" (', d.TypeName, '), which now comes after it.')
+    FROM SceneDependencyDetails d
+    JOIN SceneStoryOrder so ON so.SceneID = d.SourceSceneID
+    WHERE d.ProjectID = ProjectID AND (BookID IS NULL OR d.TargetBookID = BookID) AND so.StoryIndex > d.StoryIndex;
+    CALL ContinuityWarning_Merge(ProjectID, BookID, NULL, 'Dependency', v_New, v_Resolved);
+END //
+
+-- Current warnings; dismissed and intentional ones only when asked for. A NULL filter is no filter.
+CREATE OR REPLACE PROCEDURE ContinuityWarning_List(
+    IN ProjectID INT,
+    IN BookID INT,
+    IN SceneID INT,
+    IN WarningTypeID INT,
+    IN WarningSeverityID INT,
+    IN EntityType VARCHAR(50),
+    IN IncludeDismissed TINYINT(1),
+    IN IncludeIntentional TINYINT(1))
+BEGIN
+    SELECT w.ContinuityWarningID, w.ProjectID, w.BookID, w.SceneID, w.WarningTypeID, t.TypeName AS WarningTypeName,
+           w.WarningSeverityID, v.SeverityName, w.EntityType, w.EntityID, w.Message, w.IsDismissed, w.IsIntentional,
+           o.SceneLabel
+    FROM ContinuityWarnings w
+    JOIN WarningTypes t ON t.WarningTypeID = w.WarningTypeID
+    JOIN WarningSeverities v ON v.WarningSeverityID = w.WarningSeverityID
+    LEFT JOIN SceneStoryOrder o ON o.SceneID = w.SceneID
+    WHERE w.ProjectID = ProjectID AND w.IsActive = 1
+      AND (BookID IS NULL OR w.BookID = BookID)
+      AND (SceneID IS NULL OR w.SceneID = SceneID)
+      AND (WarningTypeID IS NULL OR w.WarningTypeID = WarningTypeID)
+      AND (WarningSeverityID IS NULL OR w.WarningSeverityID = WarningSeverityID)
+      AND (EntityType IS NULL OR w.EntityType = EntityType)
+      AND (IncludeDismissed = 1 OR w.IsDismissed = 0)
+      AND (IncludeIntentional = 1 OR w.IsIntentional = 0)
+    ORDER BY v.SortOrder, o.StoryIndex, w.ContinuityWarningID;
+END //
+
+-- The scene's open warnings: neither dismissed nor intentional.
+CREATE OR REPLACE PROCEDURE ContinuityWarning_ListByScene(IN SceneID INT)
+BEGIN
+    CALL ContinuityWarning_List((SELECT s.ProjectID FROM SceneStoryOrder s WHERE s.SceneID = SceneID), NULL, SceneID, NULL, NULL, NULL, 0, 0);
+END //
+
+CREATE OR REPLACE PROCEDURE ContinuityWarning_SceneCounts(IN ProjectID INT, IN BookID INT)
+BEGIN
+    SELECT w.SceneID, COUNT(*) AS WarningCount
+    FROM ContinuityWarnings w
+    WHERE w.ProjectID = ProjectID AND (BookID IS NULL OR w.BookID = BookID) AND w.SceneID IS NOT NULL
+      AND w.IsActive = 1 AND w.IsDismissed = 0 AND w.IsIntentional = 0
+    GROUP BY w.SceneID;
+END //
+
+CREATE OR REPLACE PROCEDURE ContinuityWarning_Dismiss(IN ContinuityWarningID INT)
+BEGIN
+    UPDATE ContinuityWarnings w SET w.IsDismissed = 1 WHERE w.ContinuityWarningID = ContinuityWarningID;
+END //
+
+CREATE OR REPLACE PROCEDURE ContinuityWarning_MarkIntentional(IN ContinuityWarningID INT)
+BEGIN
+    UPDATE ContinuityWarnings w SET w.IsIntentional = 1 WHERE w.ContinuityWarningID = ContinuityWarningID;
+END //
+
+CREATE OR REPLACE PROCEDURE ContinuityWarning_Restore(IN ContinuityWarningID INT)
+BEGIN
+    UPDATE ContinuityWarnings w SET w.IsDismissed = 0, w.IsIntentional = 0 WHERE w.ContinuityWarningID = ContinuityWarningID;
 END //
 
 DELIMITER ;

@@ -67,7 +67,16 @@ public sealed class ScenesController : Controller
     {
         if (!ModelState.IsValid)
         {
-            return View("Edit", model);
+            // The option lists and related records are not posted, so they come from a fresh form;
+            // the fields show the posted values, which ModelState keeps.
+            var form = model.SceneID == 0 ? await _scenes.GetCreateAsync(model.ChapterID) : await _scenes.GetEditAsync(model.SceneID);
+            if (form is null)
+            {
+                return NotFound();
+            }
+
+            form.SelectedPurposeTypeIds = model.SelectedPurposeTypeIds;
+            return View("Edit", form);
         }
 
         var sceneId = await _scenes.SaveAsync(model);

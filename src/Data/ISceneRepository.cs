@@ -16,6 +16,10 @@ public interface ISceneRepository
     /// </summary>
     Task SavePurposesAsync(int sceneId, IEnumerable<int> purposeIds);
     Task SaveMetricValuesAsync(int sceneId, IEnumerable<SceneMetricValue> metricValues);
+    /// <summary>
+    /// The project's active metric types, in their order: one input each on the scene form.
+    /// </summary>
+    Task<IReadOnlyList<SceneMetricType>> ListMetricTypesAsync(int projectId);
     Task ArchiveAsync(int sceneId);
     Task MoveAsync(int sceneId, string direction);
 

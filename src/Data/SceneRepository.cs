@@ -97,6 +97,13 @@ public sealed class SceneRepository : ISceneRepository
         }
     }
 
+    public async Task<IReadOnlyList<SceneMetricType>> ListMetricTypesAsync(int projectId)
+    {
+        using var connection = _connectionFactory.CreateConnection();
+        var rows = await connection.QueryAsync<SceneMetricType>("dbo.SceneMetric_ListByProject", new { ProjectID = projectId }, commandType: CommandType.StoredProcedure);
+        return rows.ToList();
+    }
+
     public async Task ArchiveAsync(int sceneId)
     {
         using var connection = _connectionFactory.CreateConnection();

@@ -9,4 +9,7 @@ public sealed class SceneDependency
     public int SceneDependencyTypeID { get; set; }
     public string? Description { get; set; }
     public bool IsHardDependency { get; set; }
+    public string TypeName { get; set; } = string.Empty;
+    public string SourceSceneLabel { get; set; } = string.Empty;
+    public string TargetSceneLabel { get; set; } = string.Empty;
 }

@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using Microsoft.AspNetCore.Mvc.ModelBinding.Validation;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using PlotLine.Models;
 
@@ -97,8 +98,11 @@ public sealed class SceneEditViewModel
     /// form, so they stay null until the handler loads them, and any view access before that
     /// throws.
     /// </summary>
+    [ValidateNever]
     public Chapter Chapter { get; set; } = null!;
+    [ValidateNever]
     public Book Book { get; set; } = null!;
+    [ValidateNever]
     public Project Project { get; set; } = null!;
     public List<SceneMetricInputViewModel> Metrics { get; set; } = new List<SceneMetricInputViewModel>();
     public IReadOnlyList<ThreadEvent> ThreadEvents { get; set; } = Array.Empty<ThreadEvent>();
