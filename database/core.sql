@@ -930,7 +930,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE ChapterOption_ListByProject(IN ProjectID INT)
 BEGIN
-    SELECT c.ChapterID, c.BookID, ChapterLabel(c.ChapterID) AS ChapterLabel
+    SELECT c.ChapterID, ChapterLabel(c.ChapterID) AS ChapterLabel
     FROM Chapters c
     JOIN Books b ON b.BookID = c.BookID
     WHERE b.ProjectID = ProjectID AND b.IsArchived = 0 AND c.IsArchived = 0
@@ -942,10 +942,8 @@ END //
 -- when the scene or the chapter is not found.
 CREATE OR REPLACE PROCEDURE SceneMovePreview_Get(IN SceneID INT, IN TargetChapterID INT, IN Position VARCHAR(10))
 BEGIN
-    SELECT s.SceneID, s.SceneTitle, cb.ProjectID,
-           s.ChapterID AS CurrentChapterID, cc.BookID AS CurrentBookID, ChapterLabel(cc.ChapterID) AS CurrentChapterLabel,
-           s.SceneNumber AS CurrentSceneNumber,
-           tc.ChapterID AS TargetChapterID, tc.BookID AS TargetBookID, ChapterLabel(tc.ChapterID) AS TargetChapterLabel,
+    SELECT s.SceneTitle, cb.ProjectID, ChapterLabel(cc.ChapterID) AS CurrentChapterLabel, s.SceneNumber AS CurrentSceneNumber,
+           tc.BookID AS TargetBookID, ChapterLabel(tc.ChapterID) AS TargetChapterLabel,
            IF(Position = 'Start', 'Start', 'End') AS Position,
            IF(Position = 'Start', 1, n.SceneCount + 1) AS NewPosition,
            IF(Position = 'Start', n.SceneCount, 0) AS ScenesShifted,
@@ -1257,9 +1255,8 @@ CREATE OR REPLACE PROCEDURE ContinuityWarning_List(
     IN IncludeDismissed TINYINT(1),
     IN IncludeIntentional TINYINT(1))
 BEGIN
-    SELECT w.ContinuityWarningID, w.ProjectID, w.BookID, w.SceneID, w.WarningTypeID, t.TypeName AS WarningTypeName,
-           w.WarningSeverityID, v.SeverityName, w.EntityType, w.EntityID, w.Message, w.IsDismissed, w.IsIntentional,
-           o.SceneLabel
+    SELECT w.ContinuityWarningID, w.SceneID, t.TypeName AS WarningTypeName, v.SeverityName, w.EntityType, w.Message,
+           w.IsDismissed, w.IsIntentional, o.SceneLabel
     FROM ContinuityWarnings w
     JOIN WarningTypes t ON t.WarningTypeID = w.WarningTypeID
     JOIN WarningSeverities v ON v.WarningSeverityID = w.WarningSeverityID

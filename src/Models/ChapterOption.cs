@@ -3,6 +3,5 @@ namespace PlotLine.Models;
 public sealed class ChapterOption
 {
     public int ChapterID { get; set; }
-    public int BookID { get; set; }
     public string ChapterLabel { get; set; } = string.Empty;
 }

@@ -3,9 +3,7 @@ namespace PlotLine.Models;
 public sealed class ContinuityWarning
 {
     public int ContinuityWarningID { get; set; }
-    public int? BookID { get; set; }
     public int? SceneID { get; set; }
-    public int? EntityID { get; set; }
     public string Message { get; set; } = string.Empty;
     public string? SceneLabel { get; set; }
     public bool IsDismissed { get; set; }

@@ -2,14 +2,10 @@ namespace PlotLine.Models;
 
 public sealed class SceneMovePreview
 {
-    public int SceneID { get; set; }
     public string SceneTitle { get; set; } = string.Empty;
     public int ProjectID { get; set; }
-    public int CurrentChapterID { get; set; }
-    public int CurrentBookID { get; set; }
     public string CurrentChapterLabel { get; set; } = string.Empty;
     public decimal CurrentSceneNumber { get; set; }
-    public int TargetChapterID { get; set; }
     public int TargetBookID { get; set; }
     public string TargetChapterLabel { get; set; } = string.Empty;
     public string Position { get; set; } = string.Empty;

@@ -75,6 +75,38 @@ public sealed class PlotLineApp : WebApplicationFactory<Program>
         }));
     }
 
+    public async Task<(int ProjectId, int BookId, int ChapterId)> CreateChapterInNewProjectAsync(HttpClient client)
+    {
+        var projectId = await CreateProjectAsync(client, Unique("Saga"));
+        var bookId = await CreateBookAsync(client, projectId, "Dawn");
+        return (projectId, bookId, await CreateChapterAsync(client, bookId, "Arrival"));
+    }
+
+    /// <summary>
+    /// Saves a new scene through the scene form, exactly timed and planned; fields add to the
+    /// form's values or replace them.
+    /// </summary>
+    public async Task<int> CreateSceneAsync(HttpClient client, int chapterId, string title, IDictionary<string, string>? fields = null)
+    {
+        using var connection = Database();
+        var form = new Dictionary<string, string>
+        {
+            ["SceneID"] = "0",
+            ["ChapterID"] = chapterId.ToString(),
+            ["SceneNumber"] = "1",
+            ["SceneTitle"] = title,
+            ["TimeModeID"] = (await connection.QuerySingleAsync<int>("SELECT TimeModeID FROM dbo.TimeModes WHERE TimeModeName = 'Exact'")).ToString(),
+            ["TimeConfidenceID"] = "1",
+            ["RevisionStatusID"] = (await RevisionStatusIdAsync("Planned")).ToString()
+        };
+        foreach (var field in fields ?? new Dictionary<string, string>())
+        {
+            form[field.Key] = field.Value;
+        }
+
+        return RedirectId(await PostFormAsync(client, $"/Scenes/Create?chapterId={chapterId}", "/Scenes/Save", form));
+    }
+
     public async Task<int> RevisionStatusIdAsync(string name)
     {
         using var connection = Database();
