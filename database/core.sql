@@ -137,6 +137,55 @@ CREATE TABLE IF NOT EXISTS GenreMetricPresetMetrics (
     FOREIGN KEY (PresetKey) REFERENCES GenreMetricPresets (PresetKey)
 ) ENGINE = InnoDB;
 
+CREATE TABLE IF NOT EXISTS LocationRelationshipTypes (
+    LocationRelationshipTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS AssetKinds (
+    AssetKindID INT AUTO_INCREMENT PRIMARY KEY,
+    KindName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS AssetStates (
+    AssetStateID INT AUTO_INCREMENT PRIMARY KEY,
+    StateName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS AssetEventTypes (
+    AssetEventTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS AssetDependencyTypes (
+    AssetDependencyTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS AssetCustodyEventTypes (
+    AssetCustodyEventTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS CustodyRoles (
+    CustodyRoleID INT AUTO_INCREMENT PRIMARY KEY,
+    RoleName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
 -- ---------------------------------------------------------------------------------------------
 -- Projects, books, chapters, scenes
 -- ---------------------------------------------------------------------------------------------
@@ -386,6 +435,117 @@ CREATE TABLE IF NOT EXISTS ThreadEvents (
 ) ENGINE = InnoDB;
 
 -- ---------------------------------------------------------------------------------------------
+-- Story assets, their events, dependencies and custody; where assets are seen; links between locations
+-- ---------------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS LocationRelationships (
+    LocationRelationshipID INT AUTO_INCREMENT PRIMARY KEY,
+    FromLocationID INT NOT NULL,
+    ToLocationID INT NOT NULL,
+    LocationRelationshipTypeID INT NOT NULL,
+    IsBidirectional TINYINT(1) NOT NULL DEFAULT 0,
+    Strength INT NULL,
+    CanHearNormalSpeech TINYINT(1) NOT NULL DEFAULT 0,
+    CanHearLoudNoise TINYINT(1) NOT NULL DEFAULT 0,
+    CanSeeMovement TINYINT(1) NOT NULL DEFAULT 0,
+    CanSeeClearly TINYINT(1) NOT NULL DEFAULT 0,
+    CanTravelDirectly TINYINT(1) NOT NULL DEFAULT 0,
+    Notes TEXT NULL,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    CHECK (FromLocationID <> ToLocationID),
+    FOREIGN KEY (FromLocationID) REFERENCES Locations (LocationID),
+    FOREIGN KEY (ToLocationID) REFERENCES Locations (LocationID),
+    FOREIGN KEY (LocationRelationshipTypeID) REFERENCES LocationRelationshipTypes (LocationRelationshipTypeID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS StoryAssets (
+    StoryAssetID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    AssetName VARCHAR(200) NOT NULL,
+    AssetKindID INT NOT NULL,
+    Description TEXT NULL,
+    Importance TINYINT NOT NULL DEFAULT 5 CHECK (Importance BETWEEN 1 AND 10),
+    CurrentStateID INT NULL,
+    CurrentLocationID INT NULL,
+    IsResolved TINYINT(1) NOT NULL DEFAULT 0,
+    ShowInQuickAddBar TINYINT(1) NOT NULL DEFAULT 0,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    INDEX IX_StoryAssets_Project (ProjectID, AssetName),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (AssetKindID) REFERENCES AssetKinds (AssetKindID),
+    FOREIGN KEY (CurrentStateID) REFERENCES AssetStates (AssetStateID),
+    FOREIGN KEY (CurrentLocationID) REFERENCES Locations (LocationID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS AssetEvents (
+    AssetEventID INT AUTO_INCREMENT PRIMARY KEY,
+    StoryAssetID INT NOT NULL,
+    SceneID INT NOT NULL,
+    AssetEventTypeID INT NOT NULL,
+    FromStateID INT NULL,
+    ToStateID INT NULL,
+    EventTitle VARCHAR(200) NOT NULL,
+    EventDescription TEXT NULL,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    FOREIGN KEY (StoryAssetID) REFERENCES StoryAssets (StoryAssetID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (AssetEventTypeID) REFERENCES AssetEventTypes (AssetEventTypeID),
+    FOREIGN KEY (FromStateID) REFERENCES AssetStates (AssetStateID),
+    FOREIGN KEY (ToStateID) REFERENCES AssetStates (AssetStateID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS AssetDependencies (
+    AssetDependencyID INT AUTO_INCREMENT PRIMARY KEY,
+    SourceAssetID INT NOT NULL,
+    TargetAssetID INT NOT NULL,
+    AssetDependencyTypeID INT NOT NULL,
+    SourceRequiredStateID INT NULL,
+    TargetBlockedStateID INT NULL,
+    Description TEXT NULL,
+    CHECK (SourceAssetID <> TargetAssetID),
+    FOREIGN KEY (SourceAssetID) REFERENCES StoryAssets (StoryAssetID),
+    FOREIGN KEY (TargetAssetID) REFERENCES StoryAssets (StoryAssetID),
+    FOREIGN KEY (AssetDependencyTypeID) REFERENCES AssetDependencyTypes (AssetDependencyTypeID),
+    FOREIGN KEY (SourceRequiredStateID) REFERENCES AssetStates (AssetStateID),
+    FOREIGN KEY (TargetBlockedStateID) REFERENCES AssetStates (AssetStateID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS AssetCustodyEvents (
+    AssetCustodyEventID INT AUTO_INCREMENT PRIMARY KEY,
+    StoryAssetID INT NOT NULL,
+    SceneID INT NOT NULL,
+    AssetCustodyEventTypeID INT NOT NULL,
+    Description TEXT NULL,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    FOREIGN KEY (StoryAssetID) REFERENCES StoryAssets (StoryAssetID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (AssetCustodyEventTypeID) REFERENCES AssetCustodyEventTypes (AssetCustodyEventTypeID)
+) ENGINE = InnoDB;
+
+-- Each custodian is a character or a free-text name.
+CREATE TABLE IF NOT EXISTS AssetCustodyEventCustodians (
+    AssetCustodyEventCustodianID INT AUTO_INCREMENT PRIMARY KEY,
+    AssetCustodyEventID INT NOT NULL,
+    CharacterID INT NULL,
+    CustodianName VARCHAR(200) NULL,
+    CustodyRoleID INT NOT NULL,
+    FOREIGN KEY (AssetCustodyEventID) REFERENCES AssetCustodyEvents (AssetCustodyEventID) ON DELETE CASCADE,
+    FOREIGN KEY (CharacterID) REFERENCES Characters (CharacterID),
+    FOREIGN KEY (CustodyRoleID) REFERENCES CustodyRoles (CustodyRoleID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS SceneAssetLocations (
+    SceneAssetLocationID INT AUTO_INCREMENT PRIMARY KEY,
+    SceneID INT NOT NULL,
+    StoryAssetID INT NOT NULL,
+    LocationID INT NOT NULL,
+    Description TEXT NULL,
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (StoryAssetID) REFERENCES StoryAssets (StoryAssetID),
+    FOREIGN KEY (LocationID) REFERENCES Locations (LocationID)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
 -- Seed rows (names the code matches are kept exactly)
 -- ---------------------------------------------------------------------------------------------
 
@@ -449,6 +609,27 @@ INSERT IGNORE INTO ThreadEventTypes (TypeName, SortOrder) VALUES
     ('Mentioned', 1), ('Introduced', 2), ('Developed', 3), ('Clue Planted', 4), ('Question Raised', 5),
     ('Question Answered', 6), ('False Lead', 7), ('Payoff', 8), ('Promise Made', 9), ('Threat Introduced', 10),
     ('Resolved', 11);
+
+INSERT IGNORE INTO LocationRelationshipTypes (TypeName, SortOrder) VALUES
+    ('Adjacent', 1), ('Nearby', 2), ('Connected', 3), ('Within Sight', 4), ('Distant', 5);
+
+INSERT IGNORE INTO AssetKinds (KindName, SortOrder) VALUES
+    ('Physical Object', 1), ('Object', 2), ('Document', 3), ('Clue', 4), ('Weapon', 5), ('Information', 6), ('Other', 7);
+
+INSERT IGNORE INTO AssetStates (StateName, SortOrder) VALUES
+    ('Unknown', 1), ('Known', 2), ('Hidden', 3), ('Found', 4), ('Lost', 5), ('Changed', 6), ('Damaged', 7), ('Destroyed', 8);
+
+INSERT IGNORE INTO AssetEventTypes (TypeName, SortOrder) VALUES
+    ('Mentioned', 1), ('Introduced', 2), ('Used', 3), ('Discovered', 4), ('Revealed', 5), ('State Changed', 6);
+
+INSERT IGNORE INTO AssetDependencyTypes (TypeName, SortOrder) VALUES
+    ('Requires', 1), ('Unlocks', 2), ('Reveals', 3), ('Blocks', 4);
+
+INSERT IGNORE INTO AssetCustodyEventTypes (TypeName, SortOrder) VALUES
+    ('Has', 1), ('Receives', 2), ('Gives Away', 3), ('Loses', 4), ('Finds', 5);
+
+INSERT IGNORE INTO CustodyRoles (RoleName, SortOrder) VALUES
+    ('Has Custody', 1), ('Holder', 2), ('Owner', 3);
 
 INSERT IGNORE INTO GenreMetricPresets (PresetKey, PresetName, SortOrder) VALUES
     ('Custom', 'Custom (core metrics only)', 1), ('Thriller', 'Thriller', 2), ('Mystery', 'Mystery', 3),
@@ -662,6 +843,312 @@ BEGIN
     FROM tree t
     JOIN Locations l ON l.LocationID = t.LocationID
     ORDER BY t.SortPath;
+END //
+
+CREATE OR REPLACE PROCEDURE AssetLookup_All()
+BEGIN
+    SELECT k.AssetKindID, k.KindName FROM AssetKinds k WHERE k.IsActive = 1 ORDER BY k.SortOrder;
+    SELECT s.AssetStateID, s.StateName FROM AssetStates s WHERE s.IsActive = 1 ORDER BY s.SortOrder;
+    SELECT e.AssetEventTypeID, e.TypeName FROM AssetEventTypes e WHERE e.IsActive = 1 ORDER BY e.SortOrder;
+    SELECT d.AssetDependencyTypeID, d.TypeName FROM AssetDependencyTypes d WHERE d.IsActive = 1 ORDER BY d.SortOrder;
+    SELECT c.AssetCustodyEventTypeID, c.TypeName FROM AssetCustodyEventTypes c WHERE c.IsActive = 1 ORDER BY c.SortOrder;
+    SELECT r.CustodyRoleID, r.RoleName FROM CustodyRoles r WHERE r.IsActive = 1 ORDER BY r.SortOrder;
+END //
+
+CREATE OR REPLACE PROCEDURE StoryAsset_ListByProject(IN projectId INT)
+BEGIN
+    SELECT a.StoryAssetID, a.ProjectID, a.AssetName, a.AssetKindID, k.KindName, a.Description, a.Importance,
+           a.CurrentStateID, a.CurrentLocationID, l.LocationName AS CurrentLocationName, a.IsResolved, a.ShowInQuickAddBar
+    FROM StoryAssets a
+    JOIN AssetKinds k ON k.AssetKindID = a.AssetKindID
+    LEFT JOIN Locations l ON l.LocationID = a.CurrentLocationID AND l.IsArchived = 0
+    WHERE a.ProjectID = projectId AND a.IsArchived = 0
+    ORDER BY a.AssetName, a.StoryAssetID;
+END //
+
+CREATE OR REPLACE PROCEDURE StoryAsset_Get(IN storyAssetId INT)
+BEGIN
+    SELECT a.StoryAssetID, a.ProjectID, a.AssetName, a.AssetKindID, k.KindName, a.Description, a.Importance,
+           a.CurrentStateID, a.CurrentLocationID, l.LocationName AS CurrentLocationName, a.IsResolved, a.ShowInQuickAddBar
+    FROM StoryAssets a
+    JOIN AssetKinds k ON k.AssetKindID = a.AssetKindID
+    LEFT JOIN Locations l ON l.LocationID = a.CurrentLocationID AND l.IsArchived = 0
+    WHERE a.StoryAssetID = storyAssetId AND a.IsArchived = 0;
+END //
+
+CREATE OR REPLACE PROCEDURE StoryAsset_Save(
+    IN storyAssetId INT,
+    IN projectId INT,
+    IN assetName VARCHAR(200),
+    IN assetKindId INT,
+    IN description TEXT,
+    IN importance INT,
+    IN currentStateId INT,
+    IN currentLocationId INT,
+    IN isResolved TINYINT(1),
+    IN showInQuickAddBar TINYINT(1))
+BEGIN
+    DECLARE v_StoryAssetID INT DEFAULT storyAssetId;
+
+    IF v_StoryAssetID = 0 THEN
+        INSERT INTO StoryAssets (ProjectID, AssetName, AssetKindID, Description, Importance, CurrentStateID,
+                                 CurrentLocationID, IsResolved, ShowInQuickAddBar)
+        VALUES (projectId, assetName, assetKindId, description, importance, currentStateId,
+                currentLocationId, isResolved, showInQuickAddBar);
+        SET v_StoryAssetID = LAST_INSERT_ID();
+    ELSE
+        UPDATE StoryAssets a
+        SET a.AssetName = assetName, a.AssetKindID = assetKindId, a.Description = description, a.Importance = importance,
+            a.CurrentStateID = currentStateId, a.CurrentLocationID = currentLocationId, a.IsResolved = isResolved,
+            a.ShowInQuickAddBar = showInQuickAddBar
+        WHERE a.StoryAssetID = v_StoryAssetID;
+    END IF;
+
+    SELECT v_StoryAssetID;
+END //
+
+CREATE OR REPLACE PROCEDURE StoryAsset_Archive(IN storyAssetId INT)
+BEGIN
+    UPDATE StoryAssets a SET a.IsArchived = 1 WHERE a.StoryAssetID = storyAssetId;
+END //
+
+-- An asset's events in story order: book, chapter, then scene.
+CREATE OR REPLACE PROCEDURE AssetEvent_ListByAsset(IN storyAssetId INT)
+BEGIN
+    SELECT e.AssetEventID, e.StoryAssetID, e.SceneID, s.SceneTitle, e.AssetEventTypeID, e.FromStateID, e.ToStateID,
+           e.EventTitle, e.EventDescription
+    FROM AssetEvents e
+    JOIN Scenes s ON s.SceneID = e.SceneID AND s.IsArchived = 0
+    JOIN Chapters c ON c.ChapterID = s.ChapterID AND c.IsArchived = 0
+    JOIN Books b ON b.BookID = c.BookID AND b.IsArchived = 0
+    WHERE e.StoryAssetID = storyAssetId
+    ORDER BY b.SortOrder, b.BookNumber, c.SortOrder, s.SortOrder, s.SceneNumber, e.AssetEventID;
+END //
+
+-- Dependencies in which the asset is the source or the target, while the other asset is not archived.
+CREATE OR REPLACE PROCEDURE AssetDependency_ListByAsset(IN storyAssetId INT)
+BEGIN
+    SELECT d.AssetDependencyID, d.SourceAssetID, d.TargetAssetID, d.AssetDependencyTypeID, d.SourceRequiredStateID,
+           d.TargetBlockedStateID, d.Description
+    FROM AssetDependencies d
+    JOIN StoryAssets src ON src.StoryAssetID = d.SourceAssetID AND src.IsArchived = 0
+    JOIN StoryAssets tgt ON tgt.StoryAssetID = d.TargetAssetID AND tgt.IsArchived = 0
+    WHERE d.SourceAssetID = storyAssetId OR d.TargetAssetID = storyAssetId
+    ORDER BY d.AssetDependencyID;
+END //
+
+-- Only two different assets of one project can depend on each other; otherwise nothing is saved
+-- and the id returned is 0.
+CREATE OR REPLACE PROCEDURE AssetDependency_Save(
+    IN assetDependencyId INT,
+    IN sourceAssetId INT,
+    IN targetAssetId INT,
+    IN assetDependencyTypeId INT,
+    IN sourceRequiredStateId INT,
+    IN targetBlockedStateId INT,
+    IN description TEXT)
+BEGIN
+    DECLARE v_AssetDependencyID INT DEFAULT assetDependencyId;
+
+    IF NOT EXISTS (
+        SELECT 1 FROM StoryAssets src JOIN StoryAssets tgt ON tgt.ProjectID = src.ProjectID
+        WHERE src.StoryAssetID = sourceAssetId AND tgt.StoryAssetID = targetAssetId AND src.StoryAssetID <> tgt.StoryAssetID) THEN
+        SET v_AssetDependencyID = 0;
+    ELSEIF v_AssetDependencyID = 0 THEN
+        INSERT INTO AssetDependencies (SourceAssetID, TargetAssetID, AssetDependencyTypeID, SourceRequiredStateID,
+                                       TargetBlockedStateID, Description)
+        VALUES (sourceAssetId, targetAssetId, assetDependencyTypeId, sourceRequiredStateId, targetBlockedStateId, description);
+        SET v_AssetDependencyID = LAST_INSERT_ID();
+    ELSE
+        UPDATE AssetDependencies d
+        SET d.SourceAssetID = sourceAssetId, d.TargetAssetID = targetAssetId, d.AssetDependencyTypeID = assetDependencyTypeId,
+            d.SourceRequiredStateID = sourceRequiredStateId, d.TargetBlockedStateID = targetBlockedStateId,
+            d.Description = description
+        WHERE d.AssetDependencyID = v_AssetDependencyID;
+    END IF;
+
+    SELECT v_AssetDependencyID;
+END //
+
+CREATE OR REPLACE PROCEDURE AssetDependency_Delete(IN assetDependencyId INT)
+BEGIN
+    DELETE d FROM AssetDependencies d WHERE d.AssetDependencyID = assetDependencyId;
+END //
+
+-- Custody events in story order, each with its custodians and their roles in one line.
+CREATE OR REPLACE PROCEDURE AssetCustodyEvent_ListByAsset(IN storyAssetId INT)
+BEGIN
+    SELECT e.AssetCustodyEventID, e.StoryAssetID, e.SceneID, s.SceneTitle, e.AssetCustodyEventTypeID, e.Description,
+           (SELECT GROUP_CONCAT(CONCAT(COALESCE(ch.CharacterName, cu.CustodianName), ' (', r.RoleName, ')')
+                                ORDER BY cu.AssetCustodyEventCustodianID SEPARATOR ', ')
+            FROM AssetCustodyEventCustodians cu
+            JOIN CustodyRoles r ON r.CustodyRoleID = cu.CustodyRoleID
+            LEFT JOIN Characters ch ON ch.CharacterID = cu.CharacterID
+            WHERE cu.AssetCustodyEventID = e.AssetCustodyEventID) AS CustodianNames
+    FROM AssetCustodyEvents e
+    JOIN Scenes s ON s.SceneID = e.SceneID AND s.IsArchived = 0
+    JOIN Chapters c ON c.ChapterID = s.ChapterID AND c.IsArchived = 0
+    JOIN Books b ON b.BookID = c.BookID AND b.IsArchived = 0
+    WHERE e.StoryAssetID = storyAssetId
+    ORDER BY b.SortOrder, b.BookNumber, c.SortOrder, s.SortOrder, s.SceneNumber, e.AssetCustodyEventID;
+END //
+
+CREATE OR REPLACE PROCEDURE LocationLookup_All()
+BEGIN
+    SELECT t.LocationTypeID, t.TypeName FROM LocationTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+    SELECT r.LocationRelationshipTypeID, r.TypeName FROM LocationRelationshipTypes r WHERE r.IsActive = 1 ORDER BY r.SortOrder;
+END //
+
+CREATE OR REPLACE PROCEDURE Location_Get(IN LocationID INT)
+BEGIN
+    SELECT l.LocationID, l.ProjectID, l.ParentLocationID, l.LocationName, l.LocationTypeID, l.Description, l.ShowInQuickAddBar
+    FROM Locations l
+    WHERE l.LocationID = LocationID AND l.IsArchived = 0;
+END //
+
+-- The parent must be a live location of the same project and not the location itself or one of
+-- its own descendants; any other parent is stored as none, so the location stays in the tree.
+CREATE OR REPLACE PROCEDURE Location_Save(
+    IN LocationID INT,
+    IN ProjectID INT,
+    IN ParentLocationID INT,
+    IN LocationName VARCHAR(200),
+    IN LocationTypeID INT,
+    IN Description TEXT,
+    IN ShowInQuickAddBar TINYINT(1))
+BEGIN
+    DECLARE v_LocationID INT DEFAULT LocationID;
+    DECLARE v_ParentID INT DEFAULT (
+        SELECT p.LocationID FROM Locations p
+        WHERE p.LocationID = ParentLocationID AND p.ProjectID = ProjectID AND p.IsArchived = 0);
+
+    IF v_LocationID <> 0 AND v_ParentID IS NOT NULL AND EXISTS (
+        WITH RECURSIVE ancestors AS (
+            SELECT a.LocationID, a.ParentLocationID FROM Locations a WHERE a.LocationID = v_ParentID
+            UNION
+            SELECT a.LocationID, a.ParentLocationID FROM Locations a JOIN ancestors u ON a.LocationID = u.ParentLocationID
+        )
+        SELECT 1 FROM ancestors u WHERE u.LocationID = v_LocationID) THEN
+        SET v_ParentID = NULL;
+    END IF;
+
+    IF v_LocationID = 0 THEN
+        INSERT INTO Locations (ProjectID, ParentLocationID, LocationName, LocationTypeID, Description, ShowInQuickAddBar)
+        VALUES (ProjectID, v_ParentID, LocationName, LocationTypeID, Description, ShowInQuickAddBar);
+        SET v_LocationID = LAST_INSERT_ID();
+    ELSE
+        UPDATE Locations l
+        SET l.ParentLocationID = v_ParentID, l.LocationName = LocationName, l.LocationTypeID = LocationTypeID,
+            l.Description = Description, l.ShowInQuickAddBar = ShowInQuickAddBar
+        WHERE l.LocationID = v_LocationID;
+    END IF;
+
+    SELECT v_LocationID;
+END //
+
+CREATE OR REPLACE PROCEDURE Location_Archive(IN LocationID INT)
+BEGIN
+    UPDATE Locations l SET l.IsArchived = 1 WHERE l.LocationID = LocationID;
+END //
+
+-- Relationships from or to the location whose other end is not archived.
+CREATE OR REPLACE PROCEDURE LocationRelationship_ListByLocation(IN LocationID INT)
+BEGIN
+    SELECT r.LocationRelationshipID, r.FromLocationID, r.ToLocationID, r.LocationRelationshipTypeID, r.IsBidirectional,
+           r.Strength, r.CanHearNormalSpeech, r.CanHearLoudNoise, r.CanSeeMovement, r.CanSeeClearly,
+           r.CanTravelDirectly, r.Notes
+    FROM LocationRelationships r
+    JOIN Locations f ON f.LocationID = r.FromLocationID AND f.IsArchived = 0
+    JOIN Locations t ON t.LocationID = r.ToLocationID AND t.IsArchived = 0
+    WHERE r.IsArchived = 0 AND (r.FromLocationID = LocationID OR r.ToLocationID = LocationID)
+    ORDER BY r.LocationRelationshipID;
+END //
+
+-- Only two different locations of one project can be related; otherwise nothing is saved and the
+-- id returned is 0.
+CREATE OR REPLACE PROCEDURE LocationRelationship_Save(
+    IN LocationRelationshipID INT,
+    IN FromLocationID INT,
+    IN ToLocationID INT,
+    IN LocationRelationshipTypeID INT,
+    IN IsBidirectional TINYINT(1),
+    IN Strength INT,
+    IN CanHearNormalSpeech TINYINT(1),
+    IN CanHearLoudNoise TINYINT(1),
+    IN CanSeeMovement TINYINT(1),
+    IN CanSeeClearly TINYINT(1),
+    IN CanTravelDirectly TINYINT(1),
+    IN Notes TEXT)
+BEGIN
+    DECLARE v_LocationRelationshipID INT DEFAULT LocationRelationshipID;
+
+    IF NOT EXISTS (
+        SELECT 1 FROM Locations f JOIN Locations t ON t.ProjectID = f.ProjectID
+        WHERE f.LocationID = FromLocationID AND t.LocationID = ToLocationID AND f.LocationID <> t.LocationID) THEN
+        SET v_LocationRelationshipID = 0;
+    ELSEIF v_LocationRelationshipID = 0 THEN
+        INSERT INTO LocationRelationships (FromLocationID, ToLocationID, LocationRelationshipTypeID, IsBidirectional, Strength,
+                                           CanHearNormalSpeech, CanHearLoudNoise, CanSeeMovement, CanSeeClearly,
+                                           CanTravelDirectly, Notes)
+        VALUES (FromLocationID, ToLocationID, LocationRelationshipTypeID, IsBidirectional, Strength,
+                CanHearNormalSpeech, CanHearLoudNoise, CanSeeMovement, CanSeeClearly, CanTravelDirectly, Notes);
+        SET v_LocationRelationshipID = LAST_INSERT_ID();
+    ELSE
+        UPDATE LocationRelationships r
+        SET r.FromLocationID = FromLocationID, r.ToLocationID = ToLocationID,
+            r.LocationRelationshipTypeID = LocationRelationshipTypeID, r.IsBidirectional = IsBidirectional,
+            r.Strength = Strength, r.CanHearNormalSpeech = CanHearNormalSpeech, r.CanHearLoudNoise = CanHearLoudNoise,
+            r.CanSeeMovement = CanSeeMovement, r.CanSeeClearly = CanSeeClearly, r.CanTravelDirectly = CanTravelDirectly,
+            r.Notes = Notes
+        WHERE r.LocationRelationshipID = v_LocationRelationshipID;
+    END IF;
+
+    SELECT v_LocationRelationshipID;
+END //
+
+CREATE OR REPLACE PROCEDURE LocationRelationship_Archive(IN LocationRelationshipID INT)
+BEGIN
+    UPDATE LocationRelationships r SET r.IsArchived = 1 WHERE r.LocationRelationshipID = LocationRelationshipID;
+END //
+
+-- Scenes set at the location (their primary location), in story order.
+CREATE OR REPLACE PROCEDURE LocationScene_ListByLocation(IN LocationID INT)
+BEGIN
+    SELECT s.SceneID, s.ChapterID, s.SceneNumber, s.SceneTitle, s.Summary, s.PrimaryLocationID, s.SortOrder
+    FROM Scenes s
+    JOIN Chapters c ON c.ChapterID = s.ChapterID AND c.IsArchived = 0
+    JOIN Books b ON b.BookID = c.BookID AND b.IsArchived = 0
+    WHERE s.PrimaryLocationID = LocationID AND s.IsArchived = 0
+    ORDER BY b.SortOrder, b.BookNumber, c.SortOrder, s.SortOrder, s.SceneNumber, s.SceneID;
+END //
+
+-- Scene appearances of characters who are at, enter from or leave to the location, in story order.
+CREATE OR REPLACE PROCEDURE LocationCharacter_ListByLocation(IN LocationID INT)
+BEGIN
+    SELECT sc.SceneCharacterID, sc.SceneID, sc.CharacterID, ch.CharacterName, sc.RoleInSceneTypeID, sc.PresenceTypeID,
+           sc.LocationID, sc.EntryLocationID, sc.ExitLocationID, sc.AppearanceNotes, rt.TypeName AS RoleInSceneTypeName,
+           b.BookTitle, c.ChapterNumber, s.SceneNumber, s.SceneTitle
+    FROM SceneCharacters sc
+    JOIN Characters ch ON ch.CharacterID = sc.CharacterID AND ch.IsArchived = 0
+    JOIN Scenes s ON s.SceneID = sc.SceneID AND s.IsArchived = 0
+    JOIN Chapters c ON c.ChapterID = s.ChapterID AND c.IsArchived = 0
+    JOIN Books b ON b.BookID = c.BookID AND b.IsArchived = 0
+    LEFT JOIN CharacterRoleInSceneTypes rt ON rt.CharacterRoleInSceneTypeID = sc.RoleInSceneTypeID
+    WHERE LocationID IN (sc.LocationID, sc.EntryLocationID, sc.ExitLocationID)
+    ORDER BY b.SortOrder, b.BookNumber, c.SortOrder, s.SortOrder, s.SceneNumber, ch.CharacterName;
+END //
+
+-- Assets placed at the location in scenes, in story order.
+CREATE OR REPLACE PROCEDURE SceneAssetLocation_ListByLocation(IN LocationID INT)
+BEGIN
+    SELECT sal.SceneAssetLocationID, sal.SceneID, s.SceneTitle, sal.StoryAssetID, a.AssetName, sal.LocationID, sal.Description
+    FROM SceneAssetLocations sal
+    JOIN StoryAssets a ON a.StoryAssetID = sal.StoryAssetID AND a.IsArchived = 0
+    JOIN Scenes s ON s.SceneID = sal.SceneID AND s.IsArchived = 0
+    JOIN Chapters c ON c.ChapterID = s.ChapterID AND c.IsArchived = 0
+    JOIN Books b ON b.BookID = c.BookID AND b.IsArchived = 0
+    WHERE sal.LocationID = LocationID
+    ORDER BY b.SortOrder, b.BookNumber, c.SortOrder, s.SortOrder, s.SceneNumber, a.AssetName;
 END //
 
 DELIMITER ;

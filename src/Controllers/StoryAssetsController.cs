@@ -72,6 +72,15 @@ public sealed class StoryAssetsController : Controller
     {
         if (!ModelState.IsValid)
         {
+            // The option lists and the project are not posted, so they come from a fresh form.
+            var form = await _assets.GetCreateAssetAsync(model.ProjectID);
+
+            if (form is null)
+            {
+                return NotFound();
+            }
+
+            (model.Project, model.AssetKindOptions, model.AssetStateOptions, model.LocationOptions) = (form.Project, form.AssetKindOptions, form.AssetStateOptions, form.LocationOptions);
             return View("Edit", model);
         }
 

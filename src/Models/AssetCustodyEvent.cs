@@ -5,6 +5,8 @@ public sealed class AssetCustodyEvent
     public int AssetCustodyEventID { get; set; }
     public int StoryAssetID { get; set; }
     public int SceneID { get; set; }
+    public string? SceneTitle { get; set; }
     public int AssetCustodyEventTypeID { get; set; }
     public string? Description { get; set; }
+    public string? CustodianNames { get; set; }
 }

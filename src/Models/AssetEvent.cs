@@ -5,6 +5,7 @@ public sealed class AssetEvent
     public int AssetEventID { get; set; }
     public int StoryAssetID { get; set; }
     public int SceneID { get; set; }
+    public string? SceneTitle { get; set; }
     public int AssetEventTypeID { get; set; }
     public int? FromStateID { get; set; }
     public int? ToStateID { get; set; }

@@ -5,6 +5,7 @@ public sealed class SceneCharacter
     public int SceneCharacterID { get; set; }
     public int SceneID { get; set; }
     public int CharacterID { get; set; }
+    public string? CharacterName { get; set; }
     public int? RoleInSceneTypeID { get; set; }
     public int? PresenceTypeID { get; set; }
     public int? LocationID { get; set; }

@@ -75,6 +75,29 @@ public sealed class PlotLineApp : WebApplicationFactory<Program>
         }));
     }
 
+    /// <summary>
+    /// One id read straight from the database, such as a lookup row's id by its name.
+    /// </summary>
+    public async Task<int> QueryIdAsync(string sql, object? parameters = null)
+    {
+        using var connection = Database();
+        return await connection.QuerySingleAsync<int>(sql, parameters);
+    }
+
+    /// <summary>
+    /// A scene in a new book and chapter of the project. Scenes get their own pages later; here
+    /// the row is written straight to the table.
+    /// </summary>
+    public async Task<int> CreateSceneAsync(HttpClient client, int projectId, string title, int? primaryLocationId = null)
+    {
+        var chapterId = await CreateChapterAsync(client, await CreateBookAsync(client, projectId, "Dawn"), "Arrival");
+        using var connection = Database();
+        return await connection.QuerySingleAsync<int>(
+            @"INSERT INTO dbo.Scenes (ChapterID, SceneNumber, SortOrder, SceneTitle, TimeModeID, TimeConfidenceID, RevisionStatusID, PrimaryLocationID)
+              VALUES (@chapterId, 1, 1, @title, 1, 1, 1, @primaryLocationId) RETURNING SceneID",
+            new { chapterId, title, primaryLocationId });
+    }
+
     public async Task<int> RevisionStatusIdAsync(string name)
     {
         using var connection = Database();
