@@ -169,6 +169,8 @@ CREATE TABLE IF NOT EXISTS Projects (
     Description TEXT NULL,
     GenreMetricPresetKey VARCHAR(50) NULL,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
     INDEX IX_Projects_Name (IsArchived, ProjectName)
 ) ENGINE = InnoDB;
 
@@ -194,6 +196,8 @@ CREATE TABLE IF NOT EXISTS Books (
     SortOrder INT NOT NULL DEFAULT 0,
     Description TEXT NULL,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
     INDEX IX_Books_Project (ProjectID, SortOrder),
     FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID)
 ) ENGINE = InnoDB;
@@ -207,6 +211,8 @@ CREATE TABLE IF NOT EXISTS Chapters (
     RevisionStatusID INT NOT NULL,
     SortOrder INT NOT NULL DEFAULT 0,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
     INDEX IX_Chapters_Book (BookID, SortOrder),
     FOREIGN KEY (BookID) REFERENCES Books (BookID),
     FOREIGN KEY (RevisionStatusID) REFERENCES RevisionStatuses (RevisionStatusID)
@@ -221,6 +227,8 @@ CREATE TABLE IF NOT EXISTS Locations (
     Description TEXT NULL,
     ShowInQuickAddBar TINYINT(1) NOT NULL DEFAULT 0,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
     INDEX IX_Locations_Project (ProjectID, ParentLocationID),
     FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
     FOREIGN KEY (ParentLocationID) REFERENCES Locations (LocationID),
@@ -247,6 +255,8 @@ CREATE TABLE IF NOT EXISTS Scenes (
     PrimaryLocationID INT NULL,
     POVCharacterID INT NULL,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
     UpdatedDate DATETIME(6) NULL,
     INDEX IX_Scenes_Chapter (ChapterID, SortOrder),
     FOREIGN KEY (ChapterID) REFERENCES Chapters (ChapterID),
@@ -287,6 +297,8 @@ CREATE TABLE IF NOT EXISTS Characters (
     ShowInQuickAddBar TINYINT(1) NOT NULL DEFAULT 0,
     DefaultDescription TEXT NULL,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
     INDEX IX_Characters_Project (ProjectID, CharacterName),
     FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
     FOREIGN KEY (AgeReferenceSceneID) REFERENCES Scenes (SceneID)
@@ -336,6 +348,8 @@ CREATE TABLE IF NOT EXISTS CharacterRelationships (
     InitialIntensity TINYINT NULL,
     IsReciprocal TINYINT(1) NOT NULL DEFAULT 1,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
     CHECK (CharacterAID <> CharacterBID),
     FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
     FOREIGN KEY (CharacterAID) REFERENCES Characters (CharacterID),
@@ -378,6 +392,8 @@ CREATE TABLE IF NOT EXISTS PlotLines (
     IsMainPlot TINYINT(1) NOT NULL DEFAULT 0,
     IsVisibleOnTimeline TINYINT(1) NOT NULL DEFAULT 1,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
     INDEX IX_PlotLines_Project (ProjectID, SortOrder),
     FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
     FOREIGN KEY (BookID) REFERENCES Books (BookID),
@@ -397,6 +413,8 @@ CREATE TABLE IF NOT EXISTS PlotThreads (
     PlannedResolutionSceneID INT NULL,
     ActualResolutionSceneID INT NULL,
     IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
     FOREIGN KEY (PlotLineID) REFERENCES PlotLines (PlotLineID),
     FOREIGN KEY (ThreadTypeID) REFERENCES ThreadTypes (ThreadTypeID),
     FOREIGN KEY (ThreadStatusID) REFERENCES ThreadStatuses (ThreadStatusID),
@@ -483,6 +501,54 @@ CREATE TABLE IF NOT EXISTS ContinuityWarnings (
     UNIQUE (ProjectID, WarningKey),
     INDEX IX_ContinuityWarnings_Scene (SceneID),
     FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (WarningTypeID) REFERENCES WarningTypes (WarningTypeID),
+    FOREIGN KEY (WarningSeverityID) REFERENCES WarningSeverities (WarningSeverityID)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
+-- Scenarios: what-if scene orders
+-- ---------------------------------------------------------------------------------------------
+
+-- A scenario covers the project's scenes, or one book's. It keeps its own chapter and place for
+-- each of them, copied from the story order when it is made; the scenes change only on Apply.
+CREATE TABLE IF NOT EXISTS Scenarios (
+    ScenarioID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    BookID INT NULL,
+    ScenarioName VARCHAR(200) NOT NULL,
+    Description TEXT NULL,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    LastValidatedDate DATETIME(6) NULL,
+    AppliedDate DATETIME(6) NULL,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    ArchivedDate DATETIME(6) NULL,
+    ArchiveReason VARCHAR(500) NULL,
+    INDEX IX_Scenarios_Project (ProjectID, IsArchived),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (BookID) REFERENCES Books (BookID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS ScenarioScenes (
+    ScenarioID INT NOT NULL,
+    SceneID INT NOT NULL,
+    ChapterID INT NOT NULL,
+    SortOrder INT NOT NULL,
+    PRIMARY KEY (ScenarioID, SceneID),
+    FOREIGN KEY (ScenarioID) REFERENCES Scenarios (ScenarioID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (ChapterID) REFERENCES Chapters (ChapterID)
+) ENGINE = InnoDB;
+
+-- The findings of the scenario's last validation.
+CREATE TABLE IF NOT EXISTS ScenarioWarnings (
+    ScenarioWarningID INT AUTO_INCREMENT PRIMARY KEY,
+    ScenarioID INT NOT NULL,
+    SceneID INT NULL,
+    WarningTypeID INT NOT NULL,
+    WarningSeverityID INT NOT NULL,
+    Message TEXT NOT NULL,
+    FOREIGN KEY (ScenarioID) REFERENCES Scenarios (ScenarioID),
     FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
     FOREIGN KEY (WarningTypeID) REFERENCES WarningTypes (WarningTypeID),
     FOREIGN KEY (WarningSeverityID) REFERENCES WarningSeverities (WarningSeverityID)
@@ -654,7 +720,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE Project_Archive(IN ProjectID INT)
 BEGIN
-    UPDATE Projects p SET p.IsArchived = 1 WHERE p.ProjectID = ProjectID;
+    UPDATE Projects p SET p.IsArchived = 1, p.ArchivedDate = UTC_TIMESTAMP(6) WHERE p.ProjectID = ProjectID;
 END //
 
 CREATE OR REPLACE PROCEDURE Book_ListByProject(IN ProjectID INT)
@@ -697,7 +763,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE Book_Archive(IN BookID INT)
 BEGIN
-    UPDATE Books b SET b.IsArchived = 1 WHERE b.BookID = BookID;
+    UPDATE Books b SET b.IsArchived = 1, b.ArchivedDate = UTC_TIMESTAMP(6) WHERE b.BookID = BookID;
 END //
 
 CREATE OR REPLACE PROCEDURE Chapter_ListByBook(IN BookID INT)
@@ -744,7 +810,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE Chapter_Archive(IN ChapterID INT)
 BEGIN
-    UPDATE Chapters c SET c.IsArchived = 1 WHERE c.ChapterID = ChapterID;
+    UPDATE Chapters c SET c.IsArchived = 1, c.ArchivedDate = UTC_TIMESTAMP(6) WHERE c.ChapterID = ChapterID;
 END //
 
 CREATE OR REPLACE PROCEDURE Scene_ListByChapter(IN ChapterID INT)
@@ -841,7 +907,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE PlotLine_Archive(IN PlotLineID INT)
 BEGIN
-    UPDATE PlotLines l SET l.IsArchived = 1 WHERE l.PlotLineID = PlotLineID;
+    UPDATE PlotLines l SET l.IsArchived = 1, l.ArchivedDate = UTC_TIMESTAMP(6) WHERE l.PlotLineID = PlotLineID;
 END //
 
 -- Threads of archived plot lines are left out with their line.
@@ -902,7 +968,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE PlotThread_Archive(IN PlotThreadID INT)
 BEGIN
-    UPDATE PlotThreads pt SET pt.IsArchived = 1 WHERE pt.PlotThreadID = PlotThreadID;
+    UPDATE PlotThreads pt SET pt.IsArchived = 1, pt.ArchivedDate = UTC_TIMESTAMP(6) WHERE pt.PlotThreadID = PlotThreadID;
 END //
 
 -- The project's scenes in story order. The numbers come back as DOUBLE so that a label shows 3, not 3.00.
@@ -1134,7 +1200,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE Scene_Archive(IN SceneID INT)
 BEGIN
-    UPDATE Scenes s SET s.IsArchived = 1, s.UpdatedDate = UTC_TIMESTAMP(6) WHERE s.SceneID = SceneID;
+    UPDATE Scenes s SET s.IsArchived = 1, s.ArchivedDate = UTC_TIMESTAMP(6), s.UpdatedDate = UTC_TIMESTAMP(6) WHERE s.SceneID = SceneID;
 END //
 
 -- Rewrites the SortOrder of a chapter's active scenes as 1..n in their current order, and their
@@ -1548,6 +1614,404 @@ END //
 CREATE OR REPLACE PROCEDURE ContinuityWarning_Restore(IN ContinuityWarningID INT)
 BEGIN
     UPDATE ContinuityWarnings w SET w.IsDismissed = 0, w.IsIntentional = 0 WHERE w.ContinuityWarningID = ContinuityWarningID;
+END //
+
+-- ---------------------------------------------------------------------------------------------
+-- Scenarios: what-if scene orders, kept in ScenarioScenes until Apply
+-- ---------------------------------------------------------------------------------------------
+
+-- The active books of each scenario: the project's, or only the scenario's book.
+CREATE OR REPLACE VIEW ScenarioBooks AS
+SELECT sc.ScenarioID, b.BookID, b.ProjectID, b.BookTitle, b.BookNumber, b.Description, b.SortOrder
+FROM Scenarios sc
+JOIN Books b ON b.ProjectID = sc.ProjectID AND (sc.BookID IS NULL OR b.BookID = sc.BookID)
+WHERE b.IsArchived = 0 //
+
+-- The active scenes of each scenario in the scenario's order, with their chapter and place in the
+-- scenario beside their chapter and place in the real order.
+CREATE OR REPLACE VIEW ScenarioSceneOrder AS
+SELECT x.ScenarioID, x.SceneID, x.ChapterID, s.SceneNumber, s.SceneTitle,
+       ROW_NUMBER() OVER (PARTITION BY x.ScenarioID
+                          ORDER BY b.BookNumber, b.SortOrder, c.ChapterNumber, c.SortOrder, x.SortOrder, x.SceneID) AS StoryIndex,
+       ROW_NUMBER() OVER (PARTITION BY x.ScenarioID, x.ChapterID ORDER BY x.SortOrder, x.SceneID) AS ScenarioPlace,
+       s.ChapterID AS MainChapterID,
+       ROW_NUMBER() OVER (PARTITION BY x.ScenarioID, s.ChapterID ORDER BY s.SortOrder, s.SceneID) AS MainPlace,
+       CONCAT(b.BookTitle, ' / Ch ', DisplayNumber(c.ChapterNumber), ': ', s.SceneTitle) AS SceneLabel
+FROM ScenarioScenes x
+JOIN Scenes s ON s.SceneID = x.SceneID AND s.IsArchived = 0
+JOIN Chapters c ON c.ChapterID = x.ChapterID AND c.IsArchived = 0
+JOIN Books b ON b.BookID = c.BookID AND b.IsArchived = 0 //
+
+CREATE OR REPLACE VIEW ScenarioSummary AS
+SELECT sc.ScenarioID, sc.ProjectID, b.BookTitle, sc.ScenarioName, sc.Description, sc.CreatedDate,
+       sc.LastValidatedDate, sc.AppliedDate,
+       (SELECT COUNT(*) FROM ScenarioWarnings w WHERE w.ScenarioID = sc.ScenarioID) AS WarningCount
+FROM Scenarios sc
+LEFT JOIN Books b ON b.BookID = sc.BookID
+WHERE sc.IsArchived = 0 //
+
+CREATE OR REPLACE PROCEDURE Scenario_List(IN ProjectID INT)
+BEGIN
+    SELECT v.* FROM ScenarioSummary v WHERE v.ProjectID = ProjectID ORDER BY v.CreatedDate DESC, v.ScenarioID DESC;
+END //
+
+CREATE OR REPLACE PROCEDURE Scenario_Get(IN ScenarioID INT)
+BEGIN
+    SELECT v.* FROM ScenarioSummary v WHERE v.ScenarioID = ScenarioID;
+END //
+
+-- The scenario starts as a copy of the story order of its active scenes.
+CREATE OR REPLACE PROCEDURE Scenario_Create(IN ProjectID INT, IN BookID INT, IN ScenarioName VARCHAR(200), IN Description TEXT)
+BEGIN
+    DECLARE v_ScenarioID INT;
+
+    INSERT INTO Scenarios (ProjectID, BookID, ScenarioName, Description) VALUES (ProjectID, BookID, ScenarioName, Description);
+    SET v_ScenarioID = LAST_INSERT_ID();
+    INSERT INTO ScenarioScenes (ScenarioID, SceneID, ChapterID, SortOrder)
+    SELECT v_ScenarioID, o.SceneID, o.ChapterID, ROW_NUMBER() OVER (PARTITION BY o.ChapterID ORDER BY o.StoryIndex)
+    FROM SceneStoryOrder o
+    WHERE o.ProjectID = ProjectID AND (BookID IS NULL OR o.BookID = BookID);
+
+    SELECT v_ScenarioID;
+END //
+
+CREATE OR REPLACE PROCEDURE ScenarioWarning_List(IN ScenarioID INT)
+BEGIN
+    SELECT t.TypeName AS WarningTypeName, v.SeverityName, w.Message
+    FROM ScenarioWarnings w
+    JOIN WarningTypes t ON t.WarningTypeID = w.WarningTypeID
+    JOIN WarningSeverities v ON v.WarningSeverityID = w.WarningSeverityID
+    WHERE w.ScenarioID = ScenarioID
+    ORDER BY v.SortOrder, w.ScenarioWarningID;
+END //
+
+-- The scenario's books and chapters, its scenes in the scenario's order, and its findings. The
+-- chapter numbers come back as DOUBLE so that a label shows 3, not 3.00.
+CREATE OR REPLACE PROCEDURE Scenario_Timeline(IN ScenarioID INT)
+BEGIN
+    SELECT b.* FROM ScenarioBooks b WHERE b.ScenarioID = ScenarioID ORDER BY b.BookNumber, b.SortOrder, b.BookID;
+    SELECT c.ChapterID, c.BookID, CAST(c.ChapterNumber AS DOUBLE) AS ChapterNumber, c.ChapterTitle, c.Summary, c.RevisionStatusID, c.SortOrder
+    FROM ScenarioBooks b
+    JOIN Chapters c ON c.BookID = b.BookID AND c.IsArchived = 0
+    WHERE b.ScenarioID = ScenarioID
+    ORDER BY b.BookNumber, b.SortOrder, c.ChapterNumber, c.SortOrder, c.ChapterID;
+    SELECT o.SceneID, o.ChapterID, o.SceneNumber, o.SceneTitle FROM ScenarioSceneOrder o WHERE o.ScenarioID = ScenarioID ORDER BY o.StoryIndex;
+    CALL ScenarioWarning_List(ScenarioID);
+END //
+
+-- Numbers the scenario's scenes in one chapter 1..n in their scenario order.
+CREATE OR REPLACE PROCEDURE ScenarioScene_Resequence(IN ScenarioID INT, IN ChapterID INT)
+BEGIN
+    UPDATE ScenarioScenes x
+    JOIN (SELECT y.SceneID, ROW_NUMBER() OVER (ORDER BY y.SortOrder, y.SceneID) AS Position
+          FROM ScenarioScenes y
+          WHERE y.ScenarioID = ScenarioID AND y.ChapterID = ChapterID) o ON o.SceneID = x.SceneID
+    SET x.SortOrder = o.Position
+    WHERE x.ScenarioID = ScenarioID;
+END //
+
+-- Moves a scene inside the scenario only: just before or after the anchor scene, in the anchor's
+-- chapter, when an anchor is given; else to the start or end of the target chapter, which must be
+-- one of the scenario's. Anything else changes nothing.
+CREATE OR REPLACE PROCEDURE Scenario_MoveScene(IN ScenarioID INT, IN SceneID INT, IN AnchorSceneID INT, IN TargetChapterID INT, IN Position VARCHAR(10))
+BEGIN
+    DECLARE v_SourceChapterID INT;
+    DECLARE v_ChapterID INT;
+    DECLARE v_SortOrder INT;
+
+    SET v_SourceChapterID = (SELECT x.ChapterID FROM ScenarioScenes x WHERE x.ScenarioID = ScenarioID AND x.SceneID = SceneID);
+    IF AnchorSceneID IS NOT NULL THEN
+        SELECT a.ChapterID, a.SortOrder * 2 + IF(Position = 'Before', -1, 1) INTO v_ChapterID, v_SortOrder
+        FROM ScenarioScenes a
+        WHERE a.ScenarioID = ScenarioID AND a.SceneID = AnchorSceneID AND a.SceneID <> SceneID;
+    ELSE
+        SELECT c.ChapterID, IF(Position = 'Start', 0, 2147483647) INTO v_ChapterID, v_SortOrder
+        FROM ScenarioBooks b
+        JOIN Chapters c ON c.BookID = b.BookID AND c.IsArchived = 0
+        WHERE b.ScenarioID = ScenarioID AND c.ChapterID = TargetChapterID;
+    END IF;
+
+    IF v_SourceChapterID IS NOT NULL AND v_ChapterID IS NOT NULL THEN
+        UPDATE ScenarioScenes x SET x.SortOrder = x.SortOrder * 2 WHERE x.ScenarioID = ScenarioID AND x.ChapterID = v_ChapterID;
+        UPDATE ScenarioScenes x SET x.ChapterID = v_ChapterID, x.SortOrder = v_SortOrder WHERE x.ScenarioID = ScenarioID AND x.SceneID = SceneID;
+        CALL ScenarioScene_Resequence(ScenarioID, v_SourceChapterID);
+        CALL ScenarioScene_Resequence(ScenarioID, v_ChapterID);
+    END IF;
+END //
+
+-- Replaces the scenario's findings with its dependencies whose needed scene the scenario places
+-- after the scene that needs it (high when the dependency is hard), and returns their number.
+CREATE OR REPLACE PROCEDURE Scenario_Validate(IN ScenarioID INT)
+BEGIN
+    DELETE w FROM ScenarioWarnings w WHERE w.ScenarioID = ScenarioID;
+    INSERT INTO ScenarioWarnings (ScenarioID, SceneID, WarningTypeID, WarningSeverityID, Message)
+    SELECT ScenarioID, ta.SceneID, t.WarningTypeID, v.WarningSeverityID,
+           CONCAT('Scene "', ta.SceneLabel, '" needs "', so.SceneLabel, '" (', d.TypeName, '), which the scenario places after it.')
+    FROM SceneDependencyDetails d
+    JOIN ScenarioSceneOrder so ON so.ScenarioID = ScenarioID AND so.SceneID = d.SourceSceneID
+    JOIN ScenarioSceneOrder ta ON ta.ScenarioID = ScenarioID AND ta.SceneID = d.TargetSceneID
+    JOIN WarningTypes t ON t.TypeName = 'Scene Dependency Out Of Order'
+    JOIN WarningSeverities v ON v.SeverityName = IF(d.IsHardDependency, 'High', 'Medium')
+    WHERE so.StoryIndex > ta.StoryIndex
+    ORDER BY ta.StoryIndex;
+    UPDATE Scenarios sc SET sc.LastValidatedDate = UTC_TIMESTAMP(6) WHERE sc.ScenarioID = ScenarioID;
+
+    SELECT COUNT(*) FROM ScenarioWarnings w WHERE w.ScenarioID = ScenarioID;
+END //
+
+-- The scenes whose chapter or place the scenario changes, then the scenario's findings.
+CREATE OR REPLACE PROCEDURE Scenario_Compare(IN ScenarioID INT)
+BEGIN
+    SELECT o.SceneID, o.SceneTitle,
+           CONCAT(ChapterLabel(o.MainChapterID), ', place ', o.MainPlace) AS MainPosition,
+           CONCAT(ChapterLabel(o.ChapterID), ', place ', o.ScenarioPlace) AS ScenarioPosition
+    FROM ScenarioSceneOrder o
+    WHERE o.ScenarioID = ScenarioID AND (o.ChapterID <> o.MainChapterID OR o.ScenarioPlace <> o.MainPlace)
+    ORDER BY o.StoryIndex;
+    CALL ScenarioWarning_List(ScenarioID);
+END //
+
+-- In one transaction, gives the scenes of every chapter the scenario changes their scenario
+-- chapter and place, and numbers those chapters' scenes 1..n.
+CREATE OR REPLACE PROCEDURE Scenario_ApplyToMain(IN ScenarioID INT)
+BEGIN
+    DECLARE v_ChapterID INT;
+    DECLARE EXIT HANDLER FOR SQLEXCEPTION BEGIN ROLLBACK; RESIGNAL; END;
+
+    CREATE OR REPLACE TEMPORARY TABLE ScenarioChangedChapters (ChapterID INT PRIMARY KEY)
+    SELECT o.ChapterID FROM ScenarioSceneOrder o
+    WHERE o.ScenarioID = ScenarioID AND (o.ChapterID <> o.MainChapterID OR o.ScenarioPlace <> o.MainPlace)
+    UNION
+    SELECT o.MainChapterID FROM ScenarioSceneOrder o
+    WHERE o.ScenarioID = ScenarioID AND (o.ChapterID <> o.MainChapterID OR o.ScenarioPlace <> o.MainPlace);
+
+    START TRANSACTION;
+    UPDATE Scenes s
+    JOIN ScenarioScenes x ON x.SceneID = s.SceneID AND x.ScenarioID = ScenarioID
+    JOIN ScenarioChangedChapters c ON c.ChapterID = x.ChapterID
+    SET s.ChapterID = x.ChapterID, s.SortOrder = x.SortOrder, s.UpdatedDate = UTC_TIMESTAMP(6)
+    WHERE s.IsArchived = 0;
+    SET v_ChapterID = (SELECT MIN(c.ChapterID) FROM ScenarioChangedChapters c);
+    WHILE v_ChapterID IS NOT NULL DO
+        CALL Scene_Resequence(v_ChapterID, 1);
+        SET v_ChapterID = (SELECT MIN(c.ChapterID) FROM ScenarioChangedChapters c WHERE c.ChapterID > v_ChapterID);
+    END WHILE;
+    UPDATE Scenarios sc SET sc.AppliedDate = UTC_TIMESTAMP(6) WHERE sc.ScenarioID = ScenarioID;
+    COMMIT;
+END //
+
+CREATE OR REPLACE PROCEDURE Scenario_Archive(IN ScenarioID INT)
+BEGIN
+    CALL Archive_Entity('Scenario', ScenarioID, NULL);
+END //
+
+-- ---------------------------------------------------------------------------------------------
+-- Archived items: the 11 kinds of item that are archived, restored and deleted forever by type
+-- ---------------------------------------------------------------------------------------------
+
+-- Every item of the 11 kinds, archived or not, into the temporary table ArchiveItems: its project,
+-- its name (which Delete forever asks for), where it sits, and the item it belongs to (a scene to
+-- its chapter, a chapter to its book, a thread to its plot line, a location to its parent, the
+-- rest to their project). A NULL filter is no filter.
+CREATE OR REPLACE PROCEDURE ArchiveItem_Collect(IN ProjectID INT, IN EntityType VARCHAR(50), IN EntityID INT)
+BEGIN
+    CREATE OR REPLACE TEMPORARY TABLE ArchiveItems
+    SELECT i.*, p.ProjectName
+    FROM (
+        SELECT 'Project' AS EntityType, x.ProjectID AS EntityID, x.ProjectID, x.ProjectName AS DisplayName,
+               CAST(NULL AS CHAR(500)) AS ParentLabel, CAST(NULL AS CHAR(50)) AS ParentType, CAST(NULL AS INT) AS ParentID,
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM Projects x
+        UNION ALL SELECT 'Book', x.BookID, x.ProjectID, x.BookTitle, CONCAT('Book ', x.BookNumber), 'Project', x.ProjectID,
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM Books x
+        UNION ALL SELECT 'Chapter', x.ChapterID, b.ProjectID, x.ChapterTitle, CONCAT('Book ', b.BookNumber, ': ', b.BookTitle), 'Book', x.BookID,
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM Chapters x JOIN Books b ON b.BookID = x.BookID
+        UNION ALL SELECT 'Scene', x.SceneID, b.ProjectID, x.SceneTitle, ChapterLabel(x.ChapterID), 'Chapter', x.ChapterID,
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM Scenes x JOIN Chapters c ON c.ChapterID = x.ChapterID JOIN Books b ON b.BookID = c.BookID
+        UNION ALL SELECT 'PlotLine', x.PlotLineID, x.ProjectID, x.PlotLineName, NULL, 'Project', x.ProjectID,
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM PlotLines x
+        UNION ALL SELECT 'PlotThread', x.PlotThreadID, l.ProjectID, x.ThreadTitle, l.PlotLineName, 'PlotLine', x.PlotLineID,
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM PlotThreads x JOIN PlotLines l ON l.PlotLineID = x.PlotLineID
+        UNION ALL SELECT 'StoryAsset', x.StoryAssetID, x.ProjectID, x.AssetName, NULL, 'Project', x.ProjectID,
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM StoryAssets x
+        UNION ALL SELECT 'Character', x.CharacterID, x.ProjectID, x.CharacterName, NULL, 'Project', x.ProjectID,
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM Characters x
+        UNION ALL SELECT 'Location', x.LocationID, x.ProjectID, x.LocationName, pl.LocationName,
+               IF(x.ParentLocationID IS NULL, 'Project', 'Location'), COALESCE(x.ParentLocationID, x.ProjectID),
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM Locations x LEFT JOIN Locations pl ON pl.LocationID = x.ParentLocationID
+        UNION ALL SELECT 'Scenario', x.ScenarioID, x.ProjectID, x.ScenarioName, NULL, 'Project', x.ProjectID,
+               x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM Scenarios x
+        UNION ALL SELECT 'Relationship', x.CharacterRelationshipID, x.ProjectID, CONCAT(a.CharacterName, ' and ', b.CharacterName),
+               t.TypeName, 'Project', x.ProjectID, x.IsArchived, x.ArchivedDate, x.ArchiveReason
+        FROM CharacterRelationships x
+        JOIN Characters a ON a.CharacterID = x.CharacterAID
+        JOIN Characters b ON b.CharacterID = x.CharacterBID
+        JOIN RelationshipTypes t ON t.RelationshipTypeID = x.RelationshipTypeID
+    ) i
+    JOIN Projects p ON p.ProjectID = i.ProjectID
+    WHERE (ProjectID IS NULL OR i.ProjectID = ProjectID)
+      AND (EntityType IS NULL OR i.EntityType = EntityType)
+      AND (EntityID IS NULL OR i.EntityID = EntityID);
+END //
+
+-- Archives one item (Archived = 1, with the date and the reason) or restores it (Archived = 0).
+-- An unknown type is an error.
+CREATE OR REPLACE PROCEDURE ArchiveItem_SetArchived(IN EntityType VARCHAR(50), IN EntityID INT, IN Archived TINYINT(1), IN Reason VARCHAR(500))
+BEGIN
+    DECLARE v_Date DATETIME(6) DEFAULT IF(Archived, UTC_TIMESTAMP(6), NULL);
+    DECLARE v_Reason VARCHAR(500) DEFAULT IF(Archived, NULLIF(TRIM(Reason), ''), NULL);
+
+    CASE EntityType
+        WHEN 'Project' THEN UPDATE Projects x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.ProjectID = EntityID;
+        WHEN 'Book' THEN UPDATE Books x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.BookID = EntityID;
+        WHEN 'Chapter' THEN UPDATE Chapters x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.ChapterID = EntityID;
+        WHEN 'Scene' THEN UPDATE Scenes x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.SceneID = EntityID;
+        WHEN 'PlotLine' THEN UPDATE PlotLines x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.PlotLineID = EntityID;
+        WHEN 'PlotThread' THEN UPDATE PlotThreads x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.PlotThreadID = EntityID;
+        WHEN 'StoryAsset' THEN UPDATE StoryAssets x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.StoryAssetID = EntityID;
+        WHEN 'Character' THEN UPDATE Characters x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.CharacterID = EntityID;
+        WHEN 'Location' THEN UPDATE Locations x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.LocationID = EntityID;
+        WHEN 'Scenario' THEN UPDATE Scenarios x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.ScenarioID = EntityID;
+        WHEN 'Relationship' THEN UPDATE CharacterRelationships x SET x.IsArchived = Archived, x.ArchivedDate = v_Date, x.ArchiveReason = v_Reason WHERE x.CharacterRelationshipID = EntityID;
+    END CASE;
+END //
+
+CREATE OR REPLACE PROCEDURE Archive_List(IN ProjectID INT, IN EntityType VARCHAR(50))
+BEGIN
+    CALL ArchiveItem_Collect(ProjectID, EntityType, NULL);
+    SELECT a.EntityType, a.EntityID, a.ProjectName, a.DisplayName, a.ParentLabel, a.ArchivedDate, a.ArchiveReason
+    FROM ArchiveItems a
+    WHERE a.IsArchived = 1
+    ORDER BY a.ArchivedDate DESC, a.EntityType, a.DisplayName;
+END //
+
+-- Every project, archived ones too, for the project filter.
+CREATE OR REPLACE PROCEDURE Archive_ProjectFilterList()
+BEGIN
+    SELECT p.ProjectID, p.ProjectName, p.Description, p.IsArchived FROM Projects p ORDER BY p.ProjectName, p.ProjectID;
+END //
+
+CREATE OR REPLACE PROCEDURE Archive_Entity(IN EntityType VARCHAR(50), IN EntityID INT, IN Reason VARCHAR(500))
+BEGIN
+    CALL ArchiveItem_SetArchived(EntityType, EntityID, 1, Reason);
+END //
+
+-- Restores the item and the archived items it belongs to, up to its project, so that it is back
+-- in its list.
+CREATE OR REPLACE PROCEDURE Archive_Restore(IN EntityType VARCHAR(50), IN EntityID INT)
+BEGIN
+    DECLARE v_Type VARCHAR(50) DEFAULT EntityType;
+    DECLARE v_ID INT DEFAULT EntityID;
+
+    WHILE v_ID IS NOT NULL DO
+        CALL ArchiveItem_SetArchived(v_Type, v_ID, 0, NULL);
+        CALL ArchiveItem_Collect(NULL, v_Type, v_ID);
+        SET v_Type = (SELECT a.ParentType FROM ArchiveItems a);
+        SET v_ID = (SELECT a.ParentID FROM ArchiveItems a);
+    END WHILE;
+END //
+
+-- Whether ArchiveItem_DeleteRows is deleting the item.
+CREATE OR REPLACE FUNCTION IsBeingDeleted(Kind VARCHAR(50), ID INT) RETURNS TINYINT(1) READS SQL DATA
+    RETURN EXISTS (SELECT 1 FROM DeletedItems d WHERE d.EntityType = Kind AND d.EntityID = ID) //
+
+-- Deletes an item with everything that hangs off it. First the items it takes with it are listed
+-- in DeletedItems, from the top down: a project takes its books, plot lines, characters,
+-- locations, story assets and scenarios; a book its chapters and scenarios; a chapter its scenes;
+-- a plot line its threads; a character its relationships. Then the references to them from rows
+-- that stay are cleared, and last the rows are deleted, those that point at others first. A table
+-- that hangs off these items gets its delete here.
+CREATE OR REPLACE PROCEDURE ArchiveItem_DeleteRows(IN EntityType VARCHAR(50), IN EntityID INT)
+BEGIN
+    CREATE OR REPLACE TEMPORARY TABLE DeletedItems (EntityType VARCHAR(50) NOT NULL, EntityID INT NOT NULL, PRIMARY KEY (EntityType, EntityID));
+    INSERT INTO DeletedItems VALUES (EntityType, EntityID);
+    INSERT INTO DeletedItems SELECT 'Book', x.BookID FROM Books x WHERE IsBeingDeleted('Project', x.ProjectID);
+    INSERT INTO DeletedItems SELECT 'Chapter', x.ChapterID FROM Chapters x WHERE IsBeingDeleted('Book', x.BookID);
+    INSERT INTO DeletedItems SELECT 'Scene', x.SceneID FROM Scenes x WHERE IsBeingDeleted('Chapter', x.ChapterID);
+    INSERT INTO DeletedItems SELECT 'PlotLine', x.PlotLineID FROM PlotLines x WHERE IsBeingDeleted('Project', x.ProjectID);
+    INSERT INTO DeletedItems SELECT 'PlotThread', x.PlotThreadID FROM PlotThreads x WHERE IsBeingDeleted('PlotLine', x.PlotLineID);
+    INSERT INTO DeletedItems SELECT 'Character', x.CharacterID FROM Characters x WHERE IsBeingDeleted('Project', x.ProjectID);
+    INSERT IGNORE INTO DeletedItems SELECT 'Relationship', x.CharacterRelationshipID FROM CharacterRelationships x
+    WHERE IsBeingDeleted('Project', x.ProjectID) OR IsBeingDeleted('Character', x.CharacterAID) OR IsBeingDeleted('Character', x.CharacterBID);
+    INSERT INTO DeletedItems SELECT 'Location', x.LocationID FROM Locations x WHERE IsBeingDeleted('Project', x.ProjectID);
+    INSERT INTO DeletedItems SELECT 'StoryAsset', x.StoryAssetID FROM StoryAssets x WHERE IsBeingDeleted('Project', x.ProjectID);
+    INSERT IGNORE INTO DeletedItems SELECT 'Scenario', x.ScenarioID FROM Scenarios x
+    WHERE IsBeingDeleted('Project', x.ProjectID) OR IsBeingDeleted('Book', x.BookID);
+
+    UPDATE Scenes x SET x.POVCharacterID = NULL WHERE IsBeingDeleted('Character', x.POVCharacterID);
+    UPDATE Scenes x SET x.PrimaryLocationID = NULL WHERE IsBeingDeleted('Location', x.PrimaryLocationID);
+    UPDATE Characters x SET x.AgeReferenceSceneID = NULL WHERE IsBeingDeleted('Scene', x.AgeReferenceSceneID);
+    UPDATE SceneCharacters x
+    SET x.LocationID = IF(IsBeingDeleted('Location', x.LocationID), NULL, x.LocationID),
+        x.EntryLocationID = IF(IsBeingDeleted('Location', x.EntryLocationID), NULL, x.EntryLocationID),
+        x.ExitLocationID = IF(IsBeingDeleted('Location', x.ExitLocationID), NULL, x.ExitLocationID);
+    UPDATE Locations x SET x.ParentLocationID = NULL WHERE IsBeingDeleted('Location', x.ParentLocationID);
+    UPDATE PlotLines x
+    SET x.ParentPlotLineID = IF(IsBeingDeleted('PlotLine', x.ParentPlotLineID), NULL, x.ParentPlotLineID),
+        x.BookID = IF(IsBeingDeleted('Book', x.BookID), NULL, x.BookID);
+    UPDATE PlotThreads x
+    SET x.IntroducedSceneID = IF(IsBeingDeleted('Scene', x.IntroducedSceneID), NULL, x.IntroducedSceneID),
+        x.PlannedResolutionSceneID = IF(IsBeingDeleted('Scene', x.PlannedResolutionSceneID), NULL, x.PlannedResolutionSceneID),
+        x.ActualResolutionSceneID = IF(IsBeingDeleted('Scene', x.ActualResolutionSceneID), NULL, x.ActualResolutionSceneID);
+    UPDATE CharacterRelationships x
+    SET x.StartSceneID = IF(IsBeingDeleted('Scene', x.StartSceneID), NULL, x.StartSceneID),
+        x.EndSceneID = IF(IsBeingDeleted('Scene', x.EndSceneID), NULL, x.EndSceneID),
+        x.InitialBookID = IF(IsBeingDeleted('Book', x.InitialBookID), NULL, x.InitialBookID);
+
+    DELETE x FROM ScenarioWarnings x WHERE IsBeingDeleted('Scenario', x.ScenarioID) OR IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM ScenarioScenes x
+    WHERE IsBeingDeleted('Scenario', x.ScenarioID) OR IsBeingDeleted('Scene', x.SceneID) OR IsBeingDeleted('Chapter', x.ChapterID);
+    DELETE x FROM Scenarios x WHERE IsBeingDeleted('Scenario', x.ScenarioID);
+    DELETE x FROM ContinuityWarnings x WHERE IsBeingDeleted('Project', x.ProjectID) OR IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM ContinuityValidationRuns x WHERE IsBeingDeleted('Project', x.ProjectID);
+    DELETE x FROM SceneDependencies x
+    WHERE IsBeingDeleted('Project', x.ProjectID) OR IsBeingDeleted('Scene', x.SourceSceneID) OR IsBeingDeleted('Scene', x.TargetSceneID);
+    DELETE x FROM ThreadEvents x WHERE IsBeingDeleted('PlotThread', x.PlotThreadID) OR IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM PlotThreads x WHERE IsBeingDeleted('PlotThread', x.PlotThreadID);
+    DELETE x FROM PlotLines x WHERE IsBeingDeleted('PlotLine', x.PlotLineID);
+    DELETE x FROM RelationshipEvents x WHERE IsBeingDeleted('Relationship', x.CharacterRelationshipID) OR IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM CharacterRelationships x WHERE IsBeingDeleted('Relationship', x.CharacterRelationshipID);
+    DELETE x FROM SceneCharacters x WHERE IsBeingDeleted('Scene', x.SceneID) OR IsBeingDeleted('Character', x.CharacterID);
+    DELETE x FROM Characters x WHERE IsBeingDeleted('Character', x.CharacterID);
+    DELETE x FROM ScenePurposes x WHERE IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM SceneMetricValues x WHERE IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM Scenes x WHERE IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM Chapters x WHERE IsBeingDeleted('Chapter', x.ChapterID);
+    DELETE x FROM Books x WHERE IsBeingDeleted('Book', x.BookID);
+    DELETE x FROM Locations x WHERE IsBeingDeleted('Location', x.LocationID);
+    DELETE x FROM StoryAssets x WHERE IsBeingDeleted('StoryAsset', x.StoryAssetID);
+    DELETE x FROM SceneMetricTypes x WHERE IsBeingDeleted('Project', x.ProjectID);
+    DELETE x FROM Projects x WHERE IsBeingDeleted('Project', x.ProjectID);
+END //
+
+-- Deletes an archived item for good, with everything that hangs off it, once the confirmation
+-- text is its exact name. One result row either way: whether it was deleted, and why.
+CREATE OR REPLACE PROCEDURE Archive_DeleteForever(IN EntityType VARCHAR(50), IN EntityID INT, IN ConfirmationText VARCHAR(500))
+BEGIN
+    DECLARE v_Name VARCHAR(500);
+    DECLARE EXIT HANDLER FOR SQLEXCEPTION BEGIN ROLLBACK; RESIGNAL; END;
+
+    CALL ArchiveItem_Collect(NULL, EntityType, EntityID);
+    SET v_Name = (SELECT a.DisplayName FROM ArchiveItems a WHERE a.IsArchived = 1);
+    IF v_Name IS NULL THEN
+        SELECT 0 AS Succeeded, 'Only an archived item can be deleted forever. Nothing was deleted.' AS Message;
+    ELSEIF ConfirmationText IS NULL OR BINARY ConfirmationText <> v_Name THEN
+        SELECT 0 AS Succeeded, CONCAT('Type the exact name "', v_Name, '" to delete it forever. Nothing was deleted.') AS Message;
+    ELSE
+        START TRANSACTION;
+        CALL ArchiveItem_DeleteRows(EntityType, EntityID);
+        COMMIT;
+        SELECT 1 AS Succeeded, CONCAT('"', v_Name, '" was deleted forever.') AS Message;
+    END IF;
 END //
 
 DELIMITER ;

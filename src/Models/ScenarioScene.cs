@@ -2,4 +2,8 @@ namespace PlotLine.Models;
 
 public sealed class ScenarioScene
 {
+    public int SceneID { get; set; }
+    public int ChapterID { get; set; }
+    public decimal SceneNumber { get; set; }
+    public string SceneTitle { get; set; } = string.Empty;
 }

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Mvc.ModelBinding.Validation;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using PlotLine.Models;
 
@@ -16,6 +17,8 @@ public sealed class ScenarioListViewModel
 public sealed class ScenarioCreateViewModel
 {
     public int ProjectID { get; set; }
+    // The controller checks the name itself, so the implicit required check stays out of the way.
+    [ValidateNever]
     public string ScenarioName { get; set; } = string.Empty;
     public int? BookID { get; set; }
     public string? Description { get; set; }

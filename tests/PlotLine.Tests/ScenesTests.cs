@@ -10,7 +10,7 @@ public sealed class ScenesTests(PlotLineApp app)
     /// <summary>
     /// The chapter page's scenes as "number: title", in the order shown.
     /// </summary>
-    private static async Task<string> ChapterScenesAsync(HttpClient client, int chapterId) =>
+    internal static async Task<string> ChapterScenesAsync(HttpClient client, int chapterId) =>
         string.Join(" | ", Regex.Matches(await client.GetStringAsync($"/Chapters/Details/{chapterId}"), "<strong>Scene ([^<]+)</strong>").Select(x => x.Groups[1].Value));
 
     private static Task<HttpResponseMessage> PostFromEditorAsync(HttpClient client, int sceneId, string action, Dictionary<string, string> fields) =>
