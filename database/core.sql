@@ -1630,7 +1630,7 @@ WHERE b.IsArchived = 0 //
 -- The active scenes of each scenario in the scenario's order, with their chapter and place in the
 -- scenario beside their chapter and place in the real order.
 CREATE OR REPLACE VIEW ScenarioSceneOrder AS
-SELECT x.ScenarioID, x.SceneID, x.ChapterID, s.SceneNumber, s.SceneTitle,
+SELECT x.ScenarioID, x.SceneID, x.ChapterID, s.SceneTitle,
        ROW_NUMBER() OVER (PARTITION BY x.ScenarioID
                           ORDER BY b.BookNumber, b.SortOrder, c.ChapterNumber, c.SortOrder, x.SortOrder, x.SceneID) AS StoryIndex,
        ROW_NUMBER() OVER (PARTITION BY x.ScenarioID, x.ChapterID ORDER BY x.SortOrder, x.SceneID) AS ScenarioPlace,
@@ -1695,7 +1695,7 @@ BEGIN
     JOIN Chapters c ON c.BookID = b.BookID AND c.IsArchived = 0
     WHERE b.ScenarioID = ScenarioID
     ORDER BY b.BookNumber, b.SortOrder, c.ChapterNumber, c.SortOrder, c.ChapterID;
-    SELECT o.SceneID, o.ChapterID, o.SceneNumber, o.SceneTitle FROM ScenarioSceneOrder o WHERE o.ScenarioID = ScenarioID ORDER BY o.StoryIndex;
+    SELECT o.SceneID, o.ChapterID, o.SceneTitle FROM ScenarioSceneOrder o WHERE o.ScenarioID = ScenarioID ORDER BY o.StoryIndex;
     CALL ScenarioWarning_List(ScenarioID);
 END //
 

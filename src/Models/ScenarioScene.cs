@@ -4,6 +4,5 @@ public sealed class ScenarioScene
 {
     public int SceneID { get; set; }
     public int ChapterID { get; set; }
-    public decimal SceneNumber { get; set; }
     public string SceneTitle { get; set; } = string.Empty;
 }

@@ -41,7 +41,7 @@ public sealed class ScenariosTests(PlotLineApp app)
     /// The scenario's chapters and scene titles in the order its timeline shows them.
     /// </summary>
     private static async Task<string> ScenarioOrderAsync(HttpClient client, int scenarioId) =>
-        string.Join(" | ", Regex.Matches(await client.GetStringAsync($"/Scenarios/Timeline/{scenarioId}"), "<h4>Chapter [^:]+: ([^<]+)</h4>|<strong>Scene [^:]+: ([^<]+)</strong>")
+        string.Join(" | ", Regex.Matches(await client.GetStringAsync($"/Scenarios/Timeline/{scenarioId}"), "<h4>Chapter [^:]+: ([^<]+)</h4>|<li>([^<]+)</li>")
             .Select(x => x.Groups[1].Success ? x.Groups[1].Value : x.Groups[2].Value));
 
     private static Task<HttpResponseMessage> PostAsync(HttpClient client, int scenarioId, string action, Dictionary<string, string> fields) =>
