@@ -118,6 +118,20 @@ CREATE TABLE IF NOT EXISTS RelationshipStates (
     IsActive TINYINT(1) NOT NULL DEFAULT 1
 ) ENGINE = InnoDB;
 
+CREATE TABLE IF NOT EXISTS CharacterAttributeTypes (
+    CharacterAttributeTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS KnowledgeStates (
+    KnowledgeStateID INT AUTO_INCREMENT PRIMARY KEY,
+    StateName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
 CREATE TABLE IF NOT EXISTS GenreMetricPresets (
     PresetKey VARCHAR(50) NOT NULL PRIMARY KEY,
     PresetName VARCHAR(100) NOT NULL,
@@ -397,6 +411,41 @@ CREATE TABLE IF NOT EXISTS ThreadEvents (
 ) ENGINE = InnoDB;
 
 -- ---------------------------------------------------------------------------------------------
+-- Character attribute changes and what characters know
+-- ---------------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS CharacterAttributeEvents (
+    CharacterAttributeEventID INT AUTO_INCREMENT PRIMARY KEY,
+    CharacterID INT NOT NULL,
+    CharacterAttributeTypeID INT NOT NULL,
+    SceneID INT NULL,
+    AttributeValue VARCHAR(500) NOT NULL,
+    Description TEXT NULL,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    FOREIGN KEY (CharacterID) REFERENCES Characters (CharacterID),
+    FOREIGN KEY (CharacterAttributeTypeID) REFERENCES CharacterAttributeTypes (CharacterAttributeTypeID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID)
+) ENGINE = InnoDB;
+
+-- Knowledge is about a story asset, a plot thread, both or neither (then the description says
+-- what). StoryAssetID names a StoryAssets row; SourceEventID is kept as given.
+CREATE TABLE IF NOT EXISTS CharacterKnowledge (
+    CharacterKnowledgeID INT AUTO_INCREMENT PRIMARY KEY,
+    CharacterID INT NOT NULL,
+    StoryAssetID INT NULL,
+    PlotThreadID INT NULL,
+    SceneID INT NOT NULL,
+    KnowledgeStateID INT NOT NULL,
+    SourceEventID INT NULL,
+    Description TEXT NULL,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    FOREIGN KEY (CharacterID) REFERENCES Characters (CharacterID),
+    FOREIGN KEY (PlotThreadID) REFERENCES PlotThreads (PlotThreadID),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (KnowledgeStateID) REFERENCES KnowledgeStates (KnowledgeStateID)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
 -- Seed rows (names the code matches are kept exactly)
 -- ---------------------------------------------------------------------------------------------
 
@@ -446,6 +495,12 @@ JOIN RelationshipCategories c ON c.CategoryName = t.CategoryName;
 
 INSERT IGNORE INTO RelationshipStates (StateName, SortOrder) VALUES
     ('Strangers', 1), ('Acquainted', 2), ('Close', 3), ('Strained', 4), ('Broken', 5), ('Reconciled', 6);
+
+INSERT IGNORE INTO CharacterAttributeTypes (TypeName, SortOrder) VALUES
+    ('Appearance', 1), ('Injury', 2), ('Health', 3), ('Occupation', 4), ('Allegiance', 5), ('Status', 6), ('Other', 7);
+
+INSERT IGNORE INTO KnowledgeStates (StateName, SortOrder) VALUES
+    ('Suspects', 1), ('Knows', 2), ('Misinformed', 3);
 
 INSERT IGNORE INTO PlotLineTypes (TypeName, SortOrder) VALUES
     ('Main Plot', 1), ('Side Plot', 2), ('Mystery', 3), ('Romance', 4), ('Character Arc', 5), ('Threat', 6);
@@ -930,6 +985,590 @@ BEGIN
       AND NOT EXISTS (SELECT 1 FROM SceneMetricValues v WHERE v.MetricTypeID = m.MetricTypeID);
 
     SELECT ROW_COUNT() > 0;
+END //
+
+-- ---------------------------------------------------------------------------------------------
+-- Characters, their scene appearances, attribute changes, knowledge and relationships
+-- ---------------------------------------------------------------------------------------------
+
+-- The same DisplayNumber and SceneStoryOrder as issue 7's on main: keep one of each at the merge.
+-- A display number without trailing zeros: 2.50 reads 2.5, 3.00 reads 3.
+CREATE OR REPLACE FUNCTION DisplayNumber(Number DECIMAL(9,2)) RETURNS VARCHAR(20) DETERMINISTIC
+    RETURN TRIM(TRAILING '.' FROM TRIM(TRAILING '0' FROM Number)) //
+
+-- Story order of a project's active scenes: book number, chapter number, scene order.
+CREATE OR REPLACE VIEW SceneStoryOrder AS
+SELECT s.SceneID, s.ChapterID, c.BookID, b.ProjectID,
+       ROW_NUMBER() OVER (PARTITION BY b.ProjectID
+                          ORDER BY b.BookNumber, b.SortOrder, c.ChapterNumber, c.SortOrder, s.SortOrder, s.SceneID) AS StoryIndex,
+       CONCAT(b.BookTitle, ' / Ch ', DisplayNumber(c.ChapterNumber), ' / Scene ', DisplayNumber(s.SceneNumber), ': ', s.SceneTitle) AS SceneLabel
+FROM Scenes s
+JOIN Chapters c ON c.ChapterID = s.ChapterID
+JOIN Books b ON b.BookID = c.BookID
+WHERE s.IsArchived = 0 AND c.IsArchived = 0 AND b.IsArchived = 0 //
+
+-- Appearances of active characters in active scenes, with their names and places in the story.
+CREATE OR REPLACE VIEW SceneCharacterRows AS
+SELECT sc.SceneCharacterID, sc.SceneID, sc.CharacterID, ch.CharacterName, o.ProjectID, o.BookID,
+       sc.RoleInSceneTypeID, r.TypeName AS RoleInSceneTypeName, r.SortOrder AS RoleSortOrder, sc.PresenceTypeID,
+       p.TypeName AS PresenceTypeName, sc.LocationID, sc.EntryLocationID, sc.ExitLocationID, sc.AppearanceNotes,
+       sc.OutfitDescription, sc.PhysicalCondition, sc.EmotionalState, sc.KnowledgeNotes,
+       b.BookTitle, CAST(c.ChapterNumber AS DOUBLE) AS ChapterNumber, CAST(s.SceneNumber AS DOUBLE) AS SceneNumber,
+       s.SceneTitle, o.SceneLabel, o.StoryIndex
+FROM SceneCharacters sc
+JOIN Characters ch ON ch.CharacterID = sc.CharacterID
+JOIN SceneStoryOrder o ON o.SceneID = sc.SceneID
+JOIN Scenes s ON s.SceneID = sc.SceneID
+JOIN Chapters c ON c.ChapterID = s.ChapterID
+JOIN Books b ON b.BookID = c.BookID
+LEFT JOIN CharacterRoleInSceneTypes r ON r.CharacterRoleInSceneTypeID = sc.RoleInSceneTypeID
+LEFT JOIN PresenceTypes p ON p.PresenceTypeID = sc.PresenceTypeID
+WHERE ch.IsArchived = 0 //
+
+-- Active relationships between active characters, with the names the pages show.
+CREATE OR REPLACE VIEW RelationshipRows AS
+SELECT r.CharacterRelationshipID, r.ProjectID, r.CharacterAID, a.CharacterName AS CharacterAName, r.CharacterBID,
+       b.CharacterName AS CharacterBName, r.RelationshipTypeID, t.TypeName AS RelationshipTypeName,
+       c.CategoryName AS RelationshipCategoryName, r.IsPermanent, r.StartSceneID, r.EndSceneID, r.IsKnownToReader, r.Notes,
+       r.IsInitialRelationship, r.InitialBookID, r.ReaderInitiallyKnows, r.InitialRelationshipStateID,
+       s.StateName AS InitialRelationshipStateName, r.InitialIntensity, r.IsReciprocal
+FROM CharacterRelationships r
+JOIN Characters a ON a.CharacterID = r.CharacterAID
+JOIN Characters b ON b.CharacterID = r.CharacterBID
+JOIN RelationshipTypes t ON t.RelationshipTypeID = r.RelationshipTypeID
+JOIN RelationshipCategories c ON c.RelationshipCategoryID = t.RelationshipCategoryID
+LEFT JOIN RelationshipStates s ON s.RelationshipStateID = r.InitialRelationshipStateID
+WHERE r.IsArchived = 0 AND a.IsArchived = 0 AND b.IsArchived = 0 //
+
+-- Events of active relationships in active scenes, with their places in the story.
+CREATE OR REPLACE VIEW RelationshipEventRows AS
+SELECT e.RelationshipEventID, e.CharacterRelationshipID, r.ProjectID, r.CharacterAID, r.CharacterAName, r.CharacterBID,
+       r.CharacterBName, e.SceneID, e.RelationshipStateID, s.StateName AS RelationshipStateName, e.Intensity,
+       e.IsKnownToOtherCharacter, e.Description, e.CreatedDate, b.BookTitle, CAST(c.ChapterNumber AS DOUBLE) AS ChapterNumber,
+       CAST(sc.SceneNumber AS DOUBLE) AS SceneNumber, sc.SceneTitle, o.SceneLabel, o.StoryIndex
+FROM RelationshipEvents e
+JOIN RelationshipRows r ON r.CharacterRelationshipID = e.CharacterRelationshipID
+JOIN RelationshipStates s ON s.RelationshipStateID = e.RelationshipStateID
+JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+JOIN Scenes sc ON sc.SceneID = e.SceneID
+JOIN Chapters c ON c.ChapterID = sc.ChapterID
+JOIN Books b ON b.BookID = c.BookID //
+
+CREATE OR REPLACE PROCEDURE CharacterLookup_All()
+BEGIN
+    SELECT t.CharacterRoleInSceneTypeID, t.TypeName FROM CharacterRoleInSceneTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+    SELECT t.PresenceTypeID, t.TypeName FROM PresenceTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+    SELECT t.CharacterAttributeTypeID, t.TypeName FROM CharacterAttributeTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+    SELECT k.KnowledgeStateID, k.StateName FROM KnowledgeStates k WHERE k.IsActive = 1 ORDER BY k.SortOrder;
+    SELECT t.RelationshipTypeID, t.TypeName, t.RelationshipCategoryID FROM RelationshipTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+    SELECT s.RelationshipStateID, s.StateName FROM RelationshipStates s WHERE s.IsActive = 1 ORDER BY s.SortOrder;
+    SELECT c.RelationshipCategoryID, c.CategoryName, c.SortOrder FROM RelationshipCategories c WHERE c.IsActive = 1 ORDER BY c.SortOrder;
+END //
+
+CREATE OR REPLACE PROCEDURE Character_ListByProject(IN ProjectID INT)
+BEGIN
+    SELECT ch.CharacterID, ch.ProjectID, ch.CharacterName, ch.ShortName, ch.Sex, ch.BirthDate, ch.AgeAtSeriesStart,
+           ch.AgeReferenceSceneID, ch.Height, ch.EyeColour, ch.CharacterImportance, ch.ShowInQuickAddBar, ch.DefaultDescription
+    FROM Characters ch
+    WHERE ch.ProjectID = ProjectID AND ch.IsArchived = 0
+    ORDER BY ch.CharacterName, ch.CharacterID;
+END //
+
+CREATE OR REPLACE PROCEDURE Character_Get(IN CharacterID INT)
+BEGIN
+    SELECT ch.CharacterID, ch.ProjectID, ch.CharacterName, ch.ShortName, ch.Sex, ch.BirthDate, ch.AgeAtSeriesStart,
+           ch.AgeReferenceSceneID, ch.Height, ch.EyeColour, ch.CharacterImportance, ch.ShowInQuickAddBar, ch.DefaultDescription
+    FROM Characters ch
+    WHERE ch.CharacterID = CharacterID AND ch.IsArchived = 0;
+END //
+
+CREATE OR REPLACE PROCEDURE Character_Save(
+    IN CharacterID INT,
+    IN ProjectID INT,
+    IN CharacterName VARCHAR(200),
+    IN ShortName VARCHAR(100),
+    IN Sex VARCHAR(50),
+    IN BirthDate DATE,
+    IN AgeAtSeriesStart INT,
+    IN AgeReferenceSceneID INT,
+    IN Height VARCHAR(50),
+    IN EyeColour VARCHAR(50),
+    IN CharacterImportance INT,
+    IN ShowInQuickAddBar TINYINT(1),
+    IN DefaultDescription TEXT)
+BEGIN
+    DECLARE v_CharacterID INT DEFAULT CharacterID;
+
+    IF v_CharacterID = 0 THEN
+        INSERT INTO Characters (ProjectID, CharacterName, ShortName, Sex, BirthDate, AgeAtSeriesStart, AgeReferenceSceneID,
+                                Height, EyeColour, CharacterImportance, ShowInQuickAddBar, DefaultDescription)
+        VALUES (ProjectID, CharacterName, ShortName, Sex, BirthDate, AgeAtSeriesStart, AgeReferenceSceneID,
+                Height, EyeColour, CharacterImportance, ShowInQuickAddBar, DefaultDescription);
+        SET v_CharacterID = LAST_INSERT_ID();
+    ELSE
+        UPDATE Characters ch
+        SET ch.CharacterName = CharacterName, ch.ShortName = ShortName, ch.Sex = Sex, ch.BirthDate = BirthDate,
+            ch.AgeAtSeriesStart = AgeAtSeriesStart, ch.AgeReferenceSceneID = AgeReferenceSceneID, ch.Height = Height,
+            ch.EyeColour = EyeColour, ch.CharacterImportance = CharacterImportance,
+            ch.ShowInQuickAddBar = ShowInQuickAddBar, ch.DefaultDescription = DefaultDescription
+        WHERE ch.CharacterID = v_CharacterID;
+    END IF;
+
+    SELECT v_CharacterID;
+END //
+
+CREATE OR REPLACE PROCEDURE Character_Archive(IN CharacterID INT)
+BEGIN
+    UPDATE Characters ch SET ch.IsArchived = 1 WHERE ch.CharacterID = CharacterID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneCharacter_ListByScene(IN SceneID INT)
+BEGIN
+    SELECT a.*
+    FROM SceneCharacterRows a
+    WHERE a.SceneID = SceneID
+    ORDER BY COALESCE(a.RoleSortOrder, 999), a.CharacterName, a.SceneCharacterID;
+END //
+
+-- An update keeps the appearance's scene and character. The scene's POV character follows the
+-- appearance whose role is 'POV Character'.
+CREATE OR REPLACE PROCEDURE SceneCharacter_Save(
+    IN SceneCharacterID INT,
+    IN SceneID INT,
+    IN CharacterID INT,
+    IN RoleInSceneTypeID INT,
+    IN PresenceTypeID INT,
+    IN LocationID INT,
+    IN EntryLocationID INT,
+    IN ExitLocationID INT,
+    IN AppearanceNotes TEXT,
+    IN OutfitDescription TEXT,
+    IN PhysicalCondition TEXT,
+    IN EmotionalState TEXT,
+    IN KnowledgeNotes TEXT)
+BEGIN
+    DECLARE v_SceneCharacterID INT DEFAULT SceneCharacterID;
+
+    IF v_SceneCharacterID = 0 THEN
+        INSERT INTO SceneCharacters (SceneID, CharacterID, RoleInSceneTypeID, PresenceTypeID, LocationID, EntryLocationID,
+                                     ExitLocationID, AppearanceNotes, OutfitDescription, PhysicalCondition, EmotionalState, KnowledgeNotes)
+        VALUES (SceneID, CharacterID, RoleInSceneTypeID, PresenceTypeID, LocationID, EntryLocationID,
+                ExitLocationID, AppearanceNotes, OutfitDescription, PhysicalCondition, EmotionalState, KnowledgeNotes);
+        SET v_SceneCharacterID = LAST_INSERT_ID();
+    ELSE
+        UPDATE SceneCharacters sc
+        SET sc.RoleInSceneTypeID = RoleInSceneTypeID, sc.PresenceTypeID = PresenceTypeID, sc.LocationID = LocationID,
+            sc.EntryLocationID = EntryLocationID, sc.ExitLocationID = ExitLocationID, sc.AppearanceNotes = AppearanceNotes,
+            sc.OutfitDescription = OutfitDescription, sc.PhysicalCondition = PhysicalCondition,
+            sc.EmotionalState = EmotionalState, sc.KnowledgeNotes = KnowledgeNotes
+        WHERE sc.SceneCharacterID = v_SceneCharacterID;
+    END IF;
+
+    UPDATE Scenes s
+    JOIN SceneCharacters sc ON sc.SceneID = s.SceneID
+    LEFT JOIN CharacterRoleInSceneTypes r ON r.CharacterRoleInSceneTypeID = sc.RoleInSceneTypeID
+    SET s.POVCharacterID = CASE WHEN r.TypeName = 'POV Character' THEN sc.CharacterID
+                                WHEN s.POVCharacterID = sc.CharacterID THEN NULL
+                                ELSE s.POVCharacterID END
+    WHERE sc.SceneCharacterID = v_SceneCharacterID;
+
+    SELECT v_SceneCharacterID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneCharacter_Delete(IN SceneCharacterID INT)
+BEGIN
+    UPDATE Scenes s
+    JOIN SceneCharacters sc ON sc.SceneID = s.SceneID AND sc.CharacterID = s.POVCharacterID
+    SET s.POVCharacterID = NULL
+    WHERE sc.SceneCharacterID = SceneCharacterID;
+
+    DELETE sc FROM SceneCharacters sc WHERE sc.SceneCharacterID = SceneCharacterID;
+END //
+
+-- The project's characters and their appearances in story order, in one book or in all of them.
+CREATE OR REPLACE PROCEDURE CharacterTimeline_GetByProject(IN ProjectID INT, IN BookID INT)
+BEGIN
+    CALL Character_ListByProject(ProjectID);
+
+    SELECT a.*
+    FROM SceneCharacterRows a
+    WHERE a.ProjectID = ProjectID AND (BookID IS NULL OR a.BookID = BookID)
+    ORDER BY a.StoryIndex, COALESCE(a.RoleSortOrder, 999), a.CharacterName;
+END //
+
+-- Changes recorded outside any scene come first, then the rest in story order. Changes in archived
+-- scenes are left out.
+CREATE OR REPLACE PROCEDURE CharacterAttributeEvent_ListByCharacter(IN CharacterID INT)
+BEGIN
+    SELECT e.CharacterAttributeEventID, e.CharacterID, e.CharacterAttributeTypeID, t.TypeName AS AttributeTypeName,
+           e.SceneID, o.SceneLabel, e.AttributeValue, e.Description
+    FROM CharacterAttributeEvents e
+    JOIN CharacterAttributeTypes t ON t.CharacterAttributeTypeID = e.CharacterAttributeTypeID
+    LEFT JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+    WHERE e.CharacterID = CharacterID AND (e.SceneID IS NULL OR o.SceneID IS NOT NULL)
+    ORDER BY o.StoryIndex IS NOT NULL, o.StoryIndex, e.CreatedDate, e.CharacterAttributeEventID;
+END //
+
+CREATE OR REPLACE PROCEDURE CharacterAttributeEvent_Save(
+    IN CharacterAttributeEventID INT,
+    IN CharacterID INT,
+    IN CharacterAttributeTypeID INT,
+    IN SceneID INT,
+    IN AttributeValue VARCHAR(500),
+    IN Description TEXT)
+BEGIN
+    DECLARE v_CharacterAttributeEventID INT DEFAULT CharacterAttributeEventID;
+
+    IF v_CharacterAttributeEventID = 0 THEN
+        INSERT INTO CharacterAttributeEvents (CharacterID, CharacterAttributeTypeID, SceneID, AttributeValue, Description)
+        VALUES (CharacterID, CharacterAttributeTypeID, SceneID, AttributeValue, Description);
+        SET v_CharacterAttributeEventID = LAST_INSERT_ID();
+    ELSE
+        UPDATE CharacterAttributeEvents e
+        SET e.CharacterAttributeTypeID = CharacterAttributeTypeID, e.SceneID = SceneID, e.AttributeValue = AttributeValue,
+            e.Description = Description
+        WHERE e.CharacterAttributeEventID = v_CharacterAttributeEventID;
+    END IF;
+
+    SELECT v_CharacterAttributeEventID;
+END //
+
+-- Knowledge of active characters in active scenes, in story order; a NULL argument leaves its
+-- filter out. The two list procedures below share it.
+CREATE OR REPLACE PROCEDURE CharacterKnowledge_ListFiltered(IN SceneID INT, IN CharacterID INT)
+BEGIN
+    SELECT k.CharacterKnowledgeID, k.CharacterID, ch.CharacterName, k.StoryAssetID, a.AssetName, k.PlotThreadID,
+           pt.ThreadTitle, k.SceneID, o.SceneLabel, k.KnowledgeStateID, s.StateName AS KnowledgeStateName,
+           k.SourceEventID, k.Description
+    FROM CharacterKnowledge k
+    JOIN Characters ch ON ch.CharacterID = k.CharacterID
+    JOIN KnowledgeStates s ON s.KnowledgeStateID = k.KnowledgeStateID
+    JOIN SceneStoryOrder o ON o.SceneID = k.SceneID
+    LEFT JOIN StoryAssets a ON a.StoryAssetID = k.StoryAssetID
+    LEFT JOIN PlotThreads pt ON pt.PlotThreadID = k.PlotThreadID
+    WHERE ch.IsArchived = 0 AND (SceneID IS NULL OR k.SceneID = SceneID) AND (CharacterID IS NULL OR k.CharacterID = CharacterID)
+    ORDER BY o.StoryIndex, ch.CharacterName, k.CharacterKnowledgeID;
+END //
+
+CREATE OR REPLACE PROCEDURE CharacterKnowledge_ListByScene(IN SceneID INT)
+BEGIN
+    CALL CharacterKnowledge_ListFiltered(SceneID, NULL);
+END //
+
+CREATE OR REPLACE PROCEDURE CharacterKnowledge_ListByCharacter(IN CharacterID INT)
+BEGIN
+    CALL CharacterKnowledge_ListFiltered(NULL, CharacterID);
+END //
+
+CREATE OR REPLACE PROCEDURE CharacterKnowledge_Save(
+    IN CharacterKnowledgeID INT,
+    IN CharacterID INT,
+    IN StoryAssetID INT,
+    IN PlotThreadID INT,
+    IN SceneID INT,
+    IN KnowledgeStateID INT,
+    IN SourceEventID INT,
+    IN Description TEXT)
+BEGIN
+    DECLARE v_CharacterKnowledgeID INT DEFAULT CharacterKnowledgeID;
+
+    IF v_CharacterKnowledgeID = 0 THEN
+        INSERT INTO CharacterKnowledge (CharacterID, StoryAssetID, PlotThreadID, SceneID, KnowledgeStateID, SourceEventID, Description)
+        VALUES (CharacterID, StoryAssetID, PlotThreadID, SceneID, KnowledgeStateID, SourceEventID, Description);
+        SET v_CharacterKnowledgeID = LAST_INSERT_ID();
+    ELSE
+        UPDATE CharacterKnowledge k
+        SET k.StoryAssetID = StoryAssetID, k.PlotThreadID = PlotThreadID, k.SceneID = SceneID,
+            k.KnowledgeStateID = KnowledgeStateID, k.SourceEventID = SourceEventID, k.Description = Description
+        WHERE k.CharacterKnowledgeID = v_CharacterKnowledgeID;
+    END IF;
+
+    SELECT v_CharacterKnowledgeID;
+END //
+
+CREATE OR REPLACE PROCEDURE CharacterKnowledge_Delete(IN CharacterKnowledgeID INT)
+BEGIN
+    DELETE k FROM CharacterKnowledge k WHERE k.CharacterKnowledgeID = CharacterKnowledgeID;
+END //
+
+CREATE OR REPLACE PROCEDURE Relationship_ListByProject(IN ProjectID INT)
+BEGIN
+    SELECT r.* FROM RelationshipRows r WHERE r.ProjectID = ProjectID
+    ORDER BY r.CharacterAName, r.CharacterBName, r.CharacterRelationshipID;
+END //
+
+CREATE OR REPLACE PROCEDURE Relationship_ListByCharacter(IN CharacterID INT)
+BEGIN
+    SELECT r.* FROM RelationshipRows r WHERE CharacterID IN (r.CharacterAID, r.CharacterBID)
+    ORDER BY r.CharacterAName, r.CharacterBName, r.CharacterRelationshipID;
+END //
+
+CREATE OR REPLACE PROCEDURE Relationship_ListInitialByCharacter(IN CharacterID INT)
+BEGIN
+    SELECT r.* FROM RelationshipRows r WHERE CharacterID IN (r.CharacterAID, r.CharacterBID) AND r.IsInitialRelationship = 1
+    ORDER BY r.CharacterAName, r.CharacterBName, r.CharacterRelationshipID;
+END //
+
+CREATE OR REPLACE PROCEDURE Relationship_Save(
+    IN CharacterRelationshipID INT,
+    IN ProjectID INT,
+    IN CharacterAID INT,
+    IN CharacterBID INT,
+    IN RelationshipTypeID INT,
+    IN IsPermanent TINYINT(1),
+    IN StartSceneID INT,
+    IN EndSceneID INT,
+    IN IsKnownToReader TINYINT(1),
+    IN Notes TEXT,
+    IN IsInitialRelationship TINYINT(1),
+    IN InitialBookID INT,
+    IN ReaderInitiallyKnows TINYINT(1),
+    IN InitialRelationshipStateID INT,
+    IN InitialIntensity INT,
+    IN IsReciprocal TINYINT(1))
+BEGIN
+    DECLARE v_CharacterRelationshipID INT DEFAULT CharacterRelationshipID;
+
+    IF v_CharacterRelationshipID = 0 THEN
+        INSERT INTO CharacterRelationships (ProjectID, CharacterAID, CharacterBID, RelationshipTypeID, IsPermanent, StartSceneID,
+                                            EndSceneID, IsKnownToReader, Notes, IsInitialRelationship, InitialBookID,
+                                            ReaderInitiallyKnows, InitialRelationshipStateID, InitialIntensity, IsReciprocal)
+        VALUES (ProjectID, CharacterAID, CharacterBID, RelationshipTypeID, IsPermanent, StartSceneID,
+                EndSceneID, IsKnownToReader, Notes, IsInitialRelationship, InitialBookID,
+                ReaderInitiallyKnows, InitialRelationshipStateID, InitialIntensity, IsReciprocal);
+        SET v_CharacterRelationshipID = LAST_INSERT_ID();
+    ELSE
+        UPDATE CharacterRelationships r
+        SET r.CharacterAID = CharacterAID, r.CharacterBID = CharacterBID, r.RelationshipTypeID = RelationshipTypeID,
+            r.IsPermanent = IsPermanent, r.StartSceneID = StartSceneID, r.EndSceneID = EndSceneID,
+            r.IsKnownToReader = IsKnownToReader, r.Notes = Notes, r.IsInitialRelationship = IsInitialRelationship,
+            r.InitialBookID = InitialBookID, r.ReaderInitiallyKnows = ReaderInitiallyKnows,
+            r.InitialRelationshipStateID = InitialRelationshipStateID, r.InitialIntensity = InitialIntensity,
+            r.IsReciprocal = IsReciprocal
+        WHERE r.CharacterRelationshipID = v_CharacterRelationshipID;
+    END IF;
+
+    SELECT v_CharacterRelationshipID;
+END //
+
+CREATE OR REPLACE PROCEDURE Relationship_Archive(IN CharacterRelationshipID INT)
+BEGIN
+    UPDATE CharacterRelationships r SET r.IsArchived = 1 WHERE r.CharacterRelationshipID = CharacterRelationshipID;
+END //
+
+CREATE OR REPLACE PROCEDURE RelationshipEvent_ListByScene(IN SceneID INT)
+BEGIN
+    SELECT e.* FROM RelationshipEventRows e WHERE e.SceneID = SceneID
+    ORDER BY e.CreatedDate, e.RelationshipEventID;
+END //
+
+-- The events of the character's relationships in story order, so that the last event of a
+-- relationship is its current state.
+CREATE OR REPLACE PROCEDURE RelationshipEvent_ListByCharacter(IN CharacterID INT)
+BEGIN
+    SELECT e.* FROM RelationshipEventRows e WHERE CharacterID IN (e.CharacterAID, e.CharacterBID)
+    ORDER BY e.StoryIndex, e.CreatedDate, e.RelationshipEventID;
+END //
+
+CREATE OR REPLACE PROCEDURE RelationshipEvent_Save(
+    IN RelationshipEventID INT,
+    IN CharacterRelationshipID INT,
+    IN SceneID INT,
+    IN RelationshipStateID INT,
+    IN Intensity INT,
+    IN IsKnownToOtherCharacter TINYINT(1),
+    IN Description TEXT)
+BEGIN
+    DECLARE v_RelationshipEventID INT DEFAULT RelationshipEventID;
+
+    IF v_RelationshipEventID = 0 THEN
+        INSERT INTO RelationshipEvents (CharacterRelationshipID, SceneID, RelationshipStateID, Intensity, IsKnownToOtherCharacter, Description)
+        VALUES (CharacterRelationshipID, SceneID, RelationshipStateID, Intensity, IsKnownToOtherCharacter, Description);
+        SET v_RelationshipEventID = LAST_INSERT_ID();
+    ELSE
+        UPDATE RelationshipEvents e
+        SET e.CharacterRelationshipID = CharacterRelationshipID, e.SceneID = SceneID, e.RelationshipStateID = RelationshipStateID,
+            e.Intensity = Intensity, e.IsKnownToOtherCharacter = IsKnownToOtherCharacter, e.Description = Description
+        WHERE e.RelationshipEventID = v_RelationshipEventID;
+    END IF;
+
+    SELECT v_RelationshipEventID;
+END //
+
+CREATE OR REPLACE PROCEDURE RelationshipEvent_Delete(IN RelationshipEventID INT)
+BEGIN
+    DELETE e FROM RelationshipEvents e WHERE e.RelationshipEventID = RelationshipEventID;
+END //
+
+-- Everything the map needs to place relationships at a story point; the service works out the
+-- story order from the sort orders.
+CREATE OR REPLACE PROCEDURE RelationshipMap_GetByProject(IN ProjectID INT)
+BEGIN
+    CALL Character_ListByProject(ProjectID);
+    CALL Book_ListByProject(ProjectID);
+
+    SELECT c.ChapterID, c.BookID, CAST(c.ChapterNumber AS DOUBLE) AS ChapterNumber, c.ChapterTitle, c.SortOrder
+    FROM Chapters c
+    JOIN Books b ON b.BookID = c.BookID
+    WHERE b.ProjectID = ProjectID AND b.IsArchived = 0 AND c.IsArchived = 0
+    ORDER BY b.SortOrder, c.SortOrder, c.ChapterID;
+
+    SELECT s.SceneID, s.ChapterID, CAST(s.SceneNumber AS DOUBLE) AS SceneNumber, s.SceneTitle, s.SortOrder
+    FROM Scenes s
+    JOIN SceneStoryOrder o ON o.SceneID = s.SceneID
+    WHERE o.ProjectID = ProjectID
+    ORDER BY o.StoryIndex;
+
+    CALL Relationship_ListByProject(ProjectID);
+
+    SELECT e.* FROM RelationshipEventRows e WHERE e.ProjectID = ProjectID
+    ORDER BY e.StoryIndex, e.CreatedDate, e.RelationshipEventID;
+
+    SELECT c.RelationshipCategoryID, c.CategoryName, c.SortOrder
+    FROM RelationshipCategories c
+    WHERE c.IsActive = 1
+    ORDER BY c.SortOrder, c.CategoryName;
+END //
+
+-- ---------------------------------------------------------------------------------------------
+-- Story dynamics. Dynamics_CollectIssues fills the temporary table DynamicsIssueRows with the
+-- project's advisory issues; the procedures below pick theirs from it.
+-- ---------------------------------------------------------------------------------------------
+
+CREATE OR REPLACE PROCEDURE Dynamics_CollectIssues(IN ProjectId INT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS DynamicsIssueRows;
+    CREATE TEMPORARY TABLE DynamicsIssueRows (
+        Category VARCHAR(50) NOT NULL,
+        Title VARCHAR(500) NOT NULL,
+        Detail TEXT NULL,
+        SceneID INT NULL,
+        CharacterID INT NULL,
+        OtherCharacterID INT NULL,
+        CharacterRelationshipID INT NULL,
+        StoryIndex INT NOT NULL
+    );
+
+    -- A main character (importance 8 or more) absent from five or more scenes in a row after an
+    -- appearance. The issue points at the first scene they miss.
+    INSERT INTO DynamicsIssueRows (Category, Title, Detail, SceneID, CharacterID, StoryIndex)
+    SELECT 'Neglected arc', CONCAT(g.CharacterName, ' is absent for ', g.Gap, ' scenes in a row'),
+           CONCAT('Last seen in ', g.SceneLabel, '.'), n.SceneID, g.CharacterID, n.StoryIndex
+    FROM (
+        SELECT a.CharacterID, a.CharacterName, a.SceneLabel, a.StoryIndex,
+               COALESCE(LEAD(a.StoryIndex) OVER (PARTITION BY a.CharacterID ORDER BY a.StoryIndex),
+                        (SELECT COUNT(*) FROM SceneStoryOrder o WHERE o.ProjectID = ProjectId) + 1) - a.StoryIndex - 1 AS Gap
+        FROM SceneCharacterRows a
+        JOIN Characters ch ON ch.CharacterID = a.CharacterID
+        WHERE a.ProjectID = ProjectId AND ch.CharacterImportance >= 8
+    ) g
+    JOIN SceneStoryOrder n ON n.ProjectID = ProjectId AND n.StoryIndex = g.StoryIndex + 1
+    WHERE g.Gap >= 5;
+
+    -- Consecutive events of one relationship whose intensity moves by 5 or more.
+    INSERT INTO DynamicsIssueRows (Category, Title, Detail, SceneID, CharacterID, OtherCharacterID, CharacterRelationshipID, StoryIndex)
+    SELECT 'Abrupt transition', CONCAT(e.CharacterAName, ' and ', e.CharacterBName, ': intensity ', e.PreviousIntensity, ' to ', e.Intensity),
+           CONCAT('From ', e.PreviousSceneLabel, ' to ', e.SceneLabel, '.'), e.SceneID, e.CharacterAID, e.CharacterBID,
+           e.CharacterRelationshipID, e.StoryIndex
+    FROM (
+        SELECT r.*, LAG(r.Intensity) OVER w AS PreviousIntensity, LAG(r.SceneLabel) OVER w AS PreviousSceneLabel
+        FROM RelationshipEventRows r
+        WHERE r.ProjectID = ProjectId
+        WINDOW w AS (PARTITION BY r.CharacterRelationshipID ORDER BY r.StoryIndex, r.CreatedDate, r.RelationshipEventID)
+    ) e
+    WHERE ABS(e.Intensity - e.PreviousIntensity) >= 5;
+
+    -- A character who only suspects something (the same asset or thread) that they knew earlier.
+    INSERT INTO DynamicsIssueRows (Category, Title, Detail, SceneID, CharacterID, StoryIndex)
+    SELECT 'Knowledge jump', CONCAT(j.CharacterName, ' only suspects ', j.Subject, ' after knowing it'),
+           CONCAT('Knew it in ', j.KnownSceneLabel, '; suspects it in ', j.SceneLabel, '.'), j.SceneID, j.CharacterID, j.StoryIndex
+    FROM (
+        SELECT k.SceneID, k.CharacterID, ch.CharacterName, o.SceneLabel, o.StoryIndex,
+               COALESCE(a.AssetName, pt.ThreadTitle, k.Description, 'something') AS Subject,
+               (SELECT ko.SceneLabel
+                FROM CharacterKnowledge e
+                JOIN KnowledgeStates es ON es.KnowledgeStateID = e.KnowledgeStateID
+                JOIN SceneStoryOrder ko ON ko.SceneID = e.SceneID
+                WHERE e.CharacterID = k.CharacterID AND es.StateName = 'Knows' AND ko.StoryIndex < o.StoryIndex
+                  AND (e.StoryAssetID = k.StoryAssetID OR e.PlotThreadID = k.PlotThreadID)
+                ORDER BY ko.StoryIndex
+                LIMIT 1) AS KnownSceneLabel
+        FROM CharacterKnowledge k
+        JOIN KnowledgeStates s ON s.KnowledgeStateID = k.KnowledgeStateID
+        JOIN Characters ch ON ch.CharacterID = k.CharacterID
+        JOIN SceneStoryOrder o ON o.SceneID = k.SceneID
+        LEFT JOIN StoryAssets a ON a.StoryAssetID = k.StoryAssetID
+        LEFT JOIN PlotThreads pt ON pt.PlotThreadID = k.PlotThreadID
+        WHERE o.ProjectID = ProjectId AND s.StateName = 'Suspects' AND ch.IsArchived = 0
+    ) j
+    WHERE j.KnownSceneLabel IS NOT NULL;
+END //
+
+CREATE OR REPLACE PROCEDURE Dynamics_StoryDashboard(IN ProjectId INT)
+BEGIN
+    -- Pairs of characters who share scenes, the busiest pairs first.
+    SELECT a.CharacterID AS CharacterAID, a.CharacterName AS CharacterAName, b.CharacterID AS CharacterBID,
+           b.CharacterName AS CharacterBName, COUNT(*) AS SharedSceneCount,
+           SUBSTRING_INDEX(GROUP_CONCAT(a.SceneLabel ORDER BY a.StoryIndex SEPARATOR '\n'), '\n', 1) AS FirstSceneLabel,
+           SUBSTRING_INDEX(GROUP_CONCAT(a.SceneLabel ORDER BY a.StoryIndex DESC SEPARATOR '\n'), '\n', 1) AS LastSceneLabel
+    FROM SceneCharacterRows a
+    JOIN SceneCharacterRows b ON b.SceneID = a.SceneID AND b.CharacterID > a.CharacterID
+    WHERE a.ProjectID = ProjectId
+    GROUP BY a.CharacterID, a.CharacterName, b.CharacterID, b.CharacterName
+    ORDER BY SharedSceneCount DESC, CharacterAName, CharacterBName;
+
+    CALL Dynamics_CollectIssues(ProjectId);
+    SELECT d.Category, d.Title, d.Detail, d.SceneID FROM DynamicsIssueRows d ORDER BY d.StoryIndex, d.Category;
+END //
+
+-- The scenes in which the character appears or changes, with what changed there.
+CREATE OR REPLACE PROCEDURE Dynamics_CharacterArc(IN CharacterId INT)
+BEGIN
+    CALL Character_Get(CharacterId);
+
+    SELECT o.SceneID, o.SceneLabel, a.RoleInSceneTypeName, a.EmotionalState, a.PhysicalCondition,
+           (SELECT GROUP_CONCAT(CONCAT(t.TypeName, ': ', e.AttributeValue) ORDER BY e.CreatedDate, e.CharacterAttributeEventID SEPARATOR '; ')
+            FROM CharacterAttributeEvents e
+            JOIN CharacterAttributeTypes t ON t.CharacterAttributeTypeID = e.CharacterAttributeTypeID
+            WHERE e.CharacterID = CharacterId AND e.SceneID = o.SceneID) AS AttributeChanges
+    FROM SceneStoryOrder o
+    LEFT JOIN SceneCharacterRows a ON a.SceneID = o.SceneID AND a.CharacterID = CharacterId
+    WHERE o.SceneID IN (SELECT sc.SceneID FROM SceneCharacters sc WHERE sc.CharacterID = CharacterId
+                        UNION SELECT e.SceneID FROM CharacterAttributeEvents e WHERE e.CharacterID = CharacterId)
+    ORDER BY o.StoryIndex;
+
+    CALL RelationshipEvent_ListByCharacter(CharacterId);
+    CALL CharacterKnowledge_ListByCharacter(CharacterId);
+
+    CALL Dynamics_CollectIssues((SELECT ch.ProjectID FROM Characters ch WHERE ch.CharacterID = CharacterId));
+    SELECT d.Category, d.Title, d.Detail, d.SceneID FROM DynamicsIssueRows d
+    WHERE CharacterId IN (d.CharacterID, d.OtherCharacterID) ORDER BY d.StoryIndex, d.Category;
+END //
+
+CREATE OR REPLACE PROCEDURE Dynamics_RelationshipEvolution(IN CharacterRelationshipId INT)
+BEGIN
+    SELECT r.* FROM RelationshipRows r WHERE r.CharacterRelationshipID = CharacterRelationshipId;
+
+    SELECT e.SceneID, e.SceneLabel, e.RelationshipStateName, e.Intensity,
+           e.Intensity - LAG(e.Intensity) OVER (ORDER BY e.StoryIndex, e.CreatedDate, e.RelationshipEventID) AS IntensityChange,
+           e.IsKnownToOtherCharacter, e.Description
+    FROM RelationshipEventRows e
+    WHERE e.CharacterRelationshipID = CharacterRelationshipId
+    ORDER BY e.StoryIndex, e.CreatedDate, e.RelationshipEventID;
+
+    CALL Dynamics_CollectIssues((SELECT r.ProjectID FROM CharacterRelationships r WHERE r.CharacterRelationshipID = CharacterRelationshipId));
+    SELECT d.Category, d.Title, d.Detail, d.SceneID FROM DynamicsIssueRows d
+    WHERE d.CharacterRelationshipID = CharacterRelationshipId ORDER BY d.StoryIndex;
+END //
+
+CREATE OR REPLACE PROCEDURE Dynamics_KnowledgeTimeline(IN CharacterId INT)
+BEGIN
+    CALL Character_Get(CharacterId);
+    CALL CharacterKnowledge_ListByCharacter(CharacterId);
+
+    CALL Dynamics_CollectIssues((SELECT ch.ProjectID FROM Characters ch WHERE ch.CharacterID = CharacterId));
+    SELECT d.Category, d.Title, d.Detail, d.SceneID FROM DynamicsIssueRows d
+    WHERE d.CharacterID = CharacterId AND d.Category = 'Knowledge jump' ORDER BY d.StoryIndex;
 END //
 
 DELIMITER ;

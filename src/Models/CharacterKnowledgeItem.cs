@@ -7,6 +7,7 @@ public sealed class CharacterKnowledgeItem
     public int? StoryAssetID { get; set; }
     public int? PlotThreadID { get; set; }
     public int SceneID { get; set; }
+    public string? SceneLabel { get; set; }
     public int KnowledgeStateID { get; set; }
     public int? SourceEventID { get; set; }
     public string? Description { get; set; }

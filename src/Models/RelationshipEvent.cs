@@ -4,6 +4,8 @@ public sealed class RelationshipEvent
 {
     public int RelationshipEventID { get; set; }
     public int CharacterRelationshipID { get; set; }
+    public string? CharacterAName { get; set; }
+    public string? CharacterBName { get; set; }
     public int SceneID { get; set; }
     public int RelationshipStateID { get; set; }
     public string? RelationshipStateName { get; set; }

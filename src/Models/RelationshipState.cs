@@ -2,4 +2,6 @@ namespace PlotLine.Models;
 
 public sealed class RelationshipState
 {
+    public int RelationshipStateID { get; set; }
+    public string StateName { get; set; } = string.Empty;
 }

@@ -80,6 +80,85 @@ public sealed class PlotLineApp : WebApplicationFactory<Program>
         using var connection = Database();
         return await connection.QuerySingleAsync<int>("SELECT RevisionStatusID FROM dbo.RevisionStatuses WHERE StatusName = @name", new { name });
     }
+
+    public async Task<int> LookupIdAsync(string table, string idColumn, string nameColumn, string name)
+    {
+        using var connection = Database();
+        return await connection.QuerySingleAsync<int>($"SELECT {idColumn} FROM dbo.{table} WHERE {nameColumn} = @name", new { name });
+    }
+
+    /// <summary>
+    /// Scenes get their editor with another issue; here they are written straight to the table, in
+    /// the order given.
+    /// </summary>
+    public async Task<int[]> CreateScenesAsync(int chapterId, params string[] titles)
+    {
+        using var connection = Database();
+        var sceneIds = new List<int>();
+        for (var number = 1; number <= titles.Length; number++)
+        {
+            sceneIds.Add(await connection.QuerySingleAsync<int>(
+                @"INSERT INTO dbo.Scenes (ChapterID, SceneNumber, SortOrder, SceneTitle, TimeModeID, TimeConfidenceID, RevisionStatusID)
+                  VALUES (@chapterId, @number, @number, @title, 1, 1, 1) RETURNING SceneID",
+                new { chapterId, number, title = titles[number - 1] }));
+        }
+
+        return sceneIds.ToArray();
+    }
+
+    public async Task<int> CreateCharacterAsync(HttpClient client, int projectId, string name, string importance = "") =>
+        RedirectId(await PostFormAsync(client, $"/Characters/Create?projectId={projectId}", "/Characters/Save", new Dictionary<string, string>
+        {
+            ["CharacterID"] = "0",
+            ["ProjectID"] = projectId.ToString(),
+            ["CharacterName"] = name,
+            ["CharacterImportance"] = importance
+        }));
+
+    /// <summary>
+    /// Posts one of the scene editor's forms; any page's antiforgery token will do.
+    /// </summary>
+    public static Task<HttpResponseMessage> PostSceneFormAsync(HttpClient client, string action, IDictionary<string, string> fields) =>
+        PostFormAsync(client, "/Projects/Create", $"/Scenes/{action}", fields);
+
+    /// <summary>
+    /// A relationship change in a scene, for the relationship or the new pair the fields name.
+    /// </summary>
+    public async Task<HttpResponseMessage> AddRelationshipEventAsync(HttpClient client, int sceneId, IDictionary<string, string> relationship, string state = "Strained", int intensity = 3) =>
+        await PostSceneFormAsync(client, "AddRelationshipEvent", new Dictionary<string, string>(relationship)
+        {
+            ["SceneID"] = sceneId.ToString(),
+            ["RelationshipStateID"] = (await LookupIdAsync("RelationshipStates", "RelationshipStateID", "StateName", state)).ToString(),
+            ["Intensity"] = intensity.ToString(),
+            ["IsKnownToOtherCharacter"] = "true",
+            ["Description"] = $"{state} at {intensity}"
+        });
+
+    public async Task<Dictionary<string, string>> PairAsync(int characterAId, int characterBId, string type = "Rival") => new()
+    {
+        ["CharacterAID"] = characterAId.ToString(),
+        ["CharacterBID"] = characterBId.ToString(),
+        ["RelationshipTypeID"] = (await LookupIdAsync("RelationshipTypes", "RelationshipTypeID", "TypeName", type)).ToString()
+    };
+
+    public async Task<int> CreatePlotThreadAsync(int projectId, string title)
+    {
+        using var connection = Database();
+        return await connection.QuerySingleAsync<int>(
+            @"INSERT INTO dbo.PlotLines (ProjectID, PlotLineName, PlotLineTypeID) VALUES (@projectId, 'Sabotage', 1);
+              INSERT INTO dbo.PlotThreads (PlotLineID, ThreadTitle, ThreadTypeID, ThreadStatusID) VALUES (LAST_INSERT_ID(), @title, 1, 1) RETURNING PlotThreadID",
+            new { projectId, title });
+    }
+
+    public async Task<HttpResponseMessage> AddKnowledgeAsync(HttpClient client, int sceneId, int characterId, int plotThreadId, string state) =>
+        await PostSceneFormAsync(client, "AddCharacterKnowledge", new Dictionary<string, string>
+        {
+            ["SceneID"] = sceneId.ToString(),
+            ["CharacterID"] = characterId.ToString(),
+            ["PlotThreadID"] = plotThreadId.ToString(),
+            ["KnowledgeStateID"] = (await LookupIdAsync("KnowledgeStates", "KnowledgeStateID", "StateName", state)).ToString(),
+            ["Description"] = $"{state} in scene {sceneId}"
+        });
 }
 
 [CollectionDefinition(nameof(PlotLineApp))]
