@@ -180,6 +180,8 @@ public sealed class CharactersTests(PlotLineApp app)
             Assert.Contains("Taught her the channels", page);
             Assert.Contains($"<input type=\"hidden\" name=\"CharacterRelationshipID\" value=\"{relationshipId}\" />", page);
             Assert.Contains("<input class=\"form-range\" name=\"InitialIntensity\" type=\"range\" min=\"1\" max=\"10\" step=\"1\" value=\"7\"", page);
+            // The box comes before its hidden false, so that a ticked box posts true first.
+            Assert.Contains("name=\"IsReciprocal\" type=\"checkbox\" value=\"true\" checked=\"checked\" />\n                                            <input type=\"hidden\" name=\"IsReciprocal\" value=\"false\" />", page);
         }
 
         // A second starting state for the same pair and type updates the first.
