@@ -132,6 +132,20 @@ CREATE TABLE IF NOT EXISTS KnowledgeStates (
     IsActive TINYINT(1) NOT NULL DEFAULT 1
 ) ENGINE = InnoDB;
 
+CREATE TABLE IF NOT EXISTS SceneNoteTypes (
+    SceneNoteTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS SceneAttachmentTypes (
+    SceneAttachmentTypeID INT AUTO_INCREMENT PRIMARY KEY,
+    TypeName VARCHAR(100) NOT NULL UNIQUE,
+    SortOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE = InnoDB;
+
 CREATE TABLE IF NOT EXISTS GenreMetricPresets (
     PresetKey VARCHAR(50) NOT NULL PRIMARY KEY,
     PresetName VARCHAR(100) NOT NULL,
@@ -766,6 +780,76 @@ CREATE TABLE IF NOT EXISTS CharacterKnowledge (
 ) ENGINE = InnoDB;
 
 -- ---------------------------------------------------------------------------------------------
+-- Writer workspace: each scene's workflow, notes, checklist and attachments, and chapter goals
+-- ---------------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS SceneWorkflows (
+    SceneID INT NOT NULL PRIMARY KEY,
+    DraftStatus VARCHAR(30) NOT NULL DEFAULT 'Planned',
+    EstimatedWordCount INT NULL,
+    ActualWordCount INT NULL,
+    DraftedDate DATE NULL,
+    LastWorkedOn DATETIME NULL,
+    ReadyForDraft TINYINT(1) NOT NULL DEFAULT 0,
+    ReadyForRevision TINYINT(1) NOT NULL DEFAULT 0,
+    ReadyForPolish TINYINT(1) NOT NULL DEFAULT 0,
+    IsBlocked TINYINT(1) NOT NULL DEFAULT 0,
+    BlockedReason VARCHAR(500) NULL,
+    Priority TINYINT NULL,
+    UpdatedDate DATETIME(6) NULL,
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS SceneNotes (
+    SceneNoteID INT AUTO_INCREMENT PRIMARY KEY,
+    SceneID INT NOT NULL,
+    SceneNoteTypeID INT NOT NULL,
+    NoteTitle VARCHAR(200) NULL,
+    NoteText TEXT NOT NULL,
+    SortOrder INT NULL,
+    IsPinned TINYINT(1) NOT NULL DEFAULT 0,
+    IsResolved TINYINT(1) NOT NULL DEFAULT 0,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    UpdatedDate DATETIME(6) NULL,
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (SceneNoteTypeID) REFERENCES SceneNoteTypes (SceneNoteTypeID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS SceneChecklistItems (
+    SceneChecklistItemID INT AUTO_INCREMENT PRIMARY KEY,
+    SceneID INT NOT NULL,
+    ItemText VARCHAR(500) NOT NULL,
+    IsCompleted TINYINT(1) NOT NULL DEFAULT 0,
+    SortOrder INT NULL,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS SceneAttachments (
+    SceneAttachmentID INT AUTO_INCREMENT PRIMARY KEY,
+    SceneID INT NOT NULL,
+    SceneAttachmentTypeID INT NOT NULL,
+    Title VARCHAR(200) NOT NULL,
+    FilePath VARCHAR(500) NULL,
+    ExternalUrl VARCHAR(1000) NULL,
+    Notes TEXT NULL,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    FOREIGN KEY (SceneID) REFERENCES Scenes (SceneID),
+    FOREIGN KEY (SceneAttachmentTypeID) REFERENCES SceneAttachmentTypes (SceneAttachmentTypeID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS ChapterGoals (
+    ChapterID INT NOT NULL PRIMARY KEY,
+    GoalSummary TEXT NULL,
+    EmotionalGoal TEXT NULL,
+    ReaderTakeaway TEXT NULL,
+    MustInclude TEXT NULL,
+    RisksOrConcerns TEXT NULL,
+    UpdatedDate DATETIME(6) NULL,
+    FOREIGN KEY (ChapterID) REFERENCES Chapters (ChapterID)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
 -- Seed rows (names the code matches are kept exactly)
 -- ---------------------------------------------------------------------------------------------
 
@@ -856,6 +940,12 @@ INSERT IGNORE INTO AssetCustodyEventTypes (TypeName, SortOrder) VALUES
 
 INSERT IGNORE INTO CustodyRoles (RoleName, SortOrder) VALUES
     ('Has Custody', 1), ('Holder', 2), ('Owner', 3);
+
+INSERT IGNORE INTO SceneNoteTypes (TypeName, SortOrder) VALUES
+    ('General', 1), ('Idea', 2), ('Research', 3), ('Revision', 4), ('Question', 5), ('Continuity', 6);
+
+INSERT IGNORE INTO SceneAttachmentTypes (TypeName, SortOrder) VALUES
+    ('Image', 1), ('Document', 2), ('Link', 3), ('Map', 4), ('Other', 5);
 
 INSERT IGNORE INTO GenreMetricPresets (PresetKey, PresetName, SortOrder) VALUES
     ('Custom', 'Custom (core metrics only)', 1), ('Thriller', 'Thriller', 2), ('Mystery', 'Mystery', 3),
@@ -2539,6 +2629,11 @@ BEGIN
     DELETE x FROM SceneCharacters x WHERE IsBeingDeleted('Scene', x.SceneID) OR IsBeingDeleted('Character', x.CharacterID);
     DELETE x FROM Characters x WHERE IsBeingDeleted('Character', x.CharacterID);
     DELETE x FROM ScenePurposes x WHERE IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM SceneWorkflows x WHERE IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM SceneNotes x WHERE IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM SceneChecklistItems x WHERE IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM SceneAttachments x WHERE IsBeingDeleted('Scene', x.SceneID);
+    DELETE x FROM ChapterGoals x WHERE IsBeingDeleted('Chapter', x.ChapterID);
     DELETE x FROM SceneMetricValues x WHERE IsBeingDeleted('Scene', x.SceneID);
     DELETE x FROM Scenes x WHERE IsBeingDeleted('Scene', x.SceneID);
     DELETE x FROM Chapters x WHERE IsBeingDeleted('Chapter', x.ChapterID);
