@@ -850,6 +850,46 @@ CREATE TABLE IF NOT EXISTS ChapterGoals (
 ) ENGINE = InnoDB;
 
 -- ---------------------------------------------------------------------------------------------
+-- Timeline settings and saved views
+-- ---------------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS ProjectTimelineSettings (
+    ProjectID INT NOT NULL PRIMARY KEY,
+    ShowSceneCards TINYINT(1) NOT NULL DEFAULT 1,
+    ShowMetricShape TINYINT(1) NOT NULL DEFAULT 0,
+    ShowPlotLines TINYINT(1) NOT NULL DEFAULT 1,
+    ShowStoryAssets TINYINT(1) NOT NULL DEFAULT 0,
+    ShowCharacterAppearances TINYINT(1) NOT NULL DEFAULT 0,
+    ShowWarnings TINYINT(1) NOT NULL DEFAULT 1,
+    UpdatedDate DATETIME(6) NULL,
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS ProjectTimelineMetricSettings (
+    ProjectID INT NOT NULL,
+    MetricTypeID INT NOT NULL,
+    SortOrder INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProjectID, MetricTypeID),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (MetricTypeID) REFERENCES SceneMetricTypes (MetricTypeID)
+) ENGINE = InnoDB;
+
+CREATE TABLE IF NOT EXISTS TimelineViewPresets (
+    TimelineViewPresetID INT AUTO_INCREMENT PRIMARY KEY,
+    ProjectID INT NOT NULL,
+    BookID INT NULL,
+    PresetName VARCHAR(100) NOT NULL,
+    FilterJson LONGTEXT NOT NULL,
+    VisibilityJson LONGTEXT NULL,
+    FocusType VARCHAR(50) NULL,
+    FocusID INT NULL,
+    IsArchived TINYINT(1) NOT NULL DEFAULT 0,
+    CreatedDate DATETIME(6) NOT NULL DEFAULT UTC_TIMESTAMP(6),
+    FOREIGN KEY (ProjectID) REFERENCES Projects (ProjectID),
+    FOREIGN KEY (BookID) REFERENCES Books (BookID)
+) ENGINE = InnoDB;
+
+-- ---------------------------------------------------------------------------------------------
 -- Seed rows (names the code matches are kept exactly)
 -- ---------------------------------------------------------------------------------------------
 
@@ -1418,14 +1458,22 @@ BEGIN
       AND NOT EXISTS (SELECT 1 FROM SceneMetricTypes m WHERE m.ProjectID = p.ProjectID AND m.MetricName = d.MetricName);
 END //
 
--- Only an inactive metric that no scene value uses is deleted.
+-- Only an inactive metric that no scene value uses is deleted, and taken off the timeline settings.
 CREATE OR REPLACE PROCEDURE SceneMetricType_RemoveUnusedForProject(IN MetricTypeID INT, IN ProjectID INT)
 BEGIN
-    DELETE m FROM SceneMetricTypes m
+    DECLARE v_Removable TINYINT(1);
+
+    SELECT COUNT(*) > 0 INTO v_Removable
+    FROM SceneMetricTypes m
     WHERE m.MetricTypeID = MetricTypeID AND m.ProjectID = ProjectID AND m.IsActive = 0
       AND NOT EXISTS (SELECT 1 FROM SceneMetricValues v WHERE v.MetricTypeID = m.MetricTypeID);
 
-    SELECT ROW_COUNT() > 0;
+    IF v_Removable THEN
+        DELETE t FROM ProjectTimelineMetricSettings t WHERE t.MetricTypeID = MetricTypeID;
+        DELETE m FROM SceneMetricTypes m WHERE m.MetricTypeID = MetricTypeID;
+    END IF;
+
+    SELECT v_Removable;
 END //
 
 -- Scenes: the form, its purposes and metric values, order within and across chapters ------------
@@ -2640,6 +2688,9 @@ BEGIN
     DELETE x FROM Books x WHERE IsBeingDeleted('Book', x.BookID);
     DELETE x FROM Locations x WHERE IsBeingDeleted('Location', x.LocationID);
     DELETE x FROM StoryAssets x WHERE IsBeingDeleted('StoryAsset', x.StoryAssetID);
+    DELETE x FROM ProjectTimelineMetricSettings x WHERE IsBeingDeleted('Project', x.ProjectID);
+    DELETE x FROM ProjectTimelineSettings x WHERE IsBeingDeleted('Project', x.ProjectID);
+    DELETE x FROM TimelineViewPresets x WHERE IsBeingDeleted('Project', x.ProjectID) OR IsBeingDeleted('Book', x.BookID);
     DELETE x FROM SceneMetricTypes x WHERE IsBeingDeleted('Project', x.ProjectID);
     DELETE x FROM Projects x WHERE IsBeingDeleted('Project', x.ProjectID);
 END //
