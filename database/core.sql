@@ -3284,4 +3284,211 @@ BEGIN
     WHERE d.CharacterID = CharacterId AND d.Category = 'Knowledge jump' ORDER BY d.StoryIndex;
 END //
 
+-- ---------------------------------------------------------------------------------------------
+-- The project timeline, its settings and saved views
+-- ---------------------------------------------------------------------------------------------
+
+-- One book (or all) of a project in story order: the project, books, chapters, scenes, their
+-- purposes, the chosen metrics and their values, and the visible plot lines with their thread
+-- events. The metric and plot sets are empty unless asked for.
+CREATE OR REPLACE PROCEDURE Timeline_GetByProject(
+    IN ProjectID INT,
+    IN BookID INT,
+    IN IncludeMetrics TINYINT(1),
+    IN SelectedMetricTypeIDs VARCHAR(4000),
+    IN IncludePlotLines TINYINT(1))
+BEGIN
+    CALL Project_Get(ProjectID);
+
+    SELECT b.BookID, b.ProjectID, b.BookTitle, b.BookNumber, b.Description, b.SortOrder
+    FROM Books b
+    WHERE b.ProjectID = ProjectID AND b.IsArchived = 0 AND (BookID IS NULL OR b.BookID = BookID)
+    ORDER BY b.BookNumber, b.SortOrder, b.BookID;
+
+    SELECT c.ChapterID, c.BookID, c.ChapterNumber, c.ChapterTitle, c.Summary, c.RevisionStatusID, c.SortOrder
+    FROM Chapters c
+    JOIN Books b ON b.BookID = c.BookID
+    WHERE b.ProjectID = ProjectID AND b.IsArchived = 0 AND c.IsArchived = 0 AND (BookID IS NULL OR b.BookID = BookID)
+    ORDER BY b.BookNumber, b.SortOrder, c.ChapterNumber, c.SortOrder, c.ChapterID;
+
+    SELECT s.SceneID, s.ChapterID, s.SceneNumber, s.SceneTitle, s.Summary, s.TimeModeID, s.StartDateTime, s.EndDateTime,
+           s.DurationAmount, s.DurationUnitID, s.RelativeTimeText, s.TimeConfidenceID, s.ScenePurposeNotes,
+           s.SceneOutcomeNotes, s.RevisionStatusID, s.PrimaryLocationID, s.POVCharacterID, s.SortOrder
+    FROM SceneStoryOrder o
+    JOIN Scenes s ON s.SceneID = o.SceneID
+    WHERE o.ProjectID = ProjectID AND (BookID IS NULL OR o.BookID = BookID)
+    ORDER BY o.StoryIndex;
+
+    SELECT p.SceneID, p.ScenePurposeTypeID, t.PurposeName
+    FROM ScenePurposes p
+    JOIN ScenePurposeTypes t ON t.ScenePurposeTypeID = p.ScenePurposeTypeID
+    JOIN SceneStoryOrder o ON o.SceneID = p.SceneID
+    WHERE o.ProjectID = ProjectID AND (BookID IS NULL OR o.BookID = BookID)
+    ORDER BY o.StoryIndex, t.SortOrder;
+
+    SELECT m.MetricTypeID, m.ProjectID, m.MetricName, m.Description, m.MinValue, m.`MaxValue`, m.DefaultValue,
+           m.SortOrder, m.IsActive
+    FROM SceneMetricTypes m
+    WHERE IncludeMetrics = 1 AND m.ProjectID = ProjectID AND FIND_IN_SET(m.MetricTypeID, SelectedMetricTypeIDs) > 0
+    ORDER BY FIND_IN_SET(m.MetricTypeID, SelectedMetricTypeIDs);
+
+    SELECT v.SceneID, v.MetricTypeID, v.Value
+    FROM SceneMetricValues v
+    JOIN SceneStoryOrder o ON o.SceneID = v.SceneID
+    WHERE IncludeMetrics = 1 AND o.ProjectID = ProjectID AND (BookID IS NULL OR o.BookID = BookID)
+      AND FIND_IN_SET(v.MetricTypeID, SelectedMetricTypeIDs) > 0
+    ORDER BY o.StoryIndex;
+
+    SELECT l.PlotLineID, l.ProjectID, l.BookID, l.PlotLineName, l.PlotLineTypeID, l.Description, l.ParentPlotLineID,
+           l.SortOrder, l.Colour, l.IsMainPlot, l.IsVisibleOnTimeline
+    FROM PlotLines l
+    WHERE IncludePlotLines = 1 AND l.ProjectID = ProjectID AND l.IsArchived = 0 AND l.IsVisibleOnTimeline = 1
+      AND (BookID IS NULL OR l.BookID IS NULL OR l.BookID = BookID)
+    ORDER BY l.SortOrder, l.PlotLineName;
+
+    SELECT e.ThreadEventID, e.PlotThreadID, e.SceneID, e.ThreadEventTypeID AS EventTypeID, e.EventTitle,
+           e.EventDescription, pt.PlotLineID, pt.ThreadTitle
+    FROM ThreadEvents e
+    JOIN PlotThreads pt ON pt.PlotThreadID = e.PlotThreadID AND pt.IsArchived = 0
+    JOIN PlotLines l ON l.PlotLineID = pt.PlotLineID AND l.IsArchived = 0
+    JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+    WHERE IncludePlotLines = 1 AND o.ProjectID = ProjectID AND (BookID IS NULL OR o.BookID = BookID)
+    ORDER BY o.StoryIndex, e.ThreadEventID;
+END //
+
+-- The project's assets, and their events in the scenes of one book (or all) in story order.
+CREATE OR REPLACE PROCEDURE AssetTimeline_GetByProject(IN projectId INT, IN bookId INT)
+BEGIN
+    SELECT a.StoryAssetID, a.ProjectID, a.AssetName, a.AssetKindID, a.Description, a.Importance, a.CurrentStateID,
+           a.CurrentLocationID, a.IsResolved, a.ShowInQuickAddBar
+    FROM StoryAssets a
+    WHERE a.ProjectID = projectId AND a.IsArchived = 0
+    ORDER BY a.Importance DESC, a.AssetName;
+
+    SELECT e.AssetEventID, e.StoryAssetID, e.SceneID, o.SceneLabel AS SceneTitle, e.AssetEventTypeID, e.FromStateID,
+           e.ToStateID, e.EventTitle, e.EventDescription
+    FROM AssetEvents e
+    JOIN StoryAssets a ON a.StoryAssetID = e.StoryAssetID AND a.IsArchived = 0
+    JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+    WHERE o.ProjectID = projectId AND (bookId IS NULL OR o.BookID = bookId)
+    ORDER BY o.StoryIndex, e.AssetEventID;
+END //
+
+CREATE OR REPLACE PROCEDURE LocationRelationship_ListByProject(IN ProjectID INT)
+BEGIN
+    SELECT r.LocationRelationshipID, r.FromLocationID, r.ToLocationID, r.LocationRelationshipTypeID, r.IsBidirectional,
+           r.Strength, r.CanHearNormalSpeech, r.CanHearLoudNoise, r.CanSeeMovement, r.CanSeeClearly,
+           r.CanTravelDirectly, r.Notes
+    FROM LocationRelationships r
+    JOIN Locations f ON f.LocationID = r.FromLocationID AND f.IsArchived = 0
+    JOIN Locations t ON t.LocationID = r.ToLocationID AND t.IsArchived = 0
+    WHERE r.IsArchived = 0 AND f.ProjectID = ProjectID
+    ORDER BY f.LocationName, t.LocationName, r.LocationRelationshipID;
+END //
+
+CREATE OR REPLACE PROCEDURE ProjectTimelineSettings_Get(IN ProjectID INT)
+BEGIN
+    SELECT t.ProjectID, t.ShowSceneCards, t.ShowMetricShape, t.ShowPlotLines, t.ShowStoryAssets,
+           t.ShowCharacterAppearances, t.ShowWarnings
+    FROM ProjectTimelineSettings t
+    WHERE t.ProjectID = ProjectID;
+END //
+
+CREATE OR REPLACE PROCEDURE ProjectTimelineSettings_MetricTypes(IN ProjectID INT)
+BEGIN
+    SELECT m.MetricTypeID, m.ProjectID, m.MetricName, m.Description, m.MinValue, m.`MaxValue`, m.DefaultValue,
+           m.SortOrder, m.IsActive
+    FROM SceneMetricTypes m
+    WHERE m.ProjectID = ProjectID AND m.IsActive = 1
+    ORDER BY m.SortOrder, m.MetricTypeID;
+END //
+
+CREATE OR REPLACE PROCEDURE ProjectTimelineMetricSettings_List(IN ProjectID INT)
+BEGIN
+    SELECT t.ProjectID, t.MetricTypeID, t.SortOrder
+    FROM ProjectTimelineMetricSettings t
+    JOIN SceneMetricTypes m ON m.MetricTypeID = t.MetricTypeID AND m.IsActive = 1
+    WHERE t.ProjectID = ProjectID
+    ORDER BY t.SortOrder;
+END //
+
+-- The lane switches and the chosen metrics, in the order given; ids that are not metrics of the
+-- project are left out.
+CREATE OR REPLACE PROCEDURE ProjectTimelineSettings_Save(
+    IN ProjectID INT,
+    IN ShowSceneCards TINYINT(1),
+    IN ShowMetricShape TINYINT(1),
+    IN ShowPlotLines TINYINT(1),
+    IN ShowStoryAssets TINYINT(1),
+    IN ShowCharacterAppearances TINYINT(1),
+    IN ShowWarnings TINYINT(1),
+    IN SelectedMetricTypeIDs VARCHAR(4000))
+BEGIN
+    DECLARE EXIT HANDLER FOR SQLEXCEPTION BEGIN ROLLBACK; RESIGNAL; END;
+
+    START TRANSACTION;
+    INSERT INTO ProjectTimelineSettings (ProjectID, ShowSceneCards, ShowMetricShape, ShowPlotLines, ShowStoryAssets,
+                                         ShowCharacterAppearances, ShowWarnings, UpdatedDate)
+    VALUES (ProjectID, ShowSceneCards, ShowMetricShape, ShowPlotLines, ShowStoryAssets, ShowCharacterAppearances,
+            ShowWarnings, UTC_TIMESTAMP(6))
+    ON DUPLICATE KEY UPDATE ShowSceneCards = VALUES(ShowSceneCards), ShowMetricShape = VALUES(ShowMetricShape),
+        ShowPlotLines = VALUES(ShowPlotLines), ShowStoryAssets = VALUES(ShowStoryAssets),
+        ShowCharacterAppearances = VALUES(ShowCharacterAppearances), ShowWarnings = VALUES(ShowWarnings),
+        UpdatedDate = VALUES(UpdatedDate);
+
+    DELETE t FROM ProjectTimelineMetricSettings t WHERE t.ProjectID = ProjectID;
+    INSERT INTO ProjectTimelineMetricSettings (ProjectID, MetricTypeID, SortOrder)
+    SELECT ProjectID, j.MetricTypeID, j.Position
+    FROM JSON_TABLE(CONCAT('[', SelectedMetricTypeIDs, ']'), '$[*]' COLUMNS (Position FOR ORDINALITY, MetricTypeID INT PATH '$')) j
+    JOIN SceneMetricTypes m ON m.MetricTypeID = j.MetricTypeID AND m.ProjectID = ProjectID;
+    COMMIT;
+END //
+
+-- A book's views and the project-wide ones; with no book, all of the project's views.
+CREATE OR REPLACE PROCEDURE TimelineViewPreset_List(IN ProjectID INT, IN BookID INT)
+BEGIN
+    SELECT p.TimelineViewPresetID, p.ProjectID, p.BookID, p.PresetName, p.FilterJson, p.VisibilityJson, p.FocusType, p.FocusID
+    FROM TimelineViewPresets p
+    WHERE p.ProjectID = ProjectID AND p.IsArchived = 0 AND (BookID IS NULL OR p.BookID IS NULL OR p.BookID = BookID)
+    ORDER BY p.PresetName, p.TimelineViewPresetID;
+END //
+
+CREATE OR REPLACE PROCEDURE TimelineViewPreset_Get(IN TimelineViewPresetID INT)
+BEGIN
+    SELECT p.TimelineViewPresetID, p.ProjectID, p.BookID, p.PresetName, p.FilterJson, p.VisibilityJson, p.FocusType, p.FocusID
+    FROM TimelineViewPresets p
+    WHERE p.TimelineViewPresetID = TimelineViewPresetID AND p.IsArchived = 0;
+END //
+
+CREATE OR REPLACE PROCEDURE TimelineViewPreset_Save(
+    IN TimelineViewPresetID INT,
+    IN ProjectID INT,
+    IN BookID INT,
+    IN PresetName VARCHAR(100),
+    IN FilterJson LONGTEXT,
+    IN VisibilityJson LONGTEXT,
+    IN FocusType VARCHAR(50),
+    IN FocusID INT)
+BEGIN
+    DECLARE v_TimelineViewPresetID INT DEFAULT TimelineViewPresetID;
+
+    IF v_TimelineViewPresetID = 0 THEN
+        INSERT INTO TimelineViewPresets (ProjectID, BookID, PresetName, FilterJson, VisibilityJson, FocusType, FocusID)
+        VALUES (ProjectID, BookID, COALESCE(PresetName, ''), FilterJson, VisibilityJson, FocusType, FocusID);
+        SET v_TimelineViewPresetID = LAST_INSERT_ID();
+    ELSE
+        UPDATE TimelineViewPresets p
+        SET p.BookID = BookID, p.PresetName = COALESCE(PresetName, ''), p.FilterJson = FilterJson,
+            p.VisibilityJson = VisibilityJson, p.FocusType = FocusType, p.FocusID = FocusID
+        WHERE p.TimelineViewPresetID = v_TimelineViewPresetID;
+    END IF;
+
+    SELECT v_TimelineViewPresetID;
+END //
+
+CREATE OR REPLACE PROCEDURE TimelineViewPreset_Archive(IN TimelineViewPresetID INT)
+BEGIN
+    UPDATE TimelineViewPresets p SET p.IsArchived = 1 WHERE p.TimelineViewPresetID = TimelineViewPresetID;
+END //
+
 DELIMITER ;

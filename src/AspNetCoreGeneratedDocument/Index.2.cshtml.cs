@@ -165,9 +165,10 @@ WriteAttributeValue("", 27725, Model.SelectedBookID, 27725, 21, false);
             EndWriteAttribute();
             WriteLiteral(" />\n        <div class=\"row g-2\">\n            <div class=\"col-6\"><label class=\"form-label\">Role in scene</label>");
                // Each Begin on the scope manager must be matched by the End below, or later tag
-               // helpers on the page run in the wrong scope. The select's body is empty, so its
-               // options come only from Items.
+               // helpers on the page run in the wrong scope. The select's body holds the empty
+               // "Not set" option, and the other options come from Items.
                __tagHelperExecutionContext = __tagHelperScopeManager.Begin("select", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "81efe279ca2cd0bf7ea6b63a5894cf9bd42ad1bb33a2f76c69ca71ceadb2d899236970", async() => {
+                await new TemplateScope(this).__Core___Tagging_Templates_Option_0();
             }
             );
             // A new SelectTagHelper instance is created for each select. The shared field is
@@ -184,8 +185,8 @@ __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Name = (string)__tagHelper
 __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = (IEnumerable<global::Microsoft.AspNetCore.Mvc.Rendering.SelectListItem>)Model.CharacterRoleOptions;
             __tagHelperExecutionContext.AddTagHelperAttribute("asp-items", __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items, global::Microsoft.AspNetCore.Razor.TagHelpers.HtmlAttributeValueStyle.DoubleQuotes);
             await __tagHelperRunner.RunAsync(__tagHelperExecutionContext);
-            // Only when the helper has not set its own content is the (empty) body rendered into
-            // the output.
+            // Only when the helper has not set its own content is the body rendered into the
+            // output.
             if (!__tagHelperExecutionContext.Output.IsContentModified)
             {
                 await __tagHelperExecutionContext.SetOutputContentAsync();
@@ -194,6 +195,7 @@ __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = (IEnumerable<globa
             __tagHelperExecutionContext = __tagHelperScopeManager.End();
             WriteLiteral("</div>\n            <div class=\"col-6\"><label class=\"form-label\">Presence type</label>");
                __tagHelperExecutionContext = __tagHelperScopeManager.Begin("select", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "81efe279ca2cd0bf7ea6b63a5894cf9bd42ad1bb33a2f76c69ca71ceadb2d899240129", async() => {
+                await new TemplateScope(this).__Core___Tagging_Templates_Option_1();
             }
             );
             __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper = CreateTagHelper<global::Microsoft.AspNetCore.Mvc.TagHelpers.SelectTagHelper>();
@@ -214,6 +216,7 @@ __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = (IEnumerable<globa
             __tagHelperExecutionContext = __tagHelperScopeManager.End();
             WriteLiteral("</div>\n            <div class=\"col-12\"><label class=\"form-label\">Current location</label>");
                __tagHelperExecutionContext = __tagHelperScopeManager.Begin("select", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "81efe279ca2cd0bf7ea6b63a5894cf9bd42ad1bb33a2f76c69ca71ceadb2d899243291", async() => {
+                await new TemplateScope(this).__Core___Tagging_Templates_Option_2();
             }
             );
             __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper = CreateTagHelper<global::Microsoft.AspNetCore.Mvc.TagHelpers.SelectTagHelper>();

@@ -2,4 +2,5 @@ namespace PlotLine.Models;
 
 public sealed class ProjectTimelineMetricSetting
 {
+    public int MetricTypeID { get; set; }
 }

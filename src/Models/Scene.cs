@@ -18,6 +18,7 @@ public sealed class Scene
     public string? SceneOutcomeNotes { get; set; }
     public int RevisionStatusID { get; set; }
     public int? PrimaryLocationID { get; set; }
+    public int? POVCharacterID { get; set; }
     public int SortOrder { get; set; }
     public List<int> SelectedPurposeTypeIds { get; set; } = new();
     public List<SceneMetricValue> Metrics { get; set; } = new();
