@@ -3284,4 +3284,772 @@ BEGIN
     WHERE d.CharacterID = CharacterId AND d.Category = 'Knowledge jump' ORDER BY d.StoryIndex;
 END //
 
+-- ---------------------------------------------------------------------------------------------
+-- Summaries of a project: the writer dashboard and chapter workflow, story-health analytics, the
+-- story bible, the exports and the Phase 1 acceptance checklist
+-- ---------------------------------------------------------------------------------------------
+
+-- Each active location with its path from the root, such as "Harbour > Warehouse".
+CREATE OR REPLACE VIEW LocationPaths AS
+WITH RECURSIVE paths AS (
+    SELECT l.LocationID, l.ProjectID, CAST(l.LocationName AS CHAR(2000)) AS LocationPath
+    FROM Locations l
+    WHERE l.ParentLocationID IS NULL AND l.IsArchived = 0
+    UNION ALL
+    SELECT c.LocationID, c.ProjectID, CONCAT(p.LocationPath, ' > ', c.LocationName)
+    FROM Locations c
+    JOIN paths p ON p.LocationID = c.ParentLocationID
+    WHERE c.IsArchived = 0
+)
+SELECT p.LocationID, p.ProjectID, p.LocationPath FROM paths p //
+
+-- Each active scene in story order with what the summaries show of it: its numbers, POV
+-- character, location and revision status, its writing workflow (the defaults when none is
+-- stored) and its open warnings (neither dismissed nor intentional).
+CREATE OR REPLACE VIEW SceneSummaryRows AS
+SELECT o.SceneID, o.ChapterID, o.BookID, o.ProjectID, o.StoryIndex, o.SceneLabel, b.BookTitle,
+       CAST(c.ChapterNumber AS DOUBLE) AS ChapterNumber, CAST(s.SceneNumber AS DOUBLE) AS SceneNumber, s.SceneTitle,
+       s.Summary, s.PrimaryLocationID, lp.LocationPath, s.POVCharacterID AS PovCharacterID,
+       pov.CharacterName AS PovCharacterName, r.StatusName AS RevisionStatusName,
+       COALESCE(w.DraftStatus, 'Planned') AS DraftStatus, w.EstimatedWordCount, w.ActualWordCount, w.LastWorkedOn,
+       COALESCE(w.ReadyForDraft, 0) AS ReadyForDraft, COALESCE(w.ReadyForRevision, 0) AS ReadyForRevision,
+       COALESCE(w.ReadyForPolish, 0) AS ReadyForPolish, COALESCE(w.IsBlocked, 0) AS IsBlocked, w.BlockedReason, w.Priority,
+       NULLIF(CONCAT_WS(', ', IF(w.ReadyForDraft, 'draft', NULL), IF(w.ReadyForRevision, 'revision', NULL),
+                        IF(w.ReadyForPolish, 'polish', NULL)), '') AS ReadyFor,
+       (SELECT COUNT(*) FROM ContinuityWarnings cw
+        WHERE cw.SceneID = s.SceneID AND cw.IsActive = 1 AND cw.IsDismissed = 0 AND cw.IsIntentional = 0) AS OpenWarningCount
+FROM SceneStoryOrder o
+JOIN Scenes s ON s.SceneID = o.SceneID
+JOIN Chapters c ON c.ChapterID = o.ChapterID
+JOIN Books b ON b.BookID = o.BookID
+JOIN RevisionStatuses r ON r.RevisionStatusID = s.RevisionStatusID
+LEFT JOIN Characters pov ON pov.CharacterID = s.POVCharacterID AND pov.IsArchived = 0
+LEFT JOIN LocationPaths lp ON lp.LocationID = s.PrimaryLocationID
+LEFT JOIN SceneWorkflows w ON w.SceneID = s.SceneID //
+
+-- How far a scene's writing has come, in one line, such as "1200 of 3000 words; ready for revision".
+CREATE OR REPLACE FUNCTION WorkflowProgress(ActualWordCount INT, EstimatedWordCount INT, ReadyFor VARCHAR(100),
+                                            IsBlocked TINYINT, BlockedReason VARCHAR(500)) RETURNS VARCHAR(1000) DETERMINISTIC
+    RETURN CONCAT_WS('; ', CONCAT(COALESCE(ActualWordCount, 0), ' of ', COALESCE(EstimatedWordCount, '?'), ' words'),
+                     CONCAT('ready for ', ReadyFor), IF(IsBlocked = 1, CONCAT('blocked', COALESCE(CONCAT(': ', BlockedReason), '')), NULL)) //
+
+-- One row for any chapter: its stored goal, or empty fields when none is stored yet.
+CREATE OR REPLACE PROCEDURE ChapterGoal_Get(IN ChapterID INT)
+BEGIN
+    SELECT ChapterID AS ChapterID, g.GoalSummary, g.EmotionalGoal, g.ReaderTakeaway, g.MustInclude, g.RisksOrConcerns
+    FROM (SELECT 1) x
+    LEFT JOIN ChapterGoals g ON g.ChapterID = ChapterID;
+END //
+
+CREATE OR REPLACE PROCEDURE ChapterGoal_Save(
+    IN ChapterID INT,
+    IN GoalSummary TEXT,
+    IN EmotionalGoal TEXT,
+    IN ReaderTakeaway TEXT,
+    IN MustInclude TEXT,
+    IN RisksOrConcerns TEXT)
+BEGIN
+    INSERT INTO ChapterGoals (ChapterID, GoalSummary, EmotionalGoal, ReaderTakeaway, MustInclude, RisksOrConcerns, UpdatedDate)
+    VALUES (ChapterID, GoalSummary, EmotionalGoal, ReaderTakeaway, MustInclude, RisksOrConcerns, UTC_TIMESTAMP(6))
+    ON DUPLICATE KEY UPDATE GoalSummary = VALUES(GoalSummary), EmotionalGoal = VALUES(EmotionalGoal),
+                            ReaderTakeaway = VALUES(ReaderTakeaway), MustInclude = VALUES(MustInclude),
+                            RisksOrConcerns = VALUES(RisksOrConcerns), UpdatedDate = VALUES(UpdatedDate);
+END //
+
+-- The chapter's active scenes in order, each with its workflow and what is still open on it.
+CREATE OR REPLACE PROCEDURE ChapterWorkflow_Summary(IN ChapterID INT)
+BEGIN
+    SELECT r.SceneID, r.SceneNumber, r.SceneTitle, r.RevisionStatusName, r.DraftStatus, r.EstimatedWordCount,
+           r.ActualWordCount, r.LastWorkedOn, r.ReadyFor, r.IsBlocked, r.BlockedReason, r.Priority, r.OpenWarningCount,
+           (SELECT COUNT(*) FROM SceneChecklistItems i WHERE i.SceneID = r.SceneID AND i.IsCompleted = 0) AS OpenChecklistCount,
+           (SELECT COUNT(*) FROM SceneNotes n WHERE n.SceneID = r.SceneID AND n.IsResolved = 0) AS OpenNoteCount
+    FROM SceneSummaryRows r
+    WHERE r.ChapterID = ChapterID
+    ORDER BY r.StoryIndex;
+END //
+
+-- The dashboard's queues over the active scenes of one project, or of every project when none is
+-- given. NeedsAttention: blocked scenes and scenes with open warnings; the other queues leave
+-- blocked scenes out. ContinueWriting: drafts under way (ready for drafting, or past 'Planned')
+-- not yet ready for revision or polish, the last worked on first. RevisionQueue: ready for
+-- revision but not yet for polish. PolishingQueue: ready for polish. Any other queue is empty.
+-- Within a queue the lowest priority number comes first.
+CREATE OR REPLACE PROCEDURE WriterDashboard_Scenes(IN ProjectID INT, IN Queue VARCHAR(50))
+BEGIN
+    SELECT r.SceneID, r.ChapterID, p.ProjectName, r.SceneLabel, r.DraftStatus, r.Priority, r.LastWorkedOn,
+           CASE WHEN r.IsBlocked = 1 THEN CONCAT('Blocked', COALESCE(CONCAT(': ', r.BlockedReason), ''))
+                WHEN Queue = 'NeedsAttention' THEN CONCAT(r.OpenWarningCount, ' open warning(s)')
+                ELSE WorkflowProgress(r.ActualWordCount, r.EstimatedWordCount, r.ReadyFor, 0, NULL) END AS Reason
+    FROM SceneSummaryRows r
+    JOIN Projects p ON p.ProjectID = r.ProjectID AND p.IsArchived = 0
+    WHERE (ProjectID IS NULL OR r.ProjectID = ProjectID)
+      AND CASE Queue
+              WHEN 'ContinueWriting' THEN r.IsBlocked = 0 AND r.ReadyForRevision = 0 AND r.ReadyForPolish = 0
+                                          AND (r.ReadyForDraft = 1 OR r.DraftStatus <> 'Planned')
+              WHEN 'NeedsAttention' THEN r.IsBlocked = 1 OR r.OpenWarningCount > 0
+              WHEN 'RevisionQueue' THEN r.IsBlocked = 0 AND r.ReadyForRevision = 1 AND r.ReadyForPolish = 0
+              WHEN 'PolishingQueue' THEN r.IsBlocked = 0 AND r.ReadyForPolish = 1
+              ELSE FALSE END
+    ORDER BY IF(Queue = 'ContinueWriting', r.LastWorkedOn, NULL) DESC, r.Priority IS NULL, r.Priority, p.ProjectName, r.StoryIndex;
+END //
+
+-- Story-health reminders for one project or every project: open warnings, scenes with no POV
+-- character, scenes with no metric values, and unresolved plot threads with no events yet.
+CREATE OR REPLACE PROCEDURE WriterDashboard_Reminders(IN ProjectID INT)
+BEGIN
+    SELECT x.Category, x.Title, x.Detail
+    FROM (
+        SELECT 1 AS SortOrder, 'Continuity' AS Category, CONCAT(SUM(r.OpenWarningCount), ' open continuity warning(s)') AS Title,
+               p.ProjectName AS Detail, SUM(r.OpenWarningCount) AS ItemCount
+        FROM SceneSummaryRows r JOIN Projects p ON p.ProjectID = r.ProjectID AND p.IsArchived = 0
+        WHERE ProjectID IS NULL OR r.ProjectID = ProjectID
+        GROUP BY p.ProjectID, p.ProjectName
+        UNION ALL
+        SELECT 2, 'Point of view', CONCAT(COUNT(*), ' scene(s) without a POV character'), p.ProjectName, COUNT(*)
+        FROM SceneSummaryRows r JOIN Projects p ON p.ProjectID = r.ProjectID AND p.IsArchived = 0
+        WHERE (ProjectID IS NULL OR r.ProjectID = ProjectID) AND r.PovCharacterName IS NULL
+        GROUP BY p.ProjectID, p.ProjectName
+        UNION ALL
+        SELECT 3, 'Scene metrics', CONCAT(COUNT(*), ' scene(s) without metric values'), p.ProjectName, COUNT(*)
+        FROM SceneSummaryRows r JOIN Projects p ON p.ProjectID = r.ProjectID AND p.IsArchived = 0
+        WHERE (ProjectID IS NULL OR r.ProjectID = ProjectID)
+          AND NOT EXISTS (SELECT 1 FROM SceneMetricValues v WHERE v.SceneID = r.SceneID AND v.Value IS NOT NULL)
+        GROUP BY p.ProjectID, p.ProjectName
+        UNION ALL
+        SELECT 4, 'Plot thread', CONCAT(t.ThreadTitle, ' has no events yet'), CONCAT(p.ProjectName, ': ', ts.StatusName), 1
+        FROM PlotThreads t
+        JOIN PlotLines l ON l.PlotLineID = t.PlotLineID AND l.IsArchived = 0
+        JOIN Projects p ON p.ProjectID = l.ProjectID AND p.IsArchived = 0
+        JOIN ThreadStatuses ts ON ts.ThreadStatusID = t.ThreadStatusID
+        WHERE (ProjectID IS NULL OR l.ProjectID = ProjectID) AND t.IsArchived = 0 AND ts.StatusName NOT IN ('Resolved', 'Abandoned')
+          AND NOT EXISTS (SELECT 1 FROM ThreadEvents e JOIN SceneStoryOrder o ON o.SceneID = e.SceneID WHERE e.PlotThreadID = t.PlotThreadID)
+    ) x
+    WHERE x.ItemCount > 0
+    ORDER BY x.SortOrder, x.Detail, x.Title;
+END //
+
+-- A thread's or an asset's health over the scenes in view: closed, untouched, quiet for ten or
+-- more scenes since its last event, or active.
+CREATE OR REPLACE FUNCTION StoryHealthNote(ClosedAs VARCHAR(100), EventCount INT, ScenesSinceLastEvent INT) RETURNS VARCHAR(200) DETERMINISTIC
+    RETURN CASE WHEN ClosedAs IS NOT NULL THEN ClosedAs
+                WHEN EventCount = 0 THEN 'No events in these scenes'
+                WHEN ScenesSinceLastEvent >= 10 THEN CONCAT('Quiet for ', ScenesSinceLastEvent, ' scenes')
+                ELSE 'Active' END //
+
+-- Story health of a project's active scenes, narrowed by book and by chapter and scene number
+-- ranges (a NULL bound is open). The scenes in scope go into the temporary table
+-- AnalyticsScenes, and the fifteen result sets are computed over them, in the order
+-- AnalyticsRepository reads them.
+CREATE OR REPLACE PROCEDURE Analytics_StoryHealth(
+    IN ProjectID INT,
+    IN BookID INT,
+    IN StartChapterNumber DECIMAL(9,2),
+    IN EndChapterNumber DECIMAL(9,2),
+    IN StartSceneNumber DECIMAL(9,2),
+    IN EndSceneNumber DECIMAL(9,2))
+BEGIN
+    DECLARE v_LastIndex INT;
+    DECLARE v_SceneCount INT;
+
+    CREATE OR REPLACE TEMPORARY TABLE AnalyticsScenes AS
+    SELECT r.*
+    FROM SceneSummaryRows r
+    WHERE r.ProjectID = ProjectID AND (BookID IS NULL OR r.BookID = BookID)
+      AND (StartChapterNumber IS NULL OR r.ChapterNumber >= StartChapterNumber)
+      AND (EndChapterNumber IS NULL OR r.ChapterNumber <= EndChapterNumber)
+      AND (StartSceneNumber IS NULL OR r.SceneNumber >= StartSceneNumber)
+      AND (EndSceneNumber IS NULL OR r.SceneNumber <= EndSceneNumber);
+    SELECT MAX(a.StoryIndex), COUNT(*) INTO v_LastIndex, v_SceneCount FROM AnalyticsScenes a;
+
+    SELECT m.MetricName, a.StoryIndex AS GlobalSceneIndex, v.Value, a.SceneID, a.ChapterNumber, a.SceneNumber
+    FROM AnalyticsScenes a
+    JOIN SceneMetricValues v ON v.SceneID = a.SceneID
+    JOIN SceneMetricTypes m ON m.MetricTypeID = v.MetricTypeID
+    WHERE m.IsActive = 1 AND v.Value IS NOT NULL
+    ORDER BY m.SortOrder, m.MetricName, a.StoryIndex;
+
+    SELECT rs.StatusName AS RevisionStatusName, COUNT(a.SceneID) AS SceneCount,
+           ROUND(100 * COUNT(a.SceneID) / NULLIF(v_SceneCount, 0)) AS Percent
+    FROM RevisionStatuses rs
+    LEFT JOIN AnalyticsScenes a ON a.RevisionStatusName = rs.StatusName
+    WHERE rs.IsActive = 1
+    GROUP BY rs.RevisionStatusID, rs.StatusName, rs.SortOrder
+    ORDER BY rs.SortOrder;
+
+    SELECT a.SceneID, a.SceneLabel, a.RevisionStatusName,
+           IF(a.IsBlocked = 1, CONCAT('Blocked', COALESCE(CONCAT(': ', a.BlockedReason), '')), 'Ready for revision') AS Reason
+    FROM AnalyticsScenes a
+    WHERE a.IsBlocked = 1 OR a.ReadyForRevision = 1
+    ORDER BY a.StoryIndex;
+
+    SELECT t.PurposeName, COUNT(a.SceneID) AS SceneCount
+    FROM ScenePurposeTypes t
+    LEFT JOIN ScenePurposes sp ON sp.ScenePurposeTypeID = t.ScenePurposeTypeID
+    LEFT JOIN AnalyticsScenes a ON a.SceneID = sp.SceneID
+    WHERE t.IsActive = 1
+    GROUP BY t.ScenePurposeTypeID, t.PurposeName, t.SortOrder
+    ORDER BY t.SortOrder;
+
+    SELECT g.SceneID, g.SceneLabel, g.GapDescription
+    FROM (
+        SELECT a.SceneID, a.SceneLabel, a.StoryIndex,
+               CONCAT_WS(', ',
+                   IF(EXISTS (SELECT 1 FROM ScenePurposes sp WHERE sp.SceneID = a.SceneID), NULL, 'no purpose'),
+                   IF(a.PovCharacterName IS NULL, 'no POV character', NULL),
+                   IF(a.LocationPath IS NULL, 'no location', NULL),
+                   IF(EXISTS (SELECT 1 FROM SceneCharacters sc WHERE sc.SceneID = a.SceneID), NULL, 'no characters'),
+                   IF(EXISTS (SELECT 1 FROM SceneMetricValues v WHERE v.SceneID = a.SceneID AND v.Value IS NOT NULL), NULL, 'no metric values'))
+                   AS GapDescription
+        FROM AnalyticsScenes a
+    ) g
+    WHERE g.GapDescription <> ''
+    ORDER BY g.StoryIndex;
+
+    SELECT h.PlotThreadID, h.ThreadTitle, h.ThreadStatusName, h.Importance, h.EventCount, h.LastSceneLabel, h.ScenesSinceLastEvent,
+           StoryHealthNote(IF(h.ThreadStatusName IN ('Resolved', 'Abandoned'), h.ThreadStatusName, NULL), h.EventCount, h.ScenesSinceLastEvent) AS HealthNote
+    FROM (
+        SELECT t.PlotThreadID, t.ThreadTitle, ts.StatusName AS ThreadStatusName, t.Importance, COUNT(a.SceneID) AS EventCount,
+               SUBSTRING_INDEX(GROUP_CONCAT(a.SceneLabel ORDER BY a.StoryIndex DESC SEPARATOR '\n'), '\n', 1) AS LastSceneLabel,
+               v_LastIndex - MAX(a.StoryIndex) AS ScenesSinceLastEvent
+        FROM PlotThreads t
+        JOIN PlotLines l ON l.PlotLineID = t.PlotLineID
+        JOIN ThreadStatuses ts ON ts.ThreadStatusID = t.ThreadStatusID
+        LEFT JOIN ThreadEvents e ON e.PlotThreadID = t.PlotThreadID
+        LEFT JOIN AnalyticsScenes a ON a.SceneID = e.SceneID
+        WHERE l.ProjectID = ProjectID AND l.IsArchived = 0 AND t.IsArchived = 0
+        GROUP BY t.PlotThreadID, t.ThreadTitle, ts.StatusName, t.Importance
+    ) h
+    ORDER BY h.Importance DESC, h.ThreadTitle, h.PlotThreadID;
+
+    SELECT h.StoryAssetID, h.AssetName, h.CurrentStateName, h.IsResolved, h.EventCount, h.LastSceneLabel, h.ScenesSinceLastEvent,
+           StoryHealthNote(IF(h.IsResolved = 1, 'Resolved', NULL), h.EventCount, h.ScenesSinceLastEvent) AS HealthNote
+    FROM (
+        SELECT sa.StoryAssetID, sa.AssetName, st.StateName AS CurrentStateName, sa.IsResolved, sa.Importance,
+               COUNT(a.SceneID) AS EventCount,
+               SUBSTRING_INDEX(GROUP_CONCAT(a.SceneLabel ORDER BY a.StoryIndex DESC SEPARATOR '\n'), '\n', 1) AS LastSceneLabel,
+               v_LastIndex - MAX(a.StoryIndex) AS ScenesSinceLastEvent
+        FROM StoryAssets sa
+        LEFT JOIN AssetStates st ON st.AssetStateID = sa.CurrentStateID
+        LEFT JOIN AssetEvents e ON e.StoryAssetID = sa.StoryAssetID
+        LEFT JOIN AnalyticsScenes a ON a.SceneID = e.SceneID
+        WHERE sa.ProjectID = ProjectID AND sa.IsArchived = 0
+        GROUP BY sa.StoryAssetID, sa.AssetName, st.StateName, sa.IsResolved, sa.Importance
+    ) h
+    ORDER BY h.Importance DESC, h.AssetName, h.StoryAssetID;
+
+    SELECT sv.SeverityName, COUNT(*) AS WarningCount
+    FROM AnalyticsScenes a
+    JOIN ContinuityWarnings w ON w.SceneID = a.SceneID AND w.IsActive = 1 AND w.IsDismissed = 0 AND w.IsIntentional = 0
+    JOIN WarningSeverities sv ON sv.WarningSeverityID = w.WarningSeverityID
+    GROUP BY sv.WarningSeverityID, sv.SeverityName, sv.SortOrder
+    ORDER BY sv.SortOrder;
+
+    SELECT wt.TypeName AS WarningTypeName, COUNT(*) AS WarningCount
+    FROM AnalyticsScenes a
+    JOIN ContinuityWarnings w ON w.SceneID = a.SceneID AND w.IsActive = 1 AND w.IsDismissed = 0 AND w.IsIntentional = 0
+    JOIN WarningTypes wt ON wt.WarningTypeID = w.WarningTypeID
+    GROUP BY wt.WarningTypeID, wt.TypeName
+    ORDER BY WarningCount DESC, wt.TypeName;
+
+    SELECT a.SceneID, a.SceneLabel, a.OpenWarningCount AS WarningCount
+    FROM AnalyticsScenes a
+    WHERE a.OpenWarningCount > 0
+    ORDER BY a.OpenWarningCount DESC, a.StoryIndex
+    LIMIT 10;
+
+    SELECT a.PovCharacterID AS CharacterID, COALESCE(a.PovCharacterName, 'Not set') AS CharacterName, COUNT(*) AS SceneCount,
+           ROUND(100 * COUNT(*) / v_SceneCount) AS Percent
+    FROM AnalyticsScenes a
+    GROUP BY a.PovCharacterID, a.PovCharacterName
+    ORDER BY SceneCount DESC, CharacterName;
+
+    SELECT a.ChapterID, ChapterLabel(a.ChapterID) AS ChapterLabel, COUNT(DISTINCT a.PovCharacterID) AS PovCount,
+           GROUP_CONCAT(DISTINCT a.PovCharacterName ORDER BY a.PovCharacterName SEPARATOR ', ') AS PovNames
+    FROM AnalyticsScenes a
+    WHERE a.PovCharacterName IS NOT NULL
+    GROUP BY a.ChapterID
+    HAVING PovCount > 1
+    ORDER BY MIN(a.StoryIndex);
+
+    SELECT c.CharacterID, c.CharacterName, COUNT(*) AS AppearanceCount,
+           SUBSTRING_INDEX(GROUP_CONCAT(a.SceneLabel ORDER BY a.StoryIndex SEPARATOR '\n'), '\n', 1) AS FirstSceneLabel,
+           SUBSTRING_INDEX(GROUP_CONCAT(a.SceneLabel ORDER BY a.StoryIndex DESC SEPARATOR '\n'), '\n', 1) AS LastSceneLabel
+    FROM AnalyticsScenes a
+    JOIN SceneCharacterRows c ON c.SceneID = a.SceneID
+    GROUP BY c.CharacterID, c.CharacterName
+    ORDER BY AppearanceCount DESC, c.CharacterName;
+
+    SELECT a.SceneID, a.SceneLabel, COUNT(*) AS CharacterCount
+    FROM AnalyticsScenes a
+    JOIN SceneCharacterRows c ON c.SceneID = a.SceneID
+    GROUP BY a.SceneID, a.SceneLabel, a.StoryIndex
+    ORDER BY CharacterCount DESC, a.StoryIndex
+    LIMIT 10;
+
+    SELECT a.PrimaryLocationID AS LocationID, a.LocationPath, COUNT(*) AS SceneCount
+    FROM AnalyticsScenes a
+    WHERE a.LocationPath IS NOT NULL
+    GROUP BY a.PrimaryLocationID, a.LocationPath
+    ORDER BY SceneCount DESC, a.LocationPath;
+END //
+
+CREATE OR REPLACE PROCEDURE StoryBible_CharacterSummaries(IN ProjectID INT)
+BEGIN
+    SELECT ch.CharacterName, COUNT(a.SceneID) AS SceneCount,
+           SUBSTRING_INDEX(GROUP_CONCAT(a.SceneLabel ORDER BY a.StoryIndex SEPARATOR '\n'), '\n', 1) AS FirstSceneLabel,
+           SUBSTRING_INDEX(GROUP_CONCAT(a.SceneLabel ORDER BY a.StoryIndex DESC SEPARATOR '\n'), '\n', 1) AS LastSceneLabel
+    FROM Characters ch
+    LEFT JOIN SceneCharacterRows a ON a.CharacterID = ch.CharacterID
+    WHERE ch.ProjectID = ProjectID AND ch.IsArchived = 0
+    GROUP BY ch.CharacterID, ch.CharacterName
+    ORDER BY ch.CharacterName, ch.CharacterID;
+END //
+
+-- Threads of active plot lines, the most important first, each with its events in story order.
+CREATE OR REPLACE PROCEDURE StoryBible_ThreadSummaries(IN ProjectID INT)
+BEGIN
+    SELECT t.ThreadTitle, ts.StatusName AS ThreadStatusName, t.Importance,
+           GROUP_CONCAT(CONCAT(et.TypeName, ': ', e.EventTitle, ' (', o.SceneLabel, ')') ORDER BY o.StoryIndex, e.ThreadEventID SEPARATOR '; ') AS EventHistory
+    FROM PlotThreads t
+    JOIN PlotLines l ON l.PlotLineID = t.PlotLineID
+    JOIN ThreadStatuses ts ON ts.ThreadStatusID = t.ThreadStatusID
+    LEFT JOIN ThreadEvents e ON e.PlotThreadID = t.PlotThreadID
+    LEFT JOIN ThreadEventTypes et ON et.ThreadEventTypeID = e.ThreadEventTypeID
+    LEFT JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+    WHERE l.ProjectID = ProjectID AND l.IsArchived = 0 AND t.IsArchived = 0
+    GROUP BY t.PlotThreadID, t.ThreadTitle, ts.StatusName, t.Importance
+    ORDER BY t.Importance DESC, t.ThreadTitle, t.PlotThreadID;
+END //
+
+CREATE OR REPLACE PROCEDURE StoryBible_AssetSummaries(IN ProjectID INT)
+BEGIN
+    SELECT sa.AssetName, k.KindName, st.StateName AS CurrentStateName,
+           GROUP_CONCAT(CONCAT(et.TypeName, ': ', e.EventTitle, ' (', o.SceneLabel, ')') ORDER BY o.StoryIndex, e.AssetEventID SEPARATOR '; ') AS EventHistory
+    FROM StoryAssets sa
+    JOIN AssetKinds k ON k.AssetKindID = sa.AssetKindID
+    LEFT JOIN AssetStates st ON st.AssetStateID = sa.CurrentStateID
+    LEFT JOIN AssetEvents e ON e.StoryAssetID = sa.StoryAssetID
+    LEFT JOIN AssetEventTypes et ON et.AssetEventTypeID = e.AssetEventTypeID
+    LEFT JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+    WHERE sa.ProjectID = ProjectID AND sa.IsArchived = 0
+    GROUP BY sa.StoryAssetID, sa.AssetName, k.KindName, st.StateName
+    ORDER BY sa.AssetName, sa.StoryAssetID;
+END //
+
+-- Each relationship with its starting state and its current state, which is that of its last
+-- event in story order.
+CREATE OR REPLACE PROCEDURE StoryBible_RelationshipSummaries(IN ProjectID INT)
+BEGIN
+    SELECT r.CharacterAName, r.CharacterBName, r.RelationshipCategoryName, r.RelationshipTypeName,
+           r.InitialRelationshipStateName AS InitialStateName, r.InitialIntensity, cur.RelationshipStateName AS CurrentStateName,
+           cur.Intensity AS CurrentIntensity,
+           (SELECT GROUP_CONCAT(CONCAT(e.RelationshipStateName, COALESCE(CONCAT(' (', e.Intensity, ')'), ''), ' in ', e.SceneLabel)
+                                ORDER BY e.StoryIndex, e.CreatedDate, e.RelationshipEventID SEPARATOR '; ')
+            FROM RelationshipEventRows e WHERE e.CharacterRelationshipID = r.CharacterRelationshipID) AS EventHistory
+    FROM RelationshipRows r
+    LEFT JOIN (
+        SELECT e.CharacterRelationshipID, e.RelationshipStateName, e.Intensity,
+               ROW_NUMBER() OVER (PARTITION BY e.CharacterRelationshipID ORDER BY e.StoryIndex DESC, e.CreatedDate DESC, e.RelationshipEventID DESC) AS Position
+        FROM RelationshipEventRows e
+    ) cur ON cur.CharacterRelationshipID = r.CharacterRelationshipID AND cur.Position = 1
+    WHERE r.ProjectID = ProjectID
+    ORDER BY r.CharacterAName, r.CharacterBName, r.CharacterRelationshipID;
+END //
+
+-- Each location with the scenes set there, the characters seen there (in a scene set there, or at,
+-- entering from or leaving to it) and the assets kept or placed there.
+CREATE OR REPLACE PROCEDURE StoryBible_LocationSummaries(IN ProjectID INT)
+BEGIN
+    SELECT lp.LocationPath,
+           (SELECT COUNT(*) FROM SceneStoryOrder o JOIN Scenes s ON s.SceneID = o.SceneID
+            WHERE s.PrimaryLocationID = lp.LocationID) AS SceneCount,
+           (SELECT COUNT(DISTINCT a.CharacterID) FROM SceneCharacterRows a JOIN Scenes s ON s.SceneID = a.SceneID
+            WHERE lp.LocationID IN (a.LocationID, a.EntryLocationID, a.ExitLocationID, s.PrimaryLocationID)) AS CharacterCount,
+           (SELECT COUNT(DISTINCT sa.StoryAssetID) FROM StoryAssets sa
+            LEFT JOIN SceneAssetLocations x ON x.StoryAssetID = sa.StoryAssetID
+            WHERE sa.IsArchived = 0 AND lp.LocationID IN (sa.CurrentLocationID, x.LocationID)) AS AssetCount
+    FROM LocationPaths lp
+    WHERE lp.ProjectID = ProjectID
+    ORDER BY lp.LocationPath;
+END //
+
+-- The active scenes of a project or of a chapter in story order, as the timeline summaries show them.
+CREATE OR REPLACE PROCEDURE SceneSummary_List(IN ProjectID INT, IN ChapterID INT)
+BEGIN
+    SELECT r.BookID, r.BookTitle, r.ChapterNumber, r.SceneNumber, r.SceneTitle, r.PovCharacterName, r.LocationPath,
+           r.RevisionStatusName, r.Summary
+    FROM SceneSummaryRows r
+    WHERE (ProjectID IS NULL OR r.ProjectID = ProjectID) AND (ChapterID IS NULL OR r.ChapterID = ChapterID)
+    ORDER BY r.StoryIndex;
+END //
+
+CREATE OR REPLACE PROCEDURE StoryBible_TimelineSummary(IN ProjectID INT)
+BEGIN
+    CALL SceneSummary_List(ProjectID, NULL);
+END //
+
+-- What is still open: unresolved plot threads and story assets, open warnings, blocked scenes and
+-- unresolved question notes.
+CREATE OR REPLACE PROCEDURE StoryBible_OpenQuestions(IN ProjectID INT)
+BEGIN
+    SELECT x.Category, x.Title, x.Detail
+    FROM (
+        SELECT 1 AS SortOrder, 'Plot thread' AS Category, t.ThreadTitle AS Title,
+               CONCAT_WS(': ', ts.StatusName, t.Summary) AS Detail, 0 AS Position
+        FROM PlotThreads t
+        JOIN PlotLines l ON l.PlotLineID = t.PlotLineID AND l.IsArchived = 0
+        JOIN ThreadStatuses ts ON ts.ThreadStatusID = t.ThreadStatusID
+        WHERE l.ProjectID = ProjectID AND t.IsArchived = 0 AND ts.StatusName NOT IN ('Resolved', 'Abandoned')
+        UNION ALL
+        SELECT 2, 'Story asset', sa.AssetName, sa.Description, 0
+        FROM StoryAssets sa
+        WHERE sa.ProjectID = ProjectID AND sa.IsArchived = 0 AND sa.IsResolved = 0
+        UNION ALL
+        SELECT 3, 'Warning', wt.TypeName, w.Message, r.StoryIndex
+        FROM SceneSummaryRows r
+        JOIN ContinuityWarnings w ON w.SceneID = r.SceneID AND w.IsActive = 1 AND w.IsDismissed = 0 AND w.IsIntentional = 0
+        JOIN WarningTypes wt ON wt.WarningTypeID = w.WarningTypeID
+        WHERE r.ProjectID = ProjectID
+        UNION ALL
+        SELECT 4, 'Blocked scene', r.SceneLabel, r.BlockedReason, r.StoryIndex
+        FROM SceneSummaryRows r
+        WHERE r.ProjectID = ProjectID AND r.IsBlocked = 1
+        UNION ALL
+        SELECT 5, 'Question', COALESCE(n.NoteTitle, r.SceneLabel), n.NoteText, r.StoryIndex
+        FROM SceneSummaryRows r
+        JOIN SceneNotes n ON n.SceneID = r.SceneID AND n.IsResolved = 0
+        JOIN SceneNoteTypes nt ON nt.SceneNoteTypeID = n.SceneNoteTypeID AND nt.TypeName = 'Question'
+        WHERE r.ProjectID = ProjectID
+    ) x
+    ORDER BY x.SortOrder, x.Position, x.Title;
+END //
+
+-- Scenes and chapters by revision status, scenes by draft status, and the words written.
+CREATE OR REPLACE PROCEDURE StoryBible_RevisionProgress(IN ProjectID INT)
+BEGIN
+    DECLARE v_SceneCount INT DEFAULT (SELECT COUNT(*) FROM SceneStoryOrder o WHERE o.ProjectID = ProjectID);
+    DECLARE v_ChapterCount INT DEFAULT (
+        SELECT COUNT(*) FROM Chapters c JOIN Books b ON b.BookID = c.BookID
+        WHERE b.ProjectID = ProjectID AND b.IsArchived = 0 AND c.IsArchived = 0);
+
+    SELECT x.GroupName, x.ItemCount, x.Detail
+    FROM (
+        SELECT 1 AS SortOrder, rs.SortOrder AS Position, CONCAT('Scenes ', LOWER(rs.StatusName)) AS GroupName,
+               COUNT(*) AS ItemCount, CONCAT('of ', v_SceneCount) AS Detail
+        FROM SceneSummaryRows r JOIN RevisionStatuses rs ON rs.StatusName = r.RevisionStatusName
+        WHERE r.ProjectID = ProjectID
+        GROUP BY rs.RevisionStatusID, rs.StatusName, rs.SortOrder
+        UNION ALL
+        SELECT 2, rs.SortOrder, CONCAT('Chapters ', LOWER(rs.StatusName)), COUNT(*), CONCAT('of ', v_ChapterCount)
+        FROM Chapters c
+        JOIN Books b ON b.BookID = c.BookID
+        JOIN RevisionStatuses rs ON rs.RevisionStatusID = c.RevisionStatusID
+        WHERE b.ProjectID = ProjectID AND b.IsArchived = 0 AND c.IsArchived = 0
+        GROUP BY rs.RevisionStatusID, rs.StatusName, rs.SortOrder
+        UNION ALL
+        SELECT 3, 0, CONCAT('Draft status ', r.DraftStatus), COUNT(*), CONCAT('of ', v_SceneCount)
+        FROM SceneSummaryRows r
+        WHERE r.ProjectID = ProjectID
+        GROUP BY r.DraftStatus
+        UNION ALL
+        SELECT 4, 0, 'Words written', COALESCE(SUM(r.ActualWordCount), 0), CONCAT('of ', COALESCE(SUM(r.EstimatedWordCount), 0), ' estimated')
+        FROM SceneSummaryRows r
+        WHERE r.ProjectID = ProjectID
+    ) x
+    ORDER BY x.SortOrder, x.Position, x.GroupName;
+END //
+
+-- Scenes, characters, locations, story assets, plot threads and scene notes of the project whose
+-- names or text hold the search text; blank text finds nothing.
+CREATE OR REPLACE PROCEDURE StoryBible_Search(IN ProjectID INT, IN SearchText VARCHAR(500))
+BEGIN
+    DECLARE v_Pattern VARCHAR(510) DEFAULT CONCAT('%', TRIM(SearchText), '%');
+
+    SELECT x.ResultType, x.Title, x.Detail
+    FROM (
+        SELECT 1 AS SortOrder, 'Scene' AS ResultType, r.SceneLabel AS Title, r.Summary AS Detail, r.StoryIndex AS Position
+        FROM SceneSummaryRows r JOIN Scenes s ON s.SceneID = r.SceneID
+        WHERE r.ProjectID = ProjectID
+          AND CONCAT_WS(' ', s.SceneTitle, s.Summary, s.ScenePurposeNotes, s.SceneOutcomeNotes, s.RelativeTimeText) LIKE v_Pattern
+        UNION ALL
+        SELECT 2, 'Character', ch.CharacterName, ch.DefaultDescription, 0
+        FROM Characters ch
+        WHERE ch.ProjectID = ProjectID AND ch.IsArchived = 0
+          AND CONCAT_WS(' ', ch.CharacterName, ch.ShortName, ch.DefaultDescription) LIKE v_Pattern
+        UNION ALL
+        SELECT 3, 'Location', lp.LocationPath, l.Description, 0
+        FROM LocationPaths lp JOIN Locations l ON l.LocationID = lp.LocationID
+        WHERE lp.ProjectID = ProjectID AND CONCAT_WS(' ', l.LocationName, l.Description) LIKE v_Pattern
+        UNION ALL
+        SELECT 4, 'Story asset', sa.AssetName, sa.Description, 0
+        FROM StoryAssets sa
+        WHERE sa.ProjectID = ProjectID AND sa.IsArchived = 0 AND CONCAT_WS(' ', sa.AssetName, sa.Description) LIKE v_Pattern
+        UNION ALL
+        SELECT 5, 'Plot thread', t.ThreadTitle, t.Summary, 0
+        FROM PlotThreads t JOIN PlotLines l ON l.PlotLineID = t.PlotLineID AND l.IsArchived = 0
+        WHERE l.ProjectID = ProjectID AND t.IsArchived = 0 AND CONCAT_WS(' ', t.ThreadTitle, t.Summary) LIKE v_Pattern
+        UNION ALL
+        SELECT 6, 'Scene note', COALESCE(n.NoteTitle, nt.TypeName), CONCAT(r.SceneLabel, ': ', n.NoteText), r.StoryIndex
+        FROM SceneSummaryRows r
+        JOIN SceneNotes n ON n.SceneID = r.SceneID
+        JOIN SceneNoteTypes nt ON nt.SceneNoteTypeID = n.SceneNoteTypeID
+        WHERE r.ProjectID = ProjectID AND CONCAT_WS(' ', n.NoteTitle, n.NoteText) LIKE v_Pattern
+    ) x
+    WHERE TRIM(SearchText) <> ''
+    ORDER BY x.SortOrder, x.Position, x.Title;
+END //
+
+-- The story bible's eight sections, in the order ExportRepository reads them.
+CREATE OR REPLACE PROCEDURE Export_StoryBible(IN ProjectId INT)
+BEGIN
+    CALL StoryBible_CharacterSummaries(ProjectId);
+    CALL StoryBible_ThreadSummaries(ProjectId);
+    CALL StoryBible_AssetSummaries(ProjectId);
+    CALL StoryBible_RelationshipSummaries(ProjectId);
+    CALL StoryBible_LocationSummaries(ProjectId);
+    CALL StoryBible_TimelineSummary(ProjectId);
+    CALL StoryBible_OpenQuestions(ProjectId);
+    CALL StoryBible_RevisionProgress(ProjectId);
+END //
+
+CREATE OR REPLACE PROCEDURE Export_NarrativeTimeline(IN ProjectId INT)
+BEGIN
+    CALL StoryBible_TimelineSummary(ProjectId);
+END //
+
+CREATE OR REPLACE PROCEDURE Export_SearchResults(IN ProjectId INT, IN Query VARCHAR(500))
+BEGIN
+    CALL StoryBible_Search(ProjectId, Query);
+END //
+
+-- The character, their relationships, appearances and knowledge, their custody of assets, and
+-- as brief items their attribute changes and custody, in story order.
+CREATE OR REPLACE PROCEDURE Export_CharacterReference(IN CharacterId INT)
+BEGIN
+    CALL Character_Get(CharacterId);
+    CALL Relationship_ListByCharacter(CharacterId);
+    SELECT a.* FROM SceneCharacterRows a WHERE a.CharacterID = CharacterId ORDER BY a.StoryIndex;
+    CALL CharacterKnowledge_ListByCharacter(CharacterId);
+
+    CREATE OR REPLACE TEMPORARY TABLE CharacterCustody AS
+    SELECT e.AssetCustodyEventID, e.StoryAssetID, e.SceneID, o.SceneLabel AS SceneTitle, e.AssetCustodyEventTypeID,
+           e.Description, CONCAT(sa.AssetName, ' (', r.RoleName, ')') AS CustodianNames, o.StoryIndex
+    FROM AssetCustodyEventCustodians cu
+    JOIN AssetCustodyEvents e ON e.AssetCustodyEventID = cu.AssetCustodyEventID
+    JOIN CustodyRoles r ON r.CustodyRoleID = cu.CustodyRoleID
+    JOIN StoryAssets sa ON sa.StoryAssetID = e.StoryAssetID AND sa.IsArchived = 0
+    JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+    WHERE cu.CharacterID = CharacterId;
+    SELECT c.* FROM CharacterCustody c ORDER BY c.StoryIndex, c.AssetCustodyEventID;
+
+    SELECT x.ItemType, x.Title, x.Status, x.Detail
+    FROM (
+        SELECT 1 AS SortOrder, 'Attribute changes' AS ItemType, CONCAT(t.TypeName, ': ', e.AttributeValue) AS Title,
+               COALESCE(o.SceneLabel, 'Before the story') AS Status, e.Description AS Detail, COALESCE(o.StoryIndex, 0) AS Position
+        FROM CharacterAttributeEvents e
+        JOIN CharacterAttributeTypes t ON t.CharacterAttributeTypeID = e.CharacterAttributeTypeID
+        LEFT JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+        WHERE e.CharacterID = CharacterId AND (e.SceneID IS NULL OR o.SceneID IS NOT NULL)
+        UNION ALL
+        SELECT 2, 'Custody', c.CustodianNames, t.TypeName, CONCAT_WS(': ', c.SceneTitle, c.Description), c.StoryIndex
+        FROM CharacterCustody c
+        JOIN AssetCustodyEventTypes t ON t.AssetCustodyEventTypeID = c.AssetCustodyEventTypeID
+    ) x
+    ORDER BY x.SortOrder, x.Position, x.Title;
+END //
+
+-- The header of a scene's briefs: where and when it happens and how far its writing has come.
+CREATE OR REPLACE PROCEDURE ExportBrief_SceneHeader(IN SceneId INT)
+BEGIN
+    SELECT r.BookTitle, r.ChapterNumber, r.SceneNumber, r.SceneTitle, r.PovCharacterName, r.LocationPath,
+           COALESCE(DATE_FORMAT(s.StartDateTime, '%Y-%m-%d %H:%i'), s.RelativeTimeText, 'Not set') AS TimeLabel,
+           r.RevisionStatusName, r.DraftStatus, r.Priority, r.IsBlocked, r.BlockedReason, r.Summary, s.ScenePurposeNotes,
+           s.SceneOutcomeNotes
+    FROM SceneSummaryRows r
+    JOIN Scenes s ON s.SceneID = r.SceneID
+    WHERE r.SceneID = SceneId;
+END //
+
+-- What a scene holds: its characters, purposes, thread and asset events, dependencies, open
+-- warnings, notes and checklist.
+CREATE OR REPLACE PROCEDURE Export_SceneBrief(IN SceneId INT)
+BEGIN
+    CALL ExportBrief_SceneHeader(SceneId);
+
+    SELECT x.ItemType, x.Title, x.Status, x.Detail
+    FROM (
+        SELECT 1 AS SortOrder, 'Characters' AS ItemType, a.CharacterName AS Title, a.RoleInSceneTypeName AS Status,
+               NULLIF(CONCAT_WS('; ', a.EmotionalState, a.PhysicalCondition, a.AppearanceNotes), '') AS Detail,
+               COALESCE(a.RoleSortOrder, 999) AS Position
+        FROM SceneCharacterRows a WHERE a.SceneID = SceneId
+        UNION ALL
+        SELECT 2, 'Purposes', t.PurposeName, NULL, NULL, t.SortOrder
+        FROM ScenePurposes p JOIN ScenePurposeTypes t ON t.ScenePurposeTypeID = p.ScenePurposeTypeID
+        WHERE p.SceneID = SceneId
+        UNION ALL
+        SELECT 3, 'Plot threads', pt.ThreadTitle, et.TypeName, CONCAT_WS(': ', e.EventTitle, e.EventDescription), e.ThreadEventID
+        FROM ThreadEvents e
+        JOIN PlotThreads pt ON pt.PlotThreadID = e.PlotThreadID AND pt.IsArchived = 0
+        JOIN ThreadEventTypes et ON et.ThreadEventTypeID = e.ThreadEventTypeID
+        WHERE e.SceneID = SceneId
+        UNION ALL
+        SELECT 4, 'Story assets', sa.AssetName, et.TypeName, CONCAT_WS(': ', e.EventTitle, e.EventDescription), e.AssetEventID
+        FROM AssetEvents e
+        JOIN StoryAssets sa ON sa.StoryAssetID = e.StoryAssetID AND sa.IsArchived = 0
+        JOIN AssetEventTypes et ON et.AssetEventTypeID = e.AssetEventTypeID
+        WHERE e.SceneID = SceneId
+        UNION ALL
+        SELECT 5, 'Dependencies', IF(d.TargetSceneID = SceneId, CONCAT('Needs ', d.SourceSceneLabel), CONCAT('Needed by ', d.TargetSceneLabel)),
+               d.TypeName, d.Description, d.SceneDependencyID
+        FROM SceneDependencyDetails d WHERE SceneId IN (d.SourceSceneID, d.TargetSceneID)
+        UNION ALL
+        SELECT 6, 'Warnings', wt.TypeName, sv.SeverityName, w.Message, sv.SortOrder
+        FROM ContinuityWarnings w
+        JOIN WarningTypes wt ON wt.WarningTypeID = w.WarningTypeID
+        JOIN WarningSeverities sv ON sv.WarningSeverityID = w.WarningSeverityID
+        WHERE w.SceneID = SceneId AND w.IsActive = 1 AND w.IsDismissed = 0 AND w.IsIntentional = 0
+        UNION ALL
+        SELECT 7, 'Notes', COALESCE(n.NoteTitle, nt.TypeName), IF(n.IsResolved, 'Resolved', nt.TypeName), n.NoteText, n.SceneNoteID - 1000000 * n.IsPinned
+        FROM SceneNotes n JOIN SceneNoteTypes nt ON nt.SceneNoteTypeID = n.SceneNoteTypeID
+        WHERE n.SceneID = SceneId
+        UNION ALL
+        SELECT 8, 'Checklist', i.ItemText, IF(i.IsCompleted, 'Done', 'Open'), NULL, COALESCE(i.SortOrder, i.SceneChecklistItemID)
+        FROM SceneChecklistItems i WHERE i.SceneID = SceneId
+    ) x
+    ORDER BY x.SortOrder, x.Position, x.Title;
+END //
+
+-- A brief for sitting down to write the scene: its workflow, the scenes before and after it, the
+-- open checklist, the unresolved notes (pinned first), who is in it and what is attached.
+CREATE OR REPLACE PROCEDURE Export_WriterSessionBrief(IN SceneId INT)
+BEGIN
+    CALL ExportBrief_SceneHeader(SceneId);
+
+    SELECT x.ItemType, x.Title, x.Status, x.Detail
+    FROM (
+        SELECT 1 AS SortOrder, 'Workflow' AS ItemType, 'Progress' AS Title, r.DraftStatus AS Status,
+               CONCAT_WS('; ', WorkflowProgress(r.ActualWordCount, r.EstimatedWordCount, r.ReadyFor, r.IsBlocked, r.BlockedReason),
+                         CONCAT('last worked on ', DATE_FORMAT(r.LastWorkedOn, '%Y-%m-%d'))) AS Detail, 0 AS Position
+        FROM SceneSummaryRows r WHERE r.SceneID = SceneId
+        UNION ALL
+        SELECT 2, IF(n.StoryIndex < o.StoryIndex, 'Previous scene', 'Next scene'), n.SceneLabel, NULL, s.Summary, n.StoryIndex
+        FROM SceneStoryOrder o
+        JOIN SceneStoryOrder n ON n.ProjectID = o.ProjectID AND n.StoryIndex IN (o.StoryIndex - 1, o.StoryIndex + 1)
+        JOIN Scenes s ON s.SceneID = n.SceneID
+        WHERE o.SceneID = SceneId
+        UNION ALL
+        SELECT 3, 'Open checklist', i.ItemText, NULL, NULL, COALESCE(i.SortOrder, i.SceneChecklistItemID)
+        FROM SceneChecklistItems i WHERE i.SceneID = SceneId AND i.IsCompleted = 0
+        UNION ALL
+        SELECT 4, 'Notes', COALESCE(n.NoteTitle, nt.TypeName), IF(n.IsPinned, 'Pinned', nt.TypeName), n.NoteText, n.SceneNoteID - 1000000 * n.IsPinned
+        FROM SceneNotes n JOIN SceneNoteTypes nt ON nt.SceneNoteTypeID = n.SceneNoteTypeID
+        WHERE n.SceneID = SceneId AND n.IsResolved = 0
+        UNION ALL
+        SELECT 5, 'Characters', a.CharacterName, a.RoleInSceneTypeName, a.EmotionalState, COALESCE(a.RoleSortOrder, 999)
+        FROM SceneCharacterRows a WHERE a.SceneID = SceneId
+        UNION ALL
+        SELECT 6, 'Attachments', a.Title, t.TypeName, COALESCE(a.ExternalUrl, a.FilePath), a.SceneAttachmentID
+        FROM SceneAttachments a JOIN SceneAttachmentTypes t ON t.SceneAttachmentTypeID = a.SceneAttachmentTypeID
+        WHERE a.SceneID = SceneId
+    ) x
+    ORDER BY x.SortOrder, x.Position, x.Title;
+END //
+
+-- The chapter with its goal, its scenes in order, and as brief items each scene's progress, the
+-- characters who appear and the open warnings.
+CREATE OR REPLACE PROCEDURE Export_ChapterBrief(IN ChapterId INT)
+BEGIN
+    SELECT b.BookTitle, CAST(c.ChapterNumber AS DOUBLE) AS ChapterNumber, c.ChapterTitle, rs.StatusName AS RevisionStatusName,
+           c.Summary, g.GoalSummary, g.EmotionalGoal, g.ReaderTakeaway, g.MustInclude, g.RisksOrConcerns
+    FROM Chapters c
+    JOIN Books b ON b.BookID = c.BookID
+    JOIN RevisionStatuses rs ON rs.RevisionStatusID = c.RevisionStatusID
+    LEFT JOIN ChapterGoals g ON g.ChapterID = c.ChapterID
+    WHERE c.ChapterID = ChapterId AND c.IsArchived = 0 AND b.IsArchived = 0;
+
+    CALL SceneSummary_List(NULL, ChapterId);
+
+    SELECT x.ItemType, x.Title, x.Status, x.Detail
+    FROM (
+        SELECT 1 AS SortOrder, 'Scene progress' AS ItemType, r.SceneLabel AS Title, r.DraftStatus AS Status,
+               WorkflowProgress(r.ActualWordCount, r.EstimatedWordCount, r.ReadyFor, r.IsBlocked, r.BlockedReason) AS Detail,
+               r.StoryIndex AS Position
+        FROM SceneSummaryRows r WHERE r.ChapterID = ChapterId
+        UNION ALL
+        SELECT 2, 'Characters', a.CharacterName, NULL, CONCAT(COUNT(*), ' scene(s)'), MIN(a.StoryIndex)
+        FROM SceneCharacterRows a JOIN Scenes s ON s.SceneID = a.SceneID
+        WHERE s.ChapterID = ChapterId
+        GROUP BY a.CharacterID, a.CharacterName
+        UNION ALL
+        SELECT 3, 'Warnings', wt.TypeName, sv.SeverityName, w.Message, r.StoryIndex
+        FROM SceneSummaryRows r
+        JOIN ContinuityWarnings w ON w.SceneID = r.SceneID AND w.IsActive = 1 AND w.IsDismissed = 0 AND w.IsIntentional = 0
+        JOIN WarningTypes wt ON wt.WarningTypeID = w.WarningTypeID
+        JOIN WarningSeverities sv ON sv.WarningSeverityID = w.WarningSeverityID
+        WHERE r.ChapterID = ChapterId
+    ) x
+    ORDER BY x.SortOrder, x.Position, x.Title;
+END //
+
+-- The project's research: its scenes' research notes and every scene attachment, in story order.
+CREATE OR REPLACE PROCEDURE Export_ResearchPack(IN ProjectId INT)
+BEGIN
+    SELECT x.BookTitle, x.ChapterNumber, x.SceneNumber, x.Topic, x.Title, x.Detail, x.Reference
+    FROM (
+        SELECT r.BookTitle, r.ChapterNumber, r.SceneNumber, r.StoryIndex, 1 AS SortOrder, 'Research note' AS Topic,
+               COALESCE(n.NoteTitle, 'Note') AS Title, n.NoteText AS Detail, NULL AS Reference, n.SceneNoteID AS Position
+        FROM SceneSummaryRows r
+        JOIN SceneNotes n ON n.SceneID = r.SceneID
+        JOIN SceneNoteTypes nt ON nt.SceneNoteTypeID = n.SceneNoteTypeID AND nt.TypeName = 'Research'
+        WHERE r.ProjectID = ProjectId
+        UNION ALL
+        SELECT r.BookTitle, r.ChapterNumber, r.SceneNumber, r.StoryIndex, 2, t.TypeName, a.Title, a.Notes,
+               COALESCE(a.ExternalUrl, a.FilePath), a.SceneAttachmentID
+        FROM SceneSummaryRows r
+        JOIN SceneAttachments a ON a.SceneID = r.SceneID
+        JOIN SceneAttachmentTypes t ON t.SceneAttachmentTypeID = a.SceneAttachmentTypeID
+        WHERE r.ProjectID = ProjectId
+    ) x
+    ORDER BY x.StoryIndex, x.SortOrder, x.Position;
+END //
+
+-- One item for each Phase 1 feature, passed once the project has rows of it.
+CREATE OR REPLACE PROCEDURE Acceptance_Phase1Checklist(IN ProjectID INT)
+BEGIN
+    SELECT x.Area, x.CheckName, x.ItemCount > 0 AS IsPassed, CONCAT(x.ItemCount, ' ', x.Unit) AS Detail
+    FROM (
+        SELECT 1 AS SortOrder, 'Structure' AS Area, 'Books' AS CheckName, 'active book(s)' AS Unit,
+               (SELECT COUNT(*) FROM Books b WHERE b.ProjectID = ProjectID AND b.IsArchived = 0) AS ItemCount
+        UNION ALL
+        SELECT 2, 'Structure', 'Chapters', 'active chapter(s)',
+               (SELECT COUNT(*) FROM Chapters c JOIN Books b ON b.BookID = c.BookID
+                WHERE b.ProjectID = ProjectID AND b.IsArchived = 0 AND c.IsArchived = 0)
+        UNION ALL
+        SELECT 3, 'Structure', 'Scenes', 'active scene(s)', (SELECT COUNT(*) FROM SceneStoryOrder o WHERE o.ProjectID = ProjectID)
+        UNION ALL
+        SELECT 4, 'Scene metrics', 'Metric values recorded', 'scene metric value(s)',
+               (SELECT COUNT(*) FROM SceneMetricValues v JOIN SceneStoryOrder o ON o.SceneID = v.SceneID
+                WHERE o.ProjectID = ProjectID AND v.Value IS NOT NULL)
+        UNION ALL
+        SELECT 5, 'Timeline', 'Timeline settings saved', 'saved setting(s)',
+               (SELECT COUNT(*) FROM ProjectTimelineSettings t WHERE t.ProjectID = ProjectID)
+        UNION ALL
+        SELECT 6, 'Story elements', 'Characters', 'active character(s)',
+               (SELECT COUNT(*) FROM Characters ch WHERE ch.ProjectID = ProjectID AND ch.IsArchived = 0)
+        UNION ALL
+        SELECT 7, 'Story elements', 'Locations', 'active location(s)',
+               (SELECT COUNT(*) FROM Locations l WHERE l.ProjectID = ProjectID AND l.IsArchived = 0)
+        UNION ALL
+        SELECT 8, 'Story elements', 'Plot lines', 'active plot line(s)',
+               (SELECT COUNT(*) FROM PlotLines l WHERE l.ProjectID = ProjectID AND l.IsArchived = 0)
+        UNION ALL
+        SELECT 9, 'Story elements', 'Story assets', 'active story asset(s)',
+               (SELECT COUNT(*) FROM StoryAssets sa WHERE sa.ProjectID = ProjectID AND sa.IsArchived = 0)
+        UNION ALL
+        SELECT 10, 'Continuity', 'Validation run', 'completed validation run(s)',
+               (SELECT COUNT(*) FROM ContinuityValidationRuns v WHERE v.ProjectID = ProjectID AND v.CompletedDate IS NOT NULL)
+    ) x
+    ORDER BY x.SortOrder;
+END //
+
 DELIMITER ;

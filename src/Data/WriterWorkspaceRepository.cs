@@ -42,7 +42,8 @@ public sealed class WriterWorkspaceRepository(ISqlConnectionFactory connectionFa
 	public async Task<int> SaveAttachmentAsync(SceneAttachment attachment){using var connection=connectionFactory.CreateConnection();return await connection.QuerySingleAsync<int>("dbo.SceneAttachment_Save",new{attachment.SceneAttachmentID,attachment.SceneID,attachment.SceneAttachmentTypeID,attachment.Title,attachment.FilePath,attachment.ExternalUrl,attachment.Notes},commandType:CommandType.StoredProcedure);}
 	public async Task DeleteAttachmentAsync(int sceneAttachmentId){using var connection=connectionFactory.CreateConnection();await connection.ExecuteAsync("dbo.SceneAttachment_Delete",new{SceneAttachmentID=sceneAttachmentId},commandType:CommandType.StoredProcedure);}
 	/// <summary>
-	/// Like the workflow read, this throws when the chapter has no goal row or more than one.
+	/// Like the workflow read, this throws unless the procedure returns exactly one row. ChapterGoal_Get
+	/// returns one for any chapter id, with empty fields when no goal is stored.
 	/// </summary>
 	public async Task<ChapterGoal> GetChapterGoalAsync(int chapterId){using var connection=connectionFactory.CreateConnection();return await connection.QuerySingleAsync<ChapterGoal>("dbo.ChapterGoal_Get",new{ChapterID=chapterId},commandType:CommandType.StoredProcedure);}
 	public async Task SaveChapterGoalAsync(ChapterGoal goal){using var connection=connectionFactory.CreateConnection();await connection.ExecuteAsync("dbo.ChapterGoal_Save",new{goal.ChapterID,goal.GoalSummary,goal.EmotionalGoal,goal.ReaderTakeaway,goal.MustInclude,goal.RisksOrConcerns},commandType:CommandType.StoredProcedure);}

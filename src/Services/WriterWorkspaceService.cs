@@ -103,7 +103,7 @@ public sealed class WriterWorkspaceService : IWriterWorkspaceService
             return null;
         }
 
-        // A chapter with no goal yet still gets a view model, with Goal left null.
+        // A chapter with no goal yet still gets a view model, with the Goal's fields left null.
         ChapterGoal? goal =
             await writerWorkspace.GetChapterGoalAsync(
                 chapterId);
