@@ -2122,16 +2122,20 @@ BEGIN
     DELETE d FROM AssetDependencies d WHERE d.AssetDependencyID = assetDependencyId;
 END //
 
--- Custody events in story order, each with its custodians and their roles in one line.
-CREATE OR REPLACE PROCEDURE AssetCustodyEvent_ListByAsset(IN storyAssetId INT)
-BEGIN
-    SELECT e.AssetCustodyEventID, e.StoryAssetID, e.SceneID, s.SceneTitle, e.AssetCustodyEventTypeID, e.Description,
-           (SELECT GROUP_CONCAT(CONCAT(COALESCE(ch.CharacterName, cu.CustodianName), ' (', r.RoleName, ')')
+-- A custody event's custodians and their roles in one line.
+CREATE OR REPLACE FUNCTION CustodianNames(AssetCustodyEventID INT) RETURNS TEXT READS SQL DATA
+    RETURN (SELECT GROUP_CONCAT(CONCAT(COALESCE(ch.CharacterName, cu.CustodianName), ' (', r.RoleName, ')')
                                 ORDER BY cu.AssetCustodyEventCustodianID SEPARATOR ', ')
             FROM AssetCustodyEventCustodians cu
             JOIN CustodyRoles r ON r.CustodyRoleID = cu.CustodyRoleID
             LEFT JOIN Characters ch ON ch.CharacterID = cu.CharacterID
-            WHERE cu.AssetCustodyEventID = e.AssetCustodyEventID) AS CustodianNames
+            WHERE cu.AssetCustodyEventID = AssetCustodyEventID) //
+
+-- Custody events in story order, each with its custodians and their roles in one line.
+CREATE OR REPLACE PROCEDURE AssetCustodyEvent_ListByAsset(IN storyAssetId INT)
+BEGIN
+    SELECT e.AssetCustodyEventID, e.StoryAssetID, e.SceneID, s.SceneTitle, e.AssetCustodyEventTypeID, e.Description,
+           CustodianNames(e.AssetCustodyEventID) AS CustodianNames
     FROM AssetCustodyEvents e
     JOIN Scenes s ON s.SceneID = e.SceneID AND s.IsArchived = 0
     JOIN Chapters c ON c.ChapterID = s.ChapterID AND c.IsArchived = 0
@@ -3282,6 +3286,401 @@ BEGIN
     CALL Dynamics_CollectIssues((SELECT ch.ProjectID FROM Characters ch WHERE ch.CharacterID = CharacterId));
     SELECT d.Category, d.Title, d.Detail, d.SceneID FROM DynamicsIssueRows d
     WHERE d.CharacterID = CharacterId AND d.Category = 'Knowledge jump' ORDER BY d.StoryIndex;
+END //
+
+-- ---------------------------------------------------------------------------------------------
+-- The scene editor: thread events, asset events and custody, where assets are placed; the
+-- scene's writing workflow, notes, checklist and attachments
+-- ---------------------------------------------------------------------------------------------
+
+-- The scene's events on live threads of live plot lines, in plot line order.
+CREATE OR REPLACE PROCEDURE ThreadEvent_ListByScene(IN SceneID INT)
+BEGIN
+    SELECT te.ThreadEventID, te.PlotThreadID, pt.ThreadTitle, te.SceneID, te.ThreadEventTypeID AS EventTypeID, te.EventTitle,
+           te.EventDescription
+    FROM ThreadEvents te
+    JOIN PlotThreads pt ON pt.PlotThreadID = te.PlotThreadID AND pt.IsArchived = 0
+    JOIN PlotLines pl ON pl.PlotLineID = pt.PlotLineID AND pl.IsArchived = 0
+    WHERE te.SceneID = SceneID
+    ORDER BY pl.SortOrder, pt.ThreadTitle, te.ThreadEventID;
+END //
+
+CREATE OR REPLACE PROCEDURE ThreadEvent_Save(
+    IN ThreadEventID INT,
+    IN PlotThreadID INT,
+    IN SceneID INT,
+    IN EventTypeID INT,
+    IN EventTitle VARCHAR(200),
+    IN EventDescription TEXT)
+BEGIN
+    DECLARE v_ThreadEventID INT DEFAULT ThreadEventID;
+
+    IF v_ThreadEventID = 0 THEN
+        INSERT INTO ThreadEvents (PlotThreadID, SceneID, ThreadEventTypeID, EventTitle, EventDescription)
+        VALUES (PlotThreadID, SceneID, EventTypeID, EventTitle, EventDescription);
+        SET v_ThreadEventID = LAST_INSERT_ID();
+    ELSE
+        UPDATE ThreadEvents te
+        SET te.PlotThreadID = PlotThreadID, te.SceneID = SceneID, te.ThreadEventTypeID = EventTypeID,
+            te.EventTitle = EventTitle, te.EventDescription = EventDescription
+        WHERE te.ThreadEventID = v_ThreadEventID;
+    END IF;
+
+    SELECT v_ThreadEventID;
+END //
+
+CREATE OR REPLACE PROCEDURE ThreadEvent_Delete(IN ThreadEventID INT)
+BEGIN
+    DELETE te FROM ThreadEvents te WHERE te.ThreadEventID = ThreadEventID;
+END //
+
+-- The scene's events of live assets, with the state they move from and to.
+CREATE OR REPLACE PROCEDURE AssetEvent_ListByScene(IN sceneId INT)
+BEGIN
+    SELECT e.AssetEventID, e.StoryAssetID, a.AssetName, e.SceneID, s.SceneTitle, e.AssetEventTypeID, e.FromStateID,
+           fs.StateName AS FromStateName, e.ToStateID, ts.StateName AS ToStateName, e.EventTitle, e.EventDescription
+    FROM AssetEvents e
+    JOIN StoryAssets a ON a.StoryAssetID = e.StoryAssetID AND a.IsArchived = 0
+    JOIN Scenes s ON s.SceneID = e.SceneID
+    LEFT JOIN AssetStates fs ON fs.AssetStateID = e.FromStateID
+    LEFT JOIN AssetStates ts ON ts.AssetStateID = e.ToStateID
+    WHERE e.SceneID = sceneId
+    ORDER BY a.AssetName, e.AssetEventID;
+END //
+
+CREATE OR REPLACE PROCEDURE AssetEvent_Save(
+    IN assetEventId INT,
+    IN storyAssetId INT,
+    IN sceneId INT,
+    IN assetEventTypeId INT,
+    IN fromStateId INT,
+    IN toStateId INT,
+    IN eventTitle VARCHAR(200),
+    IN eventDescription TEXT)
+BEGIN
+    DECLARE v_AssetEventID INT DEFAULT assetEventId;
+
+    IF v_AssetEventID = 0 THEN
+        INSERT INTO AssetEvents (StoryAssetID, SceneID, AssetEventTypeID, FromStateID, ToStateID, EventTitle, EventDescription)
+        VALUES (storyAssetId, sceneId, assetEventTypeId, fromStateId, toStateId, eventTitle, eventDescription);
+        SET v_AssetEventID = LAST_INSERT_ID();
+    ELSE
+        UPDATE AssetEvents e
+        SET e.StoryAssetID = storyAssetId, e.SceneID = sceneId, e.AssetEventTypeID = assetEventTypeId,
+            e.FromStateID = fromStateId, e.ToStateID = toStateId, e.EventTitle = eventTitle, e.EventDescription = eventDescription
+        WHERE e.AssetEventID = v_AssetEventID;
+    END IF;
+
+    SELECT v_AssetEventID;
+END //
+
+CREATE OR REPLACE PROCEDURE AssetEvent_Delete(IN assetEventId INT)
+BEGIN
+    DELETE e FROM AssetEvents e WHERE e.AssetEventID = assetEventId;
+END //
+
+-- The dependencies that block the asset at the scene: the asset depends on a source asset whose
+-- state at the scene (its latest state change up to the scene in story order, else its own
+-- current state) is the dependency's blocked state. toStateId is not needed for that.
+CREATE OR REPLACE PROCEDURE AssetDependency_CheckForEvent(IN storyAssetId INT, IN sceneId INT, IN toStateId INT)
+BEGIN
+    DECLARE v_StoryIndex INT DEFAULT (SELECT o.StoryIndex FROM SceneStoryOrder o WHERE o.SceneID = sceneId);
+
+    SELECT d.AssetDependencyID,
+           CONCAT(tgt.AssetName, ' depends on ', src.AssetName, ' (', t.TypeName, '), which is ', st.StateName, ' at this scene.') AS Message
+    FROM AssetDependencies d
+    JOIN StoryAssets tgt ON tgt.StoryAssetID = d.TargetAssetID
+    JOIN StoryAssets src ON src.StoryAssetID = d.SourceAssetID AND src.IsArchived = 0
+    JOIN AssetDependencyTypes t ON t.AssetDependencyTypeID = d.AssetDependencyTypeID
+    JOIN AssetStates st ON st.AssetStateID = d.TargetBlockedStateID
+    WHERE d.TargetAssetID = storyAssetId
+      AND d.TargetBlockedStateID = COALESCE(
+          (SELECT e.ToStateID
+           FROM AssetEvents e
+           JOIN SceneStoryOrder o ON o.SceneID = e.SceneID
+           WHERE e.StoryAssetID = d.SourceAssetID AND e.ToStateID IS NOT NULL AND o.StoryIndex <= v_StoryIndex
+           ORDER BY o.StoryIndex DESC, e.AssetEventID DESC
+           LIMIT 1),
+          src.CurrentStateID)
+    ORDER BY d.AssetDependencyID;
+END //
+
+-- The scene's custody events of live assets, with their custodians.
+CREATE OR REPLACE PROCEDURE AssetCustodyEvent_ListByScene(IN sceneId INT)
+BEGIN
+    SELECT e.AssetCustodyEventID, e.StoryAssetID, a.AssetName, e.SceneID, e.AssetCustodyEventTypeID, t.TypeName AS EventTypeName,
+           e.Description,
+           CustodianNames(e.AssetCustodyEventID) AS CustodianNames
+    FROM AssetCustodyEvents e
+    JOIN StoryAssets a ON a.StoryAssetID = e.StoryAssetID AND a.IsArchived = 0
+    JOIN AssetCustodyEventTypes t ON t.AssetCustodyEventTypeID = e.AssetCustodyEventTypeID
+    WHERE e.SceneID = sceneId
+    ORDER BY a.AssetName, e.AssetCustodyEventID;
+END //
+
+-- Saves the event, then writes its custodians afresh: one row for each character id in the
+-- comma-separated custodianCharacterIds and one for each name in the comma-separated
+-- custodianNames, all in the one custody role.
+CREATE OR REPLACE PROCEDURE AssetCustodyEvent_Save(
+    IN assetCustodyEventId INT,
+    IN storyAssetId INT,
+    IN sceneId INT,
+    IN assetCustodyEventTypeId INT,
+    IN description TEXT,
+    IN custodianNames TEXT,
+    IN custodianCharacterIds TEXT,
+    IN custodyRoleId INT)
+BEGIN
+    DECLARE v_AssetCustodyEventID INT DEFAULT assetCustodyEventId;
+    DECLARE v_Rest TEXT DEFAULT COALESCE(custodianNames, '');
+    DECLARE v_Name VARCHAR(200);
+
+    IF v_AssetCustodyEventID = 0 THEN
+        INSERT INTO AssetCustodyEvents (StoryAssetID, SceneID, AssetCustodyEventTypeID, Description)
+        VALUES (storyAssetId, sceneId, assetCustodyEventTypeId, description);
+        SET v_AssetCustodyEventID = LAST_INSERT_ID();
+    ELSE
+        UPDATE AssetCustodyEvents e
+        SET e.StoryAssetID = storyAssetId, e.SceneID = sceneId, e.AssetCustodyEventTypeID = assetCustodyEventTypeId,
+            e.Description = description
+        WHERE e.AssetCustodyEventID = v_AssetCustodyEventID;
+        DELETE cu FROM AssetCustodyEventCustodians cu WHERE cu.AssetCustodyEventID = v_AssetCustodyEventID;
+    END IF;
+
+    INSERT INTO AssetCustodyEventCustodians (AssetCustodyEventID, CharacterID, CustodyRoleID)
+    SELECT v_AssetCustodyEventID, ch.CharacterID, custodyRoleId
+    FROM Characters ch
+    WHERE FIND_IN_SET(ch.CharacterID, custodianCharacterIds) > 0
+    ORDER BY ch.CharacterName;
+
+    WHILE v_Rest <> '' DO
+        SET v_Name = TRIM(SUBSTRING_INDEX(v_Rest, ',', 1));
+        SET v_Rest = IF(LOCATE(',', v_Rest) > 0, SUBSTRING(v_Rest, LOCATE(',', v_Rest) + 1), '');
+        IF v_Name <> '' THEN
+            INSERT INTO AssetCustodyEventCustodians (AssetCustodyEventID, CustodianName, CustodyRoleID)
+            VALUES (v_AssetCustodyEventID, v_Name, custodyRoleId);
+        END IF;
+    END WHILE;
+
+    SELECT v_AssetCustodyEventID;
+END //
+
+-- The custodians go with the event.
+CREATE OR REPLACE PROCEDURE AssetCustodyEvent_Delete(IN assetCustodyEventId INT)
+BEGIN
+    DELETE e FROM AssetCustodyEvents e WHERE e.AssetCustodyEventID = assetCustodyEventId;
+END //
+
+-- Where live assets are placed in the scene.
+CREATE OR REPLACE PROCEDURE SceneAssetLocation_ListByScene(IN SceneID INT)
+BEGIN
+    SELECT sal.SceneAssetLocationID, sal.SceneID, s.SceneTitle, sal.StoryAssetID, a.AssetName, sal.LocationID, l.LocationName,
+           sal.Description
+    FROM SceneAssetLocations sal
+    JOIN StoryAssets a ON a.StoryAssetID = sal.StoryAssetID AND a.IsArchived = 0
+    JOIN Scenes s ON s.SceneID = sal.SceneID
+    JOIN Locations l ON l.LocationID = sal.LocationID
+    WHERE sal.SceneID = SceneID
+    ORDER BY a.AssetName, sal.SceneAssetLocationID;
+END //
+
+-- With UpdateCurrentLocation set, the asset's current location becomes the placement's location.
+CREATE OR REPLACE PROCEDURE SceneAssetLocation_Save(
+    IN SceneAssetLocationID INT,
+    IN SceneID INT,
+    IN StoryAssetID INT,
+    IN LocationID INT,
+    IN Description TEXT,
+    IN UpdateCurrentLocation TINYINT(1))
+BEGIN
+    DECLARE v_SceneAssetLocationID INT DEFAULT SceneAssetLocationID;
+
+    IF v_SceneAssetLocationID = 0 THEN
+        INSERT INTO SceneAssetLocations (SceneID, StoryAssetID, LocationID, Description)
+        VALUES (SceneID, StoryAssetID, LocationID, Description);
+        SET v_SceneAssetLocationID = LAST_INSERT_ID();
+    ELSE
+        UPDATE SceneAssetLocations sal
+        SET sal.SceneID = SceneID, sal.StoryAssetID = StoryAssetID, sal.LocationID = LocationID, sal.Description = Description
+        WHERE sal.SceneAssetLocationID = v_SceneAssetLocationID;
+    END IF;
+
+    IF UpdateCurrentLocation = 1 THEN
+        UPDATE StoryAssets a SET a.CurrentLocationID = LocationID WHERE a.StoryAssetID = StoryAssetID;
+    END IF;
+
+    SELECT v_SceneAssetLocationID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneAssetLocation_Delete(IN SceneAssetLocationID INT)
+BEGIN
+    DELETE sal FROM SceneAssetLocations sal WHERE sal.SceneAssetLocationID = SceneAssetLocationID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneNoteType_List()
+BEGIN
+    SELECT t.SceneNoteTypeID, t.TypeName FROM SceneNoteTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneAttachmentType_List()
+BEGIN
+    SELECT t.SceneAttachmentTypeID, t.TypeName FROM SceneAttachmentTypes t WHERE t.IsActive = 1 ORDER BY t.SortOrder;
+END //
+
+-- One row for any scene: its stored workflow, or the defaults of a scene not yet worked on.
+CREATE OR REPLACE PROCEDURE SceneWorkflow_Get(IN SceneID INT)
+BEGIN
+    SELECT SceneID AS SceneID, COALESCE(w.DraftStatus, 'Planned') AS DraftStatus, w.EstimatedWordCount, w.ActualWordCount,
+           w.DraftedDate, w.LastWorkedOn, COALESCE(w.ReadyForDraft, 0) AS ReadyForDraft,
+           COALESCE(w.ReadyForRevision, 0) AS ReadyForRevision, COALESCE(w.ReadyForPolish, 0) AS ReadyForPolish,
+           COALESCE(w.IsBlocked, 0) AS IsBlocked, w.BlockedReason, w.Priority
+    FROM (SELECT 1 AS One) d
+    LEFT JOIN SceneWorkflows w ON w.SceneID = SceneID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneWorkflow_Save(
+    IN SceneID INT,
+    IN DraftStatus VARCHAR(30),
+    IN EstimatedWordCount INT,
+    IN ActualWordCount INT,
+    IN DraftedDate DATE,
+    IN LastWorkedOn DATETIME,
+    IN ReadyForDraft TINYINT(1),
+    IN ReadyForRevision TINYINT(1),
+    IN ReadyForPolish TINYINT(1),
+    IN IsBlocked TINYINT(1),
+    IN BlockedReason VARCHAR(500),
+    IN Priority INT)
+BEGIN
+    INSERT INTO SceneWorkflows (SceneID, DraftStatus, EstimatedWordCount, ActualWordCount, DraftedDate, LastWorkedOn, ReadyForDraft,
+                                ReadyForRevision, ReadyForPolish, IsBlocked, BlockedReason, Priority, UpdatedDate)
+    VALUES (SceneID, COALESCE(DraftStatus, 'Planned'), EstimatedWordCount, ActualWordCount, DraftedDate, LastWorkedOn, ReadyForDraft,
+            ReadyForRevision, ReadyForPolish, IsBlocked, BlockedReason, Priority, UTC_TIMESTAMP(6))
+    ON DUPLICATE KEY UPDATE
+        DraftStatus = VALUES(DraftStatus), EstimatedWordCount = VALUES(EstimatedWordCount), ActualWordCount = VALUES(ActualWordCount),
+        DraftedDate = VALUES(DraftedDate), LastWorkedOn = VALUES(LastWorkedOn), ReadyForDraft = VALUES(ReadyForDraft),
+        ReadyForRevision = VALUES(ReadyForRevision), ReadyForPolish = VALUES(ReadyForPolish), IsBlocked = VALUES(IsBlocked),
+        BlockedReason = VALUES(BlockedReason), Priority = VALUES(Priority), UpdatedDate = VALUES(UpdatedDate);
+END //
+
+-- Pinned notes first, then in their order.
+CREATE OR REPLACE PROCEDURE SceneNote_ListByScene(IN SceneID INT)
+BEGIN
+    SELECT n.SceneNoteID, n.SceneID, n.SceneNoteTypeID, n.NoteTitle, n.NoteText, n.SortOrder, n.IsPinned, n.IsResolved
+    FROM SceneNotes n
+    WHERE n.SceneID = SceneID
+    ORDER BY n.IsPinned DESC, n.SortOrder, n.SceneNoteID;
+END //
+
+-- A new note without a sort order goes after the scene's last note; an update without one keeps
+-- its place.
+CREATE OR REPLACE PROCEDURE SceneNote_Save(
+    IN SceneNoteID INT,
+    IN SceneID INT,
+    IN SceneNoteTypeID INT,
+    IN NoteTitle VARCHAR(200),
+    IN NoteText TEXT,
+    IN SortOrder INT,
+    IN IsPinned TINYINT(1),
+    IN IsResolved TINYINT(1))
+BEGIN
+    DECLARE v_SceneNoteID INT DEFAULT SceneNoteID;
+
+    IF v_SceneNoteID = 0 THEN
+        INSERT INTO SceneNotes (SceneID, SceneNoteTypeID, NoteTitle, NoteText, SortOrder, IsPinned, IsResolved)
+        VALUES (SceneID, SceneNoteTypeID, NoteTitle, NoteText,
+                COALESCE(SortOrder, (SELECT COALESCE(MAX(n.SortOrder), 0) + 1 FROM SceneNotes n WHERE n.SceneID = SceneID)),
+                IsPinned, IsResolved);
+        SET v_SceneNoteID = LAST_INSERT_ID();
+    ELSE
+        UPDATE SceneNotes n
+        SET n.SceneNoteTypeID = SceneNoteTypeID, n.NoteTitle = NoteTitle, n.NoteText = NoteText,
+            n.SortOrder = COALESCE(SortOrder, n.SortOrder), n.IsPinned = IsPinned, n.IsResolved = IsResolved,
+            n.UpdatedDate = UTC_TIMESTAMP(6)
+        WHERE n.SceneNoteID = v_SceneNoteID;
+    END IF;
+
+    SELECT v_SceneNoteID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneNote_Delete(IN SceneNoteID INT)
+BEGIN
+    DELETE n FROM SceneNotes n WHERE n.SceneNoteID = SceneNoteID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneChecklist_ListByScene(IN SceneID INT)
+BEGIN
+    SELECT i.SceneChecklistItemID, i.SceneID, i.ItemText, i.IsCompleted, i.SortOrder
+    FROM SceneChecklistItems i
+    WHERE i.SceneID = SceneID
+    ORDER BY i.SortOrder, i.SceneChecklistItemID;
+END //
+
+-- A new item without a sort order goes last; an update without one keeps its place.
+CREATE OR REPLACE PROCEDURE SceneChecklist_Save(
+    IN SceneChecklistItemID INT,
+    IN SceneID INT,
+    IN ItemText VARCHAR(500),
+    IN IsCompleted TINYINT(1),
+    IN SortOrder INT)
+BEGIN
+    DECLARE v_SceneChecklistItemID INT DEFAULT SceneChecklistItemID;
+
+    IF v_SceneChecklistItemID = 0 THEN
+        INSERT INTO SceneChecklistItems (SceneID, ItemText, IsCompleted, SortOrder)
+        VALUES (SceneID, ItemText, IsCompleted,
+                COALESCE(SortOrder, (SELECT COALESCE(MAX(i.SortOrder), 0) + 1 FROM SceneChecklistItems i WHERE i.SceneID = SceneID)));
+        SET v_SceneChecklistItemID = LAST_INSERT_ID();
+    ELSE
+        UPDATE SceneChecklistItems i
+        SET i.ItemText = ItemText, i.IsCompleted = IsCompleted, i.SortOrder = COALESCE(SortOrder, i.SortOrder)
+        WHERE i.SceneChecklistItemID = v_SceneChecklistItemID;
+    END IF;
+
+    SELECT v_SceneChecklistItemID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneChecklist_Delete(IN SceneChecklistItemID INT)
+BEGIN
+    DELETE i FROM SceneChecklistItems i WHERE i.SceneChecklistItemID = SceneChecklistItemID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneAttachment_ListByScene(IN SceneID INT)
+BEGIN
+    SELECT a.SceneAttachmentID, a.SceneID, a.SceneAttachmentTypeID, a.Title, a.FilePath, a.ExternalUrl, a.Notes
+    FROM SceneAttachments a
+    WHERE a.SceneID = SceneID
+    ORDER BY a.CreatedDate, a.SceneAttachmentID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneAttachment_Save(
+    IN SceneAttachmentID INT,
+    IN SceneID INT,
+    IN SceneAttachmentTypeID INT,
+    IN Title VARCHAR(200),
+    IN FilePath VARCHAR(500),
+    IN ExternalUrl VARCHAR(1000),
+    IN Notes TEXT)
+BEGIN
+    DECLARE v_SceneAttachmentID INT DEFAULT SceneAttachmentID;
+
+    IF v_SceneAttachmentID = 0 THEN
+        INSERT INTO SceneAttachments (SceneID, SceneAttachmentTypeID, Title, FilePath, ExternalUrl, Notes)
+        VALUES (SceneID, SceneAttachmentTypeID, Title, FilePath, ExternalUrl, Notes);
+        SET v_SceneAttachmentID = LAST_INSERT_ID();
+    ELSE
+        UPDATE SceneAttachments a
+        SET a.SceneAttachmentTypeID = SceneAttachmentTypeID, a.Title = Title, a.FilePath = FilePath, a.ExternalUrl = ExternalUrl,
+            a.Notes = Notes
+        WHERE a.SceneAttachmentID = v_SceneAttachmentID;
+    END IF;
+
+    SELECT v_SceneAttachmentID;
+END //
+
+CREATE OR REPLACE PROCEDURE SceneAttachment_Delete(IN SceneAttachmentID INT)
+BEGIN
+    DELETE a FROM SceneAttachments a WHERE a.SceneAttachmentID = SceneAttachmentID;
 END //
 
 DELIMITER ;

@@ -4,6 +4,7 @@ public sealed class CharacterKnowledgeItem
 {
     public int CharacterKnowledgeID { get; set; }
     public int CharacterID { get; set; }
+    public string? CharacterName { get; set; }
     public int? StoryAssetID { get; set; }
     public int? PlotThreadID { get; set; }
     public int SceneID { get; set; }

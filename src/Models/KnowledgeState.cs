@@ -2,4 +2,6 @@ namespace PlotLine.Models;
 
 public sealed class KnowledgeState
 {
+    public int KnowledgeStateID { get; set; }
+    public string StateName { get; set; } = string.Empty;
 }

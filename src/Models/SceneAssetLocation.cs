@@ -8,5 +8,6 @@ public sealed class SceneAssetLocation
     public int StoryAssetID { get; set; }
     public string? AssetName { get; set; }
     public int LocationID { get; set; }
+    public string? LocationName { get; set; }
     public string? Description { get; set; }
 }

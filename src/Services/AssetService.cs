@@ -144,7 +144,7 @@ namespace PlotLine.Services
             if (assetId == 0)
             {
                 // Creating an asset needs both a project and a name that is not blank.
-                if (model.ReturnProjectID == null || string.IsNullOrWhiteSpace(model.NewAssetName))
+                if ((model.ProjectID ?? model.ReturnProjectID) is not int projectId || string.IsNullOrWhiteSpace(model.NewAssetName))
                     throw new InvalidOperationException("Choose an asset or enter a new asset name.");
 
                 // The new asset starts in the event's FromStateID, or else "Unknown", or else no
@@ -152,7 +152,7 @@ namespace PlotLine.Services
                 // First() throws if there are no kinds.
                 assetId = await assets.SaveAssetAsync(new StoryAsset
                 {
-                    ProjectID = model.ReturnProjectID.Value,
+                    ProjectID = projectId,
                     AssetName = model.NewAssetName.Trim(),
                     AssetKindID = model.NewAssetKindID ?? lookupData.AssetKinds.FirstOrDefault(x => x.KindName == "Other")?.AssetKindID ?? lookupData.AssetKinds.First().AssetKindID,
                     Importance = 5,

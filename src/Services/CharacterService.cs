@@ -139,12 +139,12 @@ public sealed class CharacterService(
         int characterId = model.CharacterID ?? 0;
         if (characterId == 0)
         {
-            if (model.ReturnProjectID == null || string.IsNullOrWhiteSpace(model.NewCharacterName))
+            if ((model.ProjectID ?? model.ReturnProjectID) is not int projectId || string.IsNullOrWhiteSpace(model.NewCharacterName))
                 throw new InvalidOperationException("Choose a character or enter a new character name.");
 
             characterId = await characters.SaveCharacterAsync(new Character
             {
-                ProjectID = model.ReturnProjectID.Value,
+                ProjectID = projectId,
                 CharacterName = model.NewCharacterName.Trim()
             });
         }

@@ -41,8 +41,8 @@ public sealed class SceneService(
     }
 
     /// <summary>
-    /// Fills the scene form, its dependencies, warnings and move form. The thread, asset,
-    /// character and writer sections keep their empty defaults.
+    /// Fills the scene form, its dependencies, warnings and move form, and the sections for what
+    /// happens in the scene (threads, assets, places, characters) and for the writing of it.
     /// </summary>
     public async Task<SceneEditViewModel?> GetEditAsync(int sceneId)
     {
@@ -100,6 +100,9 @@ public sealed class SceneService(
             .ToList();
         model.MoveRequest = new SceneMoveRequestViewModel { SceneID = sceneId, TargetChapterID = scene.ChapterID };
         model.Warnings = await continuity.ListSceneWarningsAsync(sceneId);
+        await LoadStoryAsync(model, scene);
+        await LoadCharactersAsync(model);
+        await LoadWritingAsync(model);
         return model;
     }
 
@@ -217,6 +220,108 @@ public sealed class SceneService(
             .Select(x => new SelectListItem(new string(' ', x.Depth * 2) + x.LocationName, x.LocationID.ToString())).ToList();
         return true;
     }
+
+    /// <summary>
+    /// The scene's thread events, asset events, custody changes and asset placements, with the
+    /// options of their forms and the messages about the assets' dependencies and places.
+    /// </summary>
+    private async Task LoadStoryAsync(SceneEditViewModel model, Scene scene)
+    {
+        var projectId = model.Project.ProjectID;
+        var plotLookups = await plots.GetLookupsAsync();
+        model.ThreadEvents = await plots.ListThreadEventsBySceneAsync(scene.SceneID);
+        model.PlotLineOptions = ChapterService.ToSelectList(await plots.ListPlotLinesAsync(projectId), x => x.PlotLineID, x => x.PlotLineName);
+        model.PlotThreadOptions = ChapterService.ToSelectList(await plots.ListPlotThreadsByProjectAsync(projectId), x => x.PlotThreadID, x => x.ThreadTitle);
+        model.ThreadTypeOptions = ChapterService.ToSelectList(plotLookups.ThreadTypes, x => x.ThreadTypeID, x => x.TypeName);
+        model.ThreadEventTypeOptions = ChapterService.ToSelectList(plotLookups.ThreadEventTypes, x => x.ThreadEventTypeID, x => x.TypeName);
+
+        var assetLookups = await assets.GetLookupsAsync();
+        model.AssetEvents = await assets.ListEventsBySceneAsync(scene.SceneID);
+        model.AssetCustodyEvents = await assets.ListCustodyBySceneAsync(scene.SceneID);
+        model.AssetOptions = ChapterService.ToSelectList(await assets.ListAssetsAsync(projectId), x => x.StoryAssetID, x => x.AssetName);
+        model.AssetKindOptions = ChapterService.ToSelectList(assetLookups.AssetKinds, x => x.AssetKindID, x => x.KindName);
+        model.AssetStateOptions = ChapterService.ToSelectList(assetLookups.AssetStates, x => x.AssetStateID, x => x.StateName);
+        model.AssetEventTypeOptions = ChapterService.ToSelectList(assetLookups.AssetEventTypes, x => x.AssetEventTypeID, x => x.TypeName);
+        model.AssetCustodyEventTypeOptions = ChapterService.ToSelectList(assetLookups.AssetCustodyEventTypes, x => x.AssetCustodyEventTypeID, x => x.TypeName);
+        model.CustodyRoleOptions = ChapterService.ToSelectList(assetLookups.CustodyRoles, x => x.CustodyRoleID, x => x.RoleName);
+        var messages = new List<string>();
+        foreach (var assetEvent in model.AssetEvents)
+        {
+            messages.AddRange((await assets.CheckDependencyIssuesAsync(assetEvent.StoryAssetID, scene.SceneID, assetEvent.ToStateID)).Select(x => x.Message));
+        }
+
+        model.AssetDependencyMessages = messages.Distinct().ToList();
+
+        model.SceneAssetLocations = await locations.ListSceneAssetLocationsAsync(scene.SceneID);
+        model.LocationConsistencyMessages = await LocationMessagesAsync(model.SceneAssetLocations, projectId, scene.PrimaryLocationID);
+    }
+
+    /// <summary>
+    /// A placement disagrees with the scene when its location is not the scene's primary location,
+    /// not inside it and not related to it; a scene without a primary location has no such
+    /// messages.
+    /// </summary>
+    private async Task<IReadOnlyList<string>> LocationMessagesAsync(IReadOnlyList<SceneAssetLocation> placements, int projectId, int? primaryLocationId)
+    {
+        if (primaryLocationId is not int primaryId || placements.Count == 0)
+        {
+            return Array.Empty<string>();
+        }
+
+        var projectLocations = (await locations.ListByProjectAsync(projectId)).ToDictionary(x => x.LocationID);
+        var related = (await locations.ListRelationshipsByLocationAsync(primaryId)).SelectMany(x => new[] { x.FromLocationID, x.ToLocationID }).ToHashSet();
+        bool IsInside(int? locationId) => locationId is int id && (id == primaryId || (projectLocations.TryGetValue(id, out var location) && IsInside(location.ParentLocationID)));
+        var primaryName = projectLocations.TryGetValue(primaryId, out var primary) ? primary.LocationName : "the scene's location";
+        return placements.Where(x => !IsInside(x.LocationID) && !related.Contains(x.LocationID))
+            .Select(x => $"{x.AssetName} is placed at {x.LocationName}, which is not {primaryName}, inside it or related to it.")
+            .ToList();
+    }
+
+    /// <summary>
+    /// The scene's characters, the attribute changes recorded for them here, what they learn and
+    /// how their relationships change, with the options of those forms.
+    /// </summary>
+    private async Task LoadCharactersAsync(SceneEditViewModel model)
+    {
+        var projectId = model.Project.ProjectID;
+        var lookups = await characters.GetLookupsAsync();
+        model.SceneCharacters = await characters.ListSceneCharactersAsync(model.SceneID);
+        var attributeEvents = new List<CharacterAttributeEvent>();
+        foreach (var sceneCharacter in model.SceneCharacters)
+        {
+            attributeEvents.AddRange((await characters.ListAttributeEventsByCharacterAsync(sceneCharacter.CharacterID)).Where(x => x.SceneID == model.SceneID));
+        }
+
+        model.CharacterAttributeEvents = attributeEvents;
+        model.CharacterKnowledge = await characters.ListKnowledgeBySceneAsync(model.SceneID);
+        model.RelationshipEvents = await characters.ListRelationshipEventsBySceneAsync(model.SceneID);
+        model.CharacterOptions = ChapterService.ToSelectList(await characters.ListCharactersAsync(projectId), x => x.CharacterID, x => x.CharacterName);
+        model.CharacterRoleOptions = ChapterService.ToSelectList(lookups.RoleTypes, x => x.CharacterRoleInSceneTypeID, x => x.TypeName);
+        model.PresenceTypeOptions = ChapterService.ToSelectList(lookups.PresenceTypes, x => x.PresenceTypeID, x => x.TypeName);
+        model.CharacterAttributeTypeOptions = ChapterService.ToSelectList(lookups.AttributeTypes, x => x.CharacterAttributeTypeID, x => x.TypeName);
+        model.KnowledgeStateOptions = ChapterService.ToSelectList(lookups.KnowledgeStates, x => x.KnowledgeStateID, x => x.StateName);
+        model.RelationshipOptions = ChapterService.ToSelectList(await characters.ListRelationshipsByProjectAsync(projectId), x => x.CharacterRelationshipID, x => $"{x.CharacterAName} and {x.CharacterBName} ({x.RelationshipTypeName})");
+        model.RelationshipTypeOptions = ChapterService.ToSelectList(lookups.RelationshipTypes, x => x.RelationshipTypeID, x => x.TypeName);
+        model.RelationshipStateOptions = ChapterService.ToSelectList(lookups.RelationshipStates, x => x.RelationshipStateID, x => x.StateName);
+    }
+
+    /// <summary>
+    /// The scene's workflow, notes, checklist and attachments. The draft statuses run from planned
+    /// to final; a stored status outside the list is offered too, so the form keeps it.
+    /// </summary>
+    private async Task LoadWritingAsync(SceneEditViewModel model)
+    {
+        model.Workflow = await writerWorkspace.GetWorkflowAsync(model.SceneID);
+        model.Notes = await writerWorkspace.ListNotesAsync(model.SceneID);
+        model.ChecklistItems = await writerWorkspace.ListChecklistItemsAsync(model.SceneID);
+        model.Attachments = await writerWorkspace.ListAttachmentsAsync(model.SceneID);
+        model.SceneNoteTypeOptions = ChapterService.ToSelectList(await writerWorkspace.ListNoteTypesAsync(), x => x.SceneNoteTypeID, x => x.TypeName);
+        model.SceneAttachmentTypeOptions = ChapterService.ToSelectList(await writerWorkspace.ListAttachmentTypesAsync(), x => x.SceneAttachmentTypeID, x => x.TypeName);
+        model.DraftStatusOptions = DraftStatuses.Append(model.Workflow.DraftStatus).Distinct()
+            .Select(x => new SelectListItem(x, x, x == model.Workflow.DraftStatus)).ToList();
+    }
+
+    private static readonly string[] DraftStatuses = { "Planned", "Drafting", "Drafted", "Revising", "Polishing", "Final" };
 
     private static SceneMetricInputViewModel ToMetricInput(SceneMetricType metric, int? value, string? notes) =>
         new()

@@ -293,6 +293,12 @@ public sealed class SceneCharacterCreateViewModel
     public int SceneID { get; set; }
 
     /// <summary>
+    /// The project a new character is created in; the return project stands in when it is not
+    /// posted.
+    /// </summary>
+    public int? ProjectID { get; set; }
+
+    /// <summary>
     /// CharacterID and NewCharacterName both bind as optional. Nothing here requires one of them.
     /// </summary>
     public int? CharacterID { get; set; }

@@ -94,6 +94,11 @@ public sealed class AssetEventCreateViewModel
     public int SceneID { get; set; }
 
     /// <summary>
+    /// The project a new asset is created in; the return project stands in when it is not posted.
+    /// </summary>
+    public int? ProjectID { get; set; }
+
+    /// <summary>
     /// StoryAssetID and the NewAsset fields all bind as optional. No attribute here requires either
     /// one.
     /// </summary>
