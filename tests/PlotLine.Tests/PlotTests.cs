@@ -6,12 +6,6 @@ namespace PlotLine.Tests;
 [Collection(nameof(PlotLineApp))]
 public sealed class PlotTests(PlotLineApp app)
 {
-    private async Task<int> LookupIdAsync(string table, string idColumn, string nameColumn, string name)
-    {
-        using var connection = app.Database();
-        return await connection.QuerySingleAsync<int>($"SELECT {idColumn} FROM dbo.{table} WHERE {nameColumn} = @name", new { name });
-    }
-
     private async Task<int> CreatePlotLineAsync(HttpClient client, int projectId, string name, IDictionary<string, string>? fields = null)
     {
         var form = new Dictionary<string, string>
@@ -19,7 +13,7 @@ public sealed class PlotTests(PlotLineApp app)
             ["PlotLineID"] = "0",
             ["ProjectID"] = projectId.ToString(),
             ["PlotLineName"] = name,
-            ["PlotLineTypeID"] = (await LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Side Plot")).ToString(),
+            ["PlotLineTypeID"] = (await app.LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Side Plot")).ToString(),
             ["SortOrder"] = "10",
             ["Colour"] = "#2f6f63",
             ["IsVisibleOnTimeline"] = "true"
@@ -42,8 +36,8 @@ public sealed class PlotTests(PlotLineApp app)
             ["ProjectID"] = projectId.ToString(),
             ["PlotLineID"] = plotLineId.ToString(),
             ["ThreadTitle"] = title,
-            ["ThreadTypeID"] = (await LookupIdAsync("ThreadTypes", "ThreadTypeID", "TypeName", "Clue")).ToString(),
-            ["ThreadStatusID"] = (await LookupIdAsync("ThreadStatuses", "ThreadStatusID", "StatusName", "Planned")).ToString(),
+            ["ThreadTypeID"] = (await app.LookupIdAsync("ThreadTypes", "ThreadTypeID", "TypeName", "Clue")).ToString(),
+            ["ThreadStatusID"] = (await app.LookupIdAsync("ThreadStatuses", "ThreadStatusID", "StatusName", "Planned")).ToString(),
             ["Importance"] = "7",
             ["Summary"] = "Who left the letter?"
         }, title);
@@ -63,7 +57,7 @@ public sealed class PlotTests(PlotLineApp app)
         var projectId = await app.CreateProjectAsync(client, PlotLineApp.Unique("Saga"));
         var bookId = await app.CreateBookAsync(client, projectId, "Dawn");
         var parentId = await CreatePlotLineAsync(client, projectId, "The war");
-        var mainPlot = await LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Main Plot");
+        var mainPlot = await app.LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Main Plot");
 
         var lineId = await CreatePlotLineAsync(client, projectId, "The heir", new Dictionary<string, string>
         {
@@ -94,7 +88,7 @@ public sealed class PlotTests(PlotLineApp app)
 
         var form = await client.GetStringAsync($"/PlotLines/Create?projectId={projectId}");
 
-        Assert.Contains("<option selected=\"selected\" value=\"" + await LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Side Plot") + "\">Side Plot</option>", form);
+        Assert.Contains("<option selected=\"selected\" value=\"" + await app.LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Side Plot") + "\">Side Plot</option>", form);
         Assert.Contains("name=\"SortOrder\" value=\"20\"", form);
     }
 
@@ -115,7 +109,7 @@ public sealed class PlotTests(PlotLineApp app)
             ["PlotLineID"] = lineId.ToString(),
             ["ProjectID"] = projectId.ToString(),
             ["PlotLineName"] = "The betrayal",
-            ["PlotLineTypeID"] = (await LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Mystery")).ToString(),
+            ["PlotLineTypeID"] = (await app.LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Mystery")).ToString(),
             ["SortOrder"] = "5",
             ["Colour"] = ""
         });
@@ -141,7 +135,7 @@ public sealed class PlotTests(PlotLineApp app)
             ["PlotLineID"] = "0",
             ["ProjectID"] = projectId.ToString(),
             ["PlotLineName"] = "",
-            ["PlotLineTypeID"] = (await LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Mystery")).ToString()
+            ["PlotLineTypeID"] = (await app.LookupIdAsync("PlotLineTypes", "PlotLineTypeID", "TypeName", "Mystery")).ToString()
         });
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
@@ -207,7 +201,7 @@ public sealed class PlotTests(PlotLineApp app)
                   VALUES (@chapterId, 2, 1, 'The reading', 1, 1, 1) RETURNING SceneID", new { chapterId });
         }
 
-        var resolved = await LookupIdAsync("ThreadStatuses", "ThreadStatusID", "StatusName", "Resolved");
+        var resolved = await app.LookupIdAsync("ThreadStatuses", "ThreadStatusID", "StatusName", "Resolved");
         var title = PlotLineApp.Unique("The burned letter");
         await SaveThreadAsync(client, projectId, $"/PlotThreads/Edit/{threadId}", new Dictionary<string, string>
         {
@@ -215,7 +209,7 @@ public sealed class PlotTests(PlotLineApp app)
             ["ProjectID"] = projectId.ToString(),
             ["PlotLineID"] = lineId.ToString(),
             ["ThreadTitle"] = title,
-            ["ThreadTypeID"] = (await LookupIdAsync("ThreadTypes", "ThreadTypeID", "TypeName", "Promise")).ToString(),
+            ["ThreadTypeID"] = (await app.LookupIdAsync("ThreadTypes", "ThreadTypeID", "TypeName", "Promise")).ToString(),
             ["ThreadStatusID"] = resolved.ToString(),
             ["Importance"] = "9",
             ["IntroducedSceneID"] = sceneId.ToString(),
@@ -257,8 +251,8 @@ public sealed class PlotTests(PlotLineApp app)
             ["ProjectID"] = projectId.ToString(),
             ["PlotLineID"] = "",
             ["ThreadTitle"] = "",
-            ["ThreadTypeID"] = (await LookupIdAsync("ThreadTypes", "ThreadTypeID", "TypeName", "Clue")).ToString(),
-            ["ThreadStatusID"] = (await LookupIdAsync("ThreadStatuses", "ThreadStatusID", "StatusName", "Planned")).ToString(),
+            ["ThreadTypeID"] = (await app.LookupIdAsync("ThreadTypes", "ThreadTypeID", "TypeName", "Clue")).ToString(),
+            ["ThreadStatusID"] = (await app.LookupIdAsync("ThreadStatuses", "ThreadStatusID", "StatusName", "Planned")).ToString(),
             ["Importance"] = "5"
         });
 
