@@ -90,7 +90,8 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                 {
                     ProjectID = 0,
                     ProjectName = projectName,
-                    Notes = CombineText(package.Project.Description, package.Project.Notes, ImportMetadata(package))
+                    GenreMetricPresetKey = (string?)null,
+                    Description = CombineText(package.Project.Description, package.Project.Notes, ImportMetadata(package))
                 },
                 transaction,
                 commandType: CommandType.StoredProcedure);
@@ -116,15 +117,16 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                         CharacterID = 0,
                         ProjectID = projectId,
                         CharacterName = name,
-                        DisplayName = Truncate(character.ShortName, 100),
-                        Pronouns = (string?)null,
+                        ShortName = Truncate(character.ShortName, 100),
+                        Sex = (string?)null,
                         BirthDate = (DateTime?)null,
-                        FirstAppearanceSceneID = (int?)null,
-                        LastAppearanceSceneID = (int?)null,
-                        AppearanceNotes = (string?)null,
-                        PersonalityNotes = (string?)null,
-                        ImportanceLevel = NormalizeCharacterImportance(character.Role, character.Importance),
-                        Notes = CombineText(character.Description, character.Notes, ImportMarker)
+                        AgeAtSeriesStart = (int?)null,
+                        AgeReferenceSceneID = (int?)null,
+                        Height = (string?)null,
+                        EyeColour = (string?)null,
+                        CharacterImportance = NormalizeCharacterImportance(character.Role, character.Importance),
+                        ShowInQuickAddBar = false,
+                        DefaultDescription = CombineText(character.Description, character.Notes, ImportMarker)
                     },
                     transaction,
                     commandType: CommandType.StoredProcedure);
@@ -152,6 +154,7 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                         ParentLocationID = (int?)null,
                         LocationName = name,
                         LocationTypeID = LookupLocationTypeId(lookupIds, location.Type),
+                        ShowInQuickAddBar = false,
                         Description = CombineText(location.Description, location.Notes, ImportMarker)
                     },
                     transaction,
@@ -186,6 +189,7 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                         ParentLocationID = parentLocationId.Value,
                         LocationName = Clean(DisplayName(location.DisplayName, location.Name)),
                         LocationTypeID = LookupLocationTypeId(lookupIds, location.Type),
+                        ShowInQuickAddBar = false,
                         Description = CombineText(location.Description, location.Notes, ImportMarker)
                     },
                     transaction,
@@ -205,7 +209,7 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                         BookID = 0,
                         ProjectID = projectId,
                         BookTitle = Clean(FormatBookTitle(book)),
-                        book.SeriesOrder,
+                        BookNumber = book.SeriesOrder,
                         Description = CombineText(
                             book.Description,
                             book.DependsOnPreviousBook ? "Depends on previous book." : null,
@@ -259,16 +263,16 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                                     scene.Notes,
                                     ImportMarker),
                                 TimeModeID = lookupIds.TimeModeID,
-                                ActualStartDateTime = (DateTime?)null,
-                                ActualEndDateTime = (DateTime?)null,
-                                RelativeOrder = (decimal?)null,
-                                DayNumber = (int?)null,
-                                DateTimeText = Truncate(scene.DateTimeText, 200),
+                                StartDateTime = (DateTime?)null,
+                                EndDateTime = (DateTime?)null,
+                                DurationAmount = (decimal?)null,
+                                DurationUnitID = (int?)null,
+                                RelativeTimeText = Truncate(scene.DateTimeText, 200),
                                 TimeConfidenceID = lookupIds.TimeConfidenceID,
-                                PurposeText = CombineText(scene.PurposeText),
-                                OutcomeText = CombineText(scene.OutcomeText),
+                                ScenePurposeNotes = CombineText(scene.PurposeText),
+                                SceneOutcomeNotes = CombineText(scene.OutcomeText),
                                 RevisionStatusID = lookupIds.RevisionStatusID,
-                                LocationID = locationId
+                                PrimaryLocationID = locationId
                             },
                             transaction,
                             commandType: CommandType.StoredProcedure);
@@ -278,7 +282,7 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                         // direct UPDATE on the same transaction once the scene id is known.
                         if (povCharacterId.HasValue)
                         {
-                            const string povSql = "UPDATE dbo.Scenes SET POVCharacterID = @POVCharacterID, UpdatedDate = SYSUTCDATETIME() WHERE SceneID = @SceneID;";
+                            const string povSql = "UPDATE dbo.Scenes SET POVCharacterID = @POVCharacterID, UpdatedDate = UTC_TIMESTAMP() WHERE SceneID = @SceneID;";
 
                             await connection.ExecuteAsync(
                                 povSql,
@@ -301,19 +305,19 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                                     SceneCharacterID = 0,
                                     SceneID = sceneId,
                                     CharacterID = appearance.CharacterId,
-                                    RoleTypeID = ResolveRoleTypeId(lookupIds, appearance.RoleInScene),
+                                    RoleInSceneTypeID = ResolveRoleTypeId(lookupIds, appearance.RoleInScene),
                                     PresenceTypeID = ResolvePresenceTypeId(lookupIds, appearance.RoleInScene),
                                     LocationID = locationId,
-                                    ArrivalOrder = (int?)null,
-                                    DepartureOrder = (int?)null,
-                                    Notes = CombineText(
+                                    EntryLocationID = (int?)null,
+                                    ExitLocationID = (int?)null,
+                                    AppearanceNotes = CombineText(
                                         MetadataLine("Imported role", appearance.RoleInScene),
                                         MetadataLine("Importance", appearance.Importance?.ToString()),
                                         appearance.Notes),
-                                    GoalInScene = (string?)null,
+                                    OutfitDescription = (string?)null,
                                     EmotionalState = (string?)null,
-                                    KnowledgeGained = (string?)null,
-                                    ChangeInScene = (string?)null
+                                    KnowledgeNotes = (string?)null,
+                                    PhysicalCondition = (string?)null
                                 },
                                 transaction,
                                 commandType: CommandType.StoredProcedure);
@@ -354,11 +358,11 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                             MetadataLine("Importance", plotLine.Importance?.ToString()),
                             plotLine.Notes,
                             ImportMarker),
-                        StartingSceneID = (int?)null,
-                        ResolutionSceneID = (int?)null,
-                        Color = "#2f6f63",
+                        BookID = (int?)null,
+                        SortOrder = (plotLinesCreated + 1) * 10,
+                        Colour = "#2f6f63",
                         IsMainPlot = string.Equals(plotLine.Type?.Trim(), "Main Plot", StringComparison.OrdinalIgnoreCase),
-                        IsArchived = true
+                        IsVisibleOnTimeline = true
                     },
                     transaction,
                     commandType: CommandType.StoredProcedure);
@@ -379,18 +383,18 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                         {
                             PlotThreadID = 0,
                             PlotLineID = plotLineId,
-                            ThreadName = Clean(DisplayName(thread.DisplayName, thread.Name)),
+                            ThreadTitle = Clean(DisplayName(thread.DisplayName, thread.Name)),
                             ThreadTypeID = ResolveThreadTypeId(lookupIds, thread.Type),
                             ThreadStatusID = ResolveThreadStatusId(lookupIds, thread.Status),
                             Importance = ClampImportance(thread.Importance),
-                            Description = CombineText(
+                            Summary = CombineText(
                                 thread.Description,
                                 MetadataLine("Status", thread.Status),
                                 thread.Notes,
                                 ImportMarker),
-                            FirstSeenSceneID = (int?)null,
-                            ResolutionSceneID = (int?)null,
-                            SortOrder = (int?)null
+                            IntroducedSceneID = (int?)null,
+                            PlannedResolutionSceneID = (int?)null,
+                            ActualResolutionSceneID = (int?)null
                         },
                         transaction,
                         commandType: CommandType.StoredProcedure);
@@ -417,7 +421,7 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                                 ThreadEventID = 0,
                                 PlotThreadID = threadId,
                                 SceneID = sceneId,
-                                ThreadEventTypeID = ResolveThreadEventTypeId(lookupIds, threadEvent.EventType),
+                                EventTypeID = ResolveThreadEventTypeId(lookupIds, threadEvent.EventType),
                                 EventTitle = Truncate(Clean(threadEvent.Title).Length == 0 ? Clean(threadEvent.Summary) : threadEvent.Title, 200) ?? "Imported thread event",
                                 EventDescription = CombineText(
                                     threadEvent.Summary,
@@ -468,9 +472,10 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                             asset.Notes,
                             ImportMarker),
                         Importance = ClampImportance(asset.Importance),
-                        InitialCurrentStateID = ResolveAssetStateId(lookupIds, asset.States.FirstOrDefault(x => !string.IsNullOrWhiteSpace(x.StateName))?.StateName),
-                        InitialLocationID = initialLocationId,
-                        IsArchived = false
+                        CurrentStateID = ResolveAssetStateId(lookupIds, asset.States.FirstOrDefault(x => !string.IsNullOrWhiteSpace(x.StateName))?.StateName),
+                        CurrentLocationID = initialLocationId,
+                        IsResolved = false,
+                        ShowInQuickAddBar = false
                     },
                     transaction,
                     commandType: CommandType.StoredProcedure);
@@ -490,8 +495,9 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                             StoryAssetID = storyAssetId,
                             SceneID = firstSceneId,
                             AssetCustodyEventTypeID = ResolveAssetCustodyEventTypeId(lookupIds, "Has"),
-                            EventDescription = CombineText("Initial owner imported from JSON.", ImportMarker),
-                            ToCharacterName = asset.InitialOwnerCharacterName,
+                            Description = CombineText("Initial owner imported from JSON.", ImportMarker),
+                            CustodianNames = (string?)null,
+                            CustodianCharacterIds = initialOwnerCharacterId.Value.ToString(),
                             CustodyRoleID = ResolveCustodyRoleId(lookupIds, "Has Custody")
                         },
                         transaction,
@@ -520,8 +526,8 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                             StoryAssetID = storyAssetId,
                             SceneID = sceneId,
                             AssetEventTypeID = ResolveAssetEventTypeId(lookupIds, "State Changed"),
-                            AssetStateID = (int?)null,
-                            NewCurrentStateID = ResolveAssetStateId(lookupIds, state.StateName),
+                            FromStateID = (int?)null,
+                            ToStateID = ResolveAssetStateId(lookupIds, state.StateName),
                             EventTitle = Truncate(Clean(state.StateName).Length == 0 ? "Imported asset state" : state.StateName, 200),
                             EventDescription = CombineText(state.Description, state.Notes, ImportMarker)
                         },
@@ -555,8 +561,8 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                                 SceneID = sceneId,
                                 StoryAssetID = storyAssetId,
                                 LocationID = eventLocationId.Value,
-                                Notes = CombineText(assetEvent.Summary, assetEvent.Notes, ImportMarker),
-                                IsPrimaryLocation = true
+                                Description = CombineText(assetEvent.Summary, assetEvent.Notes, ImportMarker),
+                                UpdateCurrentLocation = true
                             },
                             transaction,
                             commandType: CommandType.StoredProcedure);
@@ -572,8 +578,8 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                             StoryAssetID = storyAssetId,
                             SceneID = sceneId,
                             AssetEventTypeID = ResolveAssetEventTypeId(lookupIds, assetEvent.EventType),
-                            AssetStateID = (int?)null,
-                            NewCurrentStateID = (int?)null,
+                            FromStateID = (int?)null,
+                            ToStateID = (int?)null,
                             EventTitle = Truncate(Clean(assetEvent.Title).Length == 0 ? Clean(assetEvent.Summary) : assetEvent.Title, 200) ?? "Imported asset event",
                             EventDescription = CombineText(
                                 assetEvent.Summary,
@@ -619,8 +625,8 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
                     {
                         SceneDependencyID = 0,
                         ProjectID = projectId,
-                        FromSceneID = fromSceneId,
-                        ToSceneID = toSceneId,
+                        SourceSceneID = fromSceneId,
+                        TargetSceneID = toSceneId,
                         SceneDependencyTypeID = dependencyTypeId,
                         Description = CombineText(
                             dependency.Description,
@@ -684,9 +690,9 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
     /// </summary>
     private static async Task<ImportLookupIds> GetLookupIdsAsync(IDbConnection connection, IDbTransaction transaction)
     {
-        const string revisionSql = @"SELECT TOP (1) RevisionStatusID FROM dbo.RevisionStatuses WHERE StatusName = N'Planned' ORDER BY SortOrder;";
-        const string timeModeSql = @"SELECT TOP (1) TimeModeID FROM dbo.TimeModes WHERE TimeModeName = N'Relative' ORDER BY SortOrder;";
-        const string timeConfidenceSql = @"SELECT TOP (1) TimeConfidenceID FROM dbo.TimeConfidences WHERE TimeConfidenceName = N'Unknown' ORDER BY SortOrder;";
+        const string revisionSql = @"SELECT RevisionStatusID FROM dbo.RevisionStatuses WHERE StatusName = N'Planned' ORDER BY SortOrder LIMIT 1;";
+        const string timeModeSql = @"SELECT TimeModeID FROM dbo.TimeModes WHERE TimeModeName = N'Relative' ORDER BY SortOrder LIMIT 1;";
+        const string timeConfidenceSql = @"SELECT TimeConfidenceID FROM dbo.TimeConfidences WHERE TimeConfidenceName = N'Unknown' ORDER BY SortOrder LIMIT 1;";
         const string locationTypeSql = @"SELECT LocationTypeID AS LookupID, TypeName FROM dbo.LocationTypes WHERE IsActive = 1;";
         const string roleTypeSql = @"SELECT CharacterRoleInSceneTypeID AS LookupID, TypeName FROM dbo.CharacterRoleInSceneTypes WHERE IsActive = 1;";
         const string presenceTypeSql = @"SELECT PresenceTypeID AS LookupID, TypeName FROM dbo.PresenceTypes WHERE IsActive = 1;";
@@ -783,7 +789,7 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
     /// The notes returned here describe where data was kept as text rather than as linked records.
     /// Each note is added at most once, and only when the package contains such data.
     /// </summary>
-    private static IReadOnlyList<string> GetSkippedOptionalFields(PlotLineImportPackage package)
+    internal static IReadOnlyList<string> GetSkippedOptionalFields(PlotLineImportPackage package)
     {
         var skipped = new List<string>();
         var characterNames = BuildNameKeySet(package.Characters.SelectMany(x => new[] { x.Name, x.DisplayName }));
@@ -853,7 +859,7 @@ WHERE IsArchived = 0 AND ProjectName = @ProjectName;";
     /// case-insensitively. Untitled items are labelled by their 1-based position in their own list,
     /// such as "Event 3" or "State 2".
     /// </summary>
-    private static IReadOnlyList<string> GetUnresolvedWarnings(PlotLineImportPackage package)
+    internal static IReadOnlyList<string> GetUnresolvedWarnings(PlotLineImportPackage package)
     {
         var warnings = new List<string>();
         var characterNames = BuildNameKeySet(package.Characters.SelectMany(x => new[] { x.Name, x.DisplayName }));

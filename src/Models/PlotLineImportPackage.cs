@@ -2,6 +2,7 @@ namespace PlotLine.Models;
 
 public sealed class PlotLineImportPackage
 {
+    public string? PackageVersion { get; set; }
     public string? Source { get; set; }
     public string? CreatedBy { get; set; }
     public string? CreatedDate { get; set; }
