@@ -178,7 +178,7 @@ public sealed class ImportService(IImportRepository imports) : IImportService
                      ("Errors", preview.Validation.Errors),
                      ("Warnings", preview.Validation.Warnings),
                      ("Auto-corrections", preview.AutoCorrections.Concat(preview.Validation.AutoCorrections)),
-                     ("Skipped items", preview.SkippedItems.Concat(preview.Validation.SkippedItems)),
+                     ("Skipped or kept as text", preview.SkippedItems.Concat(preview.Validation.SkippedItems)),
                      ("Unresolved references", preview.Validation.UnresolvedReferences)
                  })
         {
@@ -231,7 +231,7 @@ public sealed class ImportService(IImportRepository imports) : IImportService
         validation.UnresolvedReferences.AddRange(unresolved);
         if (unresolved.Count > 0)
         {
-            validation.Warnings.Add($"{unresolved.Count} references do not resolve: they are kept as text or left out (see the unresolved references).");
+            validation.Warnings.Add($"References that do not resolve: {unresolved.Count}. They are kept as text or left out (see the unresolved references).");
         }
 
         return validation;

@@ -75,7 +75,7 @@ public sealed class ImportTests(PlotLineApp app)
         var page = await PostAsync(app.Browser(), "Preview", Sample(PlotLineApp.Unique("Meridian"), Tovin, Tovin.Replace("Tovin", "Zed")));
 
         Assert.Contains("<li>Unmatched scene character: Zed</li>", page);
-        Assert.Contains("1 references do not resolve", page);
+        Assert.Contains("References that do not resolve: 1.", page);
     }
 
     [Fact]
