@@ -1192,12 +1192,14 @@ BEGIN
 END //
 
 -- Locations as a tree: each root, then its children depth first, ordered by name at each level.
+-- A live place whose parent is archived is a root.
 CREATE OR REPLACE PROCEDURE Location_ListByProject(IN ProjectID INT)
 BEGIN
     WITH RECURSIVE tree AS (
         SELECT l.LocationID, 0 AS Depth, CAST(CONCAT(RPAD(l.LocationName, 200, ' '), LPAD(l.LocationID, 10, '0')) AS CHAR(10000)) AS SortPath
         FROM Locations l
-        WHERE l.ProjectID = ProjectID AND l.IsArchived = 0 AND l.ParentLocationID IS NULL
+        LEFT JOIN Locations p ON p.LocationID = l.ParentLocationID
+        WHERE l.ProjectID = ProjectID AND l.IsArchived = 0 AND (l.ParentLocationID IS NULL OR p.IsArchived = 1)
         UNION ALL
         SELECT c.LocationID, t.Depth + 1, CONCAT(t.SortPath, '/', RPAD(c.LocationName, 200, ' '), LPAD(c.LocationID, 10, '0'))
         FROM Locations c
@@ -2836,7 +2838,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE Character_Archive(IN CharacterID INT)
 BEGIN
-    UPDATE Characters ch SET ch.IsArchived = 1 WHERE ch.CharacterID = CharacterID;
+    UPDATE Characters ch SET ch.IsArchived = 1, ch.ArchivedDate = UTC_TIMESTAMP(6) WHERE ch.CharacterID = CharacterID;
 END //
 
 CREATE OR REPLACE PROCEDURE SceneCharacter_ListByScene(IN SceneID INT)
@@ -3070,7 +3072,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE Relationship_Archive(IN CharacterRelationshipID INT)
 BEGIN
-    UPDATE CharacterRelationships r SET r.IsArchived = 1 WHERE r.CharacterRelationshipID = CharacterRelationshipID;
+    UPDATE CharacterRelationships r SET r.IsArchived = 1, r.ArchivedDate = UTC_TIMESTAMP(6) WHERE r.CharacterRelationshipID = CharacterRelationshipID;
 END //
 
 CREATE OR REPLACE PROCEDURE RelationshipEvent_ListByScene(IN SceneID INT)

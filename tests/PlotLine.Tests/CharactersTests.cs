@@ -159,6 +159,7 @@ public sealed class CharactersTests(PlotLineApp app)
         Assert.Contains("Character archived.", list);
         Assert.DoesNotContain("Dropped character", list);
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"/Characters/Details/{characterId}")).StatusCode);
+        Assert.Matches(@"<td>Dropped character</td>\s*<td></td>\s*<td>[^<]+</td>\s*<td>[^<]+</td>", await client.GetStringAsync($"/ArchivedItems?projectId={projectId}"));
     }
 
     [Fact]
@@ -204,6 +205,7 @@ public sealed class CharactersTests(PlotLineApp app)
         Assert.Contains("Relationship archived.", page);
         Assert.DoesNotContain("Taught her the channels", page);
         Assert.Contains("No relationships yet.", page);
+        Assert.Matches(@"<td>Mara Quill and Tobias Fenn</td>\s*<td>[^<]+</td>\s*<td>[^<]+</td>\s*<td>[^<]+</td>", await client.GetStringAsync($"/ArchivedItems?projectId={projectId}"));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 using Dapper;
 
 namespace PlotLine.Tests;
@@ -209,6 +210,32 @@ public sealed class LocationsTests(PlotLineApp app)
         Assert.Contains(TreeLine(0, underMissingId, "Crypt"), list);
         Assert.Contains(TreeLine(0, castleId, "Castle"), list);
         Assert.Contains(TreeLine(1, hallId, "Hall"), list);
+    }
+
+    [Fact]
+    public async Task APlaceInsideAnArchivedPlaceIsStillListedAndKeptOnAnAssetsUnchangedSave()
+    {
+        var (client, projectId) = await NewProjectAsync();
+        var castleId = await CreateLocationAsync(client, projectId, "Castle");
+        var hallId = await CreateLocationAsync(client, projectId, "Hall", castleId);
+        var kindId = await app.QueryIdAsync("SELECT AssetKindID FROM dbo.AssetKinds WHERE KindName = 'Clue'");
+        var assetId = await app.QueryIdAsync("INSERT INTO dbo.StoryAssets (ProjectID, AssetName, AssetKindID, CurrentLocationID) VALUES (@projectId, 'Seal', @kindId, @hallId) RETURNING StoryAssetID", new { projectId, kindId, hallId });
+        await PlotLineApp.PostFormAsync(client, $"/Locations/Details/{castleId}", $"/Locations/Archive/{castleId}?projectId={projectId}", new Dictionary<string, string>());
+
+        Assert.Contains(TreeLine(0, hallId, "Hall"), await client.GetStringAsync($"/Locations?projectId={projectId}"));
+        var edit = await client.GetStringAsync($"/StoryAssets/Edit/{assetId}");
+        var selected = Regex.Match(edit, "name=\"CurrentLocationID\">(?:(?!</select>)[\\s\\S])*<option selected=\"selected\" value=\"(\\d+)\"").Groups[1].Value;
+        await PlotLineApp.PostFormAsync(client, $"/StoryAssets/Edit/{assetId}", "/StoryAssets/Save", new Dictionary<string, string>
+        {
+            ["StoryAssetID"] = assetId.ToString(),
+            ["ProjectID"] = projectId.ToString(),
+            ["AssetName"] = "Seal",
+            ["AssetKindID"] = kindId.ToString(),
+            ["Importance"] = "5",
+            ["CurrentLocationID"] = selected
+        });
+
+        Assert.Equal(hallId, await app.QueryIdAsync("SELECT CurrentLocationID FROM dbo.StoryAssets WHERE StoryAssetID = @assetId", new { assetId }));
     }
 
     [Fact]

@@ -21,4 +21,5 @@ document.addEventListener('click', async event => {
     const response = await fetch(drawer.dataset.url + '?key=' + encodeURIComponent(trigger.dataset.helpKey));
     drawer.innerHTML = await response.text();
     drawer.hidden = false;
+    drawer.scrollIntoView();
 });

@@ -46,7 +46,7 @@
                     .querySelector('[data-scene-move-summary]').textContent = 'Move "' + dragged.title + '" ' + (firstHalf ? 'before' : 'after') + ' "' + target.dataset.title + '".';
             } else if (dragged.kind === 'scene') {
                 show('scene-move', { SceneID: dragged.id, AnchorSceneID: '', TargetChapterID: target.dataset.chapterId, Position: firstHalf ? '' : 'End' })
-                    .querySelector('[data-scene-move-summary]').textContent = 'Move "' + dragged.title + '" to the ' + (firstHalf ? 'start' : 'end') + ' of ' + target.textContent.trim() + '.';
+                    .querySelector('[data-scene-move-summary]').textContent = 'Move "' + dragged.title + '" to the ' + (firstHalf ? 'start' : 'end') + ' of ' + document.querySelector('th[data-chapter-id="' + target.dataset.chapterId + '"]').textContent.trim() + '.';
             } else if (dragged.kind === 'character') {
                 show('character', { SceneID: target.dataset.id, CharacterID: dragged.id });
             } else if (dragged.kind === 'asset' && drop === 'scene') {
@@ -59,9 +59,11 @@
         });
     });
 
-    document.querySelectorAll('[data-drag-cancel], [data-bs-dismiss]').forEach(function (button) {
-        button.addEventListener('click', function () {
+    // Bound on the document, since the layout renders the character form after this script.
+    document.addEventListener('click', function (event) {
+        var button = event.target.closest('[data-drag-cancel], [data-bs-dismiss]');
+        if (button) {
             button.closest('form').hidden = true;
-        });
+        }
     });
 })();
