@@ -87,7 +87,18 @@ public class Program
         }
 
         app.UseHttpsRedirection();
-        app.UseStaticFiles();
+        // Files attached to scenes are sent as downloads, so markup or script in one never runs
+        // as a page of this site.
+        app.UseStaticFiles(new StaticFileOptions
+        {
+            OnPrepareResponse = context =>
+            {
+                if (context.Context.Request.Path.StartsWithSegments("/uploads"))
+                {
+                    context.Context.Response.Headers.ContentDisposition = "attachment";
+                }
+            }
+        });
 
         app.UseRouting();
 

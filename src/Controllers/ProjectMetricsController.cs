@@ -38,11 +38,9 @@ public sealed class ProjectMetricsController(ISceneMetricTypeService metrics) : 
 
         if (!ModelState.IsValid)
         {
-            // A new metric (MetricTypeID 0) goes back to Index, not the Edit view. The posted
-            // values and model errors are not carried across the redirect.
-            return model.MetricTypeID == 0 ?
-                RedirectToAction(nameof(Index), new { projectId = model.ProjectID }) :
-                View("Edit", model);
+            // A new metric (MetricTypeID 0) is shown in the Edit view too, with its posted values
+            // and model errors.
+            return View("Edit", model);
         }
 
         await metrics.SaveAsync(model);

@@ -585,6 +585,8 @@ public sealed class ScenesController : Controller
         int? bookId,
         string? filePath)
     {
+        // The file removed is the one the deleted attachment names, not the posted path.
+        filePath = (await _scenes.GetEditAsync(sceneId))?.Attachments.FirstOrDefault(x => x.SceneAttachmentID == id)?.FilePath;
         await _writerWorkspace.DeleteAttachmentAsync(id);
 
         DeleteUploadedAttachment(filePath);

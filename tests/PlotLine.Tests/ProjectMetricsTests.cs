@@ -81,7 +81,9 @@ public sealed class ProjectMetricsTests(PlotLineApp app)
         Assert.Contains("Default value must sit inside the metric range.", await defaultOutside.Content.ReadAsStringAsync());
 
         var newOutside = await PostAsync(client, projectId, "/ProjectMetrics/Save", Metric(projectId, 0, "Broken", 3, 1, 2));
-        Assert.Equal($"/ProjectMetrics?projectId={projectId}", newOutside.Headers.Location!.OriginalString);
+        page = await newOutside.Content.ReadAsStringAsync();
+        Assert.Contains("Maximum value must be greater than minimum value.", page);
+        Assert.Contains("value=\"Broken\"", page);
 
         using var connection = app.Database();
         Assert.Equal((1, 10, 5), await connection.QuerySingleAsync<(int, int, int)>("SELECT MinValue, `MaxValue`, DefaultValue FROM dbo.SceneMetricTypes WHERE MetricTypeID = @metricId", new { metricId }));

@@ -194,7 +194,7 @@ public sealed class SceneEditorTests(PlotLineApp app)
     public async Task AFileOrLinkIsAttachedAndDeletingTheFileAttachmentRemovesTheFile()
     {
         var (client, _, sceneId) = await NewSceneAsync();
-        async Task<HttpResponseMessage> AttachAsync(string title, byte[]? file, string link = "")
+        async Task<HttpResponseMessage> AttachAsync(string title, byte[]? file, string link = "", string fileName = "tide chart.txt")
         {
             var page = await EditorAsync(client, sceneId);
             var token = System.Text.RegularExpressions.Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
@@ -205,7 +205,7 @@ public sealed class SceneEditorTests(PlotLineApp app)
             };
             if (file is not null)
             {
-                form.Add(new ByteArrayContent(file), "UploadedFile", "tide chart.txt");
+                form.Add(new ByteArrayContent(file), "UploadedFile", fileName);
             }
 
             return await client.PostAsync("/Scenes/SaveAttachment", form);
@@ -227,8 +227,18 @@ public sealed class SceneEditorTests(PlotLineApp app)
         var file = Path.Combine(app.Services.GetRequiredService<IWebHostEnvironment>().WebRootPath, filePath.TrimStart('/'));
         Assert.Equal("high water", await File.ReadAllTextAsync(file));
 
-        await PostAsync(client, sceneId, "DeleteAttachment", new() { ["id"] = id, ["filePath"] = filePath });
+        // A page attached as a file is sent as a download, not shown as a page of the site.
+        await AttachAsync("Harbour notes", "<p>Harbour notes</p>"u8.ToArray(), fileName: "harbour notes.html");
+        var (notesId, notesPath) = await connection.QuerySingleAsync<(int, string)>("SELECT SceneAttachmentID, FilePath FROM dbo.SceneAttachments WHERE SceneID = @sceneId AND Title = 'Harbour notes'", new { sceneId });
+        Assert.Equal("attachment", (await client.GetAsync(notesPath)).Content.Headers.ContentDisposition?.DispositionType);
+
+        // Deleting an attachment removes its own file, whatever path the form posts.
+        await PostAsync(client, sceneId, "DeleteAttachment", new() { ["id"] = id, ["filePath"] = notesPath });
         Assert.False(File.Exists(file));
+        var notesFile = Path.Combine(Path.GetDirectoryName(file)!, Path.GetFileName(notesPath));
+        Assert.True(File.Exists(notesFile));
+        await PostAsync(client, sceneId, "DeleteAttachment", new() { ["id"] = notesId, ["filePath"] = notesPath });
+        Assert.False(File.Exists(notesFile));
         Assert.Equal(1, await IdAsync("SELECT COUNT(*) FROM dbo.SceneAttachments WHERE SceneID = @sceneId", new { sceneId }));
     }
 
