@@ -91,7 +91,7 @@ namespace AspNetCoreGeneratedDocument
                 }
                 i++;
             }
-            return i;
+            return result.LastOrDefault();
         }
 
         public int globalResolution = 2990;
