@@ -433,6 +433,7 @@ public sealed class ExportService : IExportService
             {
                 builder.AppendLine($"- {row.Title}{(string.IsNullOrWhiteSpace(row.Detail) ? "" : ": " + row.Detail)}");
             }
+            builder.AppendLine();
         }
     }
 
