@@ -1,6 +1,5 @@
 using System.Data;
 using Dapper;
-using PlotLine.Data.Sql;
 using PlotLine.Models;
 
 namespace PlotLine.Data;

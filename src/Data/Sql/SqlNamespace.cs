@@ -1,4 +1,0 @@
-// DynamicsRepository and ExportRepository import this namespace; nothing else is declared in it yet.
-namespace PlotLine.Data.Sql
-{
-}
