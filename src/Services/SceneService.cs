@@ -19,7 +19,6 @@ public sealed class SceneService(
     IAssetRepository assets,
     ICharacterRepository characters,
     ILocationRepository locations,
-    IWarningRepository warnings,
     ISceneDependencyRepository dependencies,
     IWriterWorkspaceRepository writerWorkspace,
     IContinuityValidationService continuity) : ISceneService
