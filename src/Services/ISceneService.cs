@@ -12,7 +12,8 @@ public interface ISceneService
 
     Task<SceneEditViewModel?> GetEditAsync(int sceneId);
 
-    Task<int> SaveAsync(SceneEditViewModel model); Task ArchiveAsync(int sceneId);
+    Task<int> SaveAsync(SceneEditViewModel model);
+    Task ArchiveAsync(int sceneId);
     Task MoveAsync(int sceneId, string direction);
     /// <summary>
     /// Places the scene before or after the anchor scene; position is passed as a string.
