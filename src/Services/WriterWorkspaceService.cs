@@ -32,8 +32,7 @@ public sealed class WriterWorkspaceService : IWriterWorkspaceService
         IReadOnlyList<Project> projectRows =
             await projects.ListAsync();
 
-        WriterDashboardViewModel vm =
-            new ()
+        return new WriterDashboardViewModel
         {
             ProjectID =
                 projectId,
@@ -72,8 +71,6 @@ public sealed class WriterWorkspaceService : IWriterWorkspaceService
                 await writerWorkspace.GetWriterDashboardRemindersAsync(
                     projectId)
         };
-
-        return vm;
     }
 
     /// <summary>
@@ -112,8 +109,7 @@ public sealed class WriterWorkspaceService : IWriterWorkspaceService
             await writerWorkspace.GetChapterWorkflowAsync(
                 chapterId);
 
-        ChapterWorkflowViewModel vm =
-            new ()
+        return new ChapterWorkflowViewModel
         {
             Project =
                 project,
@@ -130,8 +126,6 @@ public sealed class WriterWorkspaceService : IWriterWorkspaceService
             Scenes =
                 workflow
         };
-
-        return vm;
     }
 
     /// <summary>
