@@ -1,4 +1,6 @@
+using Microsoft.AspNetCore.Mvc.Rendering;
 using PlotLine.Data;
+using PlotLine.Models;
 using PlotLine.ViewModels;
 
 namespace PlotLine.Services;
@@ -26,7 +28,7 @@ public sealed class AnalyticsService(IProjectRepository projects, IBookRepositor
             EndChapterNumber = endChapterNumber,
             StartSceneNumber = startSceneNumber,
             EndSceneNumber = endSceneNumber,
-            BookOptions = (await books.ListByProjectAsync(projectId)).Select(x => new Microsoft.AspNetCore.Mvc.Rendering.SelectListItem($"Book {x.BookNumber}: {x.BookTitle}", x.BookID.ToString(), x.BookID == bookId)).ToList(),
+            BookOptions = (await books.ListByProjectAsync(projectId)).Select(x => new SelectListItem($"Book {x.BookNumber}: {x.BookTitle}", x.BookID.ToString(), x.BookID == bookId)).ToList(),
             MetricGraphs = data.MetricPoints.GroupBy(x => x.MetricName).Select(x => new AnalyticsMetricGraphViewModel { MetricName = x.Key, Points = x.OrderBy(p => p.GlobalSceneIndex).ToList() }).ToList(),
             RevisionSummary = data.RevisionSummary,
             RevisionAttentionScenes = data.RevisionAttentionScenes,
@@ -51,7 +53,7 @@ public sealed class AnalyticsService(IProjectRepository projects, IBookRepositor
     /// also checked for long low runs. The total is capped at 12 notes in metric-group order, so
     /// later metrics can be cut off.
     /// </summary>
-    private static IReadOnlyList<AnalyticsReviewNote> BuildPacingNotes(IReadOnlyList<PlotLine.Models.AnalyticsMetricPoint> points)
+    private static IReadOnlyList<AnalyticsReviewNote> BuildPacingNotes(IReadOnlyList<AnalyticsMetricPoint> points)
     {
         var notes = new List<AnalyticsReviewNote>();
         foreach (var metric in points.GroupBy(x => x.MetricName))
@@ -66,14 +68,14 @@ public sealed class AnalyticsService(IProjectRepository projects, IBookRepositor
         return notes.Take(12).ToList();
     }
 
-    private static void AddRuns(List<AnalyticsReviewNote> notes, IReadOnlyList<PlotLine.Models.AnalyticsMetricPoint> points, bool high)
+    private static void AddRuns(List<AnalyticsReviewNote> notes, IReadOnlyList<AnalyticsMetricPoint> points, bool high)
     {
         // A high run is six or more consecutive values of at least 8. A low run is eight or more
         // consecutive values of at most 2. For example, 8,9,8,10,8,9 makes one high note, but
         // 8,9,8,10,8,7 makes none.
         var threshold = high ? 8 : 2;
         var minRun = high ? 6 : 8;
-        var run = new List<PlotLine.Models.AnalyticsMetricPoint>();
+        var run = new List<AnalyticsMetricPoint>();
         // Runs are consecutive by list position only. A gap in GlobalSceneIndex does not break a
         // run.
         foreach (var point in points)
@@ -93,7 +95,7 @@ public sealed class AnalyticsService(IProjectRepository projects, IBookRepositor
         FlushRun(notes, run, high, minRun);
     }
 
-    private static void FlushRun(List<AnalyticsReviewNote> notes, IReadOnlyList<PlotLine.Models.AnalyticsMetricPoint> run, bool high, int minRun)
+    private static void FlushRun(List<AnalyticsReviewNote> notes, IReadOnlyList<AnalyticsMetricPoint> run, bool high, int minRun)
     {
         if (run.Count < minRun)
         {

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Mvc.Rendering;
 using PlotLine.Data;
 using PlotLine.Models;
 using PlotLine.ViewModels;
@@ -41,7 +42,7 @@ public sealed class WriterWorkspaceService : IWriterWorkspaceService
                 projectRows
                 .Select(
                     x =>
-                        new Microsoft.AspNetCore.Mvc.Rendering.SelectListItem(
+                        new SelectListItem(
                             x.ProjectName,
                             x.ProjectID.ToString(),
                             x.ProjectID == projectId))
