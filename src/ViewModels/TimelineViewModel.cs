@@ -46,7 +46,7 @@ public sealed class TimelineViewModel
     public IReadOnlyList<SelectListItem> AssetEventTypeOptions { get; set; } = [];
     public IReadOnlyList<SelectListItem> AssetStateOptions { get; set; } = [];
 
-    // Read only by the page's unused date helpers (Index.cshtml.2.g.cs); nothing fills them.
+    // Read only by the page's unused date helpers (Views_Timeline_Index.DateHelpers.cs); nothing fills them.
     public int BaseYear { get; set; }
     public int BaseDayInYear { get; set; }
     public int BaseDay { get; set; }
