@@ -6,8 +6,8 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Mvc;
     using Microsoft.AspNetCore.Mvc.Rendering;
     using Microsoft.AspNetCore.Mvc.ViewFeatures;
-    using BusinessLogic;
-    using DataAccess.Models;
+    using PlotLine.Services;
+    using PlotLine.Models;
     using Microsoft.AspNetCore.Http;
     using PlotLine;
     using PlotLine.ViewModels;

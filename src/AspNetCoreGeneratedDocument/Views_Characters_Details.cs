@@ -1,12 +1,5 @@
 #pragma warning disable 1591, 8981
 [assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Views_Characters_Details), @"mvc.1.0.view", @"/Views/Characters/Details.cshtml")]
-// Details.cshtml.cs names these namespaces without using a type from them.
-namespace BusinessLogic
-{
-}
-namespace DataAccess.Models
-{
-}
 namespace AspNetCoreGeneratedDocument
 {
     using global::System.Threading.Tasks;
