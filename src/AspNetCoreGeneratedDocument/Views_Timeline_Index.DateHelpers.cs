@@ -42,10 +42,10 @@ namespace AspNetCoreGeneratedDocument
                     globalDangerDateClasses[remainder] = "chat-date";
                 }
 
-                if (t == endDatTIme.DayDifference)
+                if (t == endDate.DayDifference)
                 {
-                    magicWeek = week;
-                    magicDay = remainder;
+                    endDateWeek = week;
+                    endDateDay = remainder;
                 }
 
                 if (remainder == 0)
@@ -56,9 +56,9 @@ namespace AspNetCoreGeneratedDocument
             }
         }
 
-        private int magicWeek;
-        private int magicDay;
-        private ChatDate endDatTIme = null!;
+        private int endDateWeek;
+        private int endDateDay;
+        private ChatDate endDate = null!;
 
         public int countDays(int[] dayArray)
         {
@@ -99,7 +99,7 @@ namespace AspNetCoreGeneratedDocument
         public int globalScrollLength = 1480;
 
         
-        private int GEtChatDates()
+        private int GetChatDates()
         {
             chatDates = Model.ChatDates.OrderByDescending(c => c.DayDifference).ToList();
             return 0;
