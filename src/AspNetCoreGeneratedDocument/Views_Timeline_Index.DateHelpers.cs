@@ -25,8 +25,7 @@ namespace AspNetCoreGeneratedDocument
         {
 
             var endDayFromNow = (Model.BaseYear - startYear) * 365 + (Model.BaseDayInYear - startDay);
-            var periodDay = dangerDayCount ;
-            var endDay = endDayFromNow + periodDay;
+            var endDay = endDayFromNow + dangerDayCount;
 
             for (var t = endDayFromNow; t < endDay; t++)
             {
