@@ -402,10 +402,6 @@ global::System.Runtime.CompilerServices.IAsyncStateMachine
                             else
                             {
                                 this.ruo.hmk.WriteLiteral("\n            ");
-                                global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperScopeManager __tagHelperScopeManager = this.ruo.hmk.__tagHelperScopeManager;
-                                string __tagHelperStringValueBuffer = "option";
-                                global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode __tagHelperExecutionContext_TagMode = global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag;
-                                string __tagHelperExecutionContext_UniqueId = "81efe279ca2cd0bf7ea6b63a5894cf9bd42ad1bb33a2f76c69ca71ceadb2d89970306";
                                 // The child-content delegate is cached in hml. The null check
                                 // builds it on first use, and later runs reuse it instead of
                                 // allocating a new one.
@@ -417,7 +413,7 @@ global::System.Runtime.CompilerServices.IAsyncStateMachine
                                     }
                                     ;
                                 }
-                                this.ruo.hmk.__tagHelperExecutionContext = __tagHelperScopeManager.Begin(__tagHelperStringValueBuffer, __tagHelperExecutionContext_TagMode, __tagHelperExecutionContext_UniqueId, __tagHelperExecutionContext_RenderChildrenAsyncDelegate);
+                                this.ruo.hmk.__tagHelperExecutionContext = this.ruo.hmk.__tagHelperScopeManager.Begin("option", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "81efe279ca2cd0bf7ea6b63a5894cf9bd42ad1bb33a2f76c69ca71ceadb2d89970306", __tagHelperExecutionContext_RenderChildrenAsyncDelegate);
                                 this.ruo.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_OptionTagHelper = this.ruo.hmk.CreateTagHelper<global::Microsoft.AspNetCore.Mvc.TagHelpers.OptionTagHelper>();
                                 this.ruo.hmk.__tagHelperExecutionContext.Add(this.ruo.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_OptionTagHelper);
                                 // Value comes from __tagHelperAttribute_13, the same attribute
@@ -508,10 +504,6 @@ global::System.Runtime.CompilerServices.IAsyncStateMachine
                             else
                             {
                                 this.ruv.hmk.WriteLiteral("\n                    ");
-                                global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperScopeManager __tagHelperScopeManager = this.ruv.hmk.__tagHelperScopeManager;
-                                string __tagHelperStringValueBuffer = "option";
-                                global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode __tagHelperExecutionContext_TagMode = global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag;
-                                string __tagHelperExecutionContext_UniqueId = "81efe279ca2cd0bf7ea6b63a5894cf9bd42ad1bb33a2f76c69ca71ceadb2d89996790";
                                 // The delegate is built on first use when hmn is null, and reused
                                 // afterwards.
                                 global::System.Func<global::System.Threading.Tasks.Task> __tagHelperExecutionContext_RenderChildrenAsyncDelegate = this.ruv.hmn;
@@ -522,7 +514,7 @@ global::System.Runtime.CompilerServices.IAsyncStateMachine
                                     }
                                     ;
                                 }
-                                this.ruv.hmk.__tagHelperExecutionContext = __tagHelperScopeManager.Begin(__tagHelperStringValueBuffer, __tagHelperExecutionContext_TagMode, __tagHelperExecutionContext_UniqueId, __tagHelperExecutionContext_RenderChildrenAsyncDelegate);
+                                this.ruv.hmk.__tagHelperExecutionContext = this.ruv.hmk.__tagHelperScopeManager.Begin("option", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "81efe279ca2cd0bf7ea6b63a5894cf9bd42ad1bb33a2f76c69ca71ceadb2d89996790", __tagHelperExecutionContext_RenderChildrenAsyncDelegate);
                                 this.ruv.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_OptionTagHelper = this.ruv.hmk.CreateTagHelper<global::Microsoft.AspNetCore.Mvc.TagHelpers.OptionTagHelper>();
                                 this.ruv.hmk.__tagHelperExecutionContext.Add(this.ruv.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_OptionTagHelper);
                                 // The option shares __tagHelperAttribute_13 with the other All
@@ -612,10 +604,6 @@ global::System.Runtime.CompilerServices.IAsyncStateMachine
                             else
                             {
                                 this.ruz.hmk.WriteLiteral("\n                    ");
-                                global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperScopeManager __tagHelperScopeManager = this.ruz.hmk.__tagHelperScopeManager;
-                                string __tagHelperStringValueBuffer = "option";
-                                global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode __tagHelperExecutionContext_TagMode = global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag;
-                                string __tagHelperExecutionContext_UniqueId = "81efe279ca2cd0bf7ea6b63a5894cf9bd42ad1bb33a2f76c69ca71ceadb2d899100089";
                                 global::System.Func<global::System.Threading.Tasks.Task> __tagHelperExecutionContext_RenderChildrenAsyncDelegate = this.ruz.hmp;
                                 if (__tagHelperExecutionContext_RenderChildrenAsyncDelegate == null)
                                 {
@@ -624,7 +612,7 @@ global::System.Runtime.CompilerServices.IAsyncStateMachine
                                     }
                                     ;
                                 }
-                                this.ruz.hmk.__tagHelperExecutionContext = __tagHelperScopeManager.Begin(__tagHelperStringValueBuffer, __tagHelperExecutionContext_TagMode, __tagHelperExecutionContext_UniqueId, __tagHelperExecutionContext_RenderChildrenAsyncDelegate);
+                                this.ruz.hmk.__tagHelperExecutionContext = this.ruz.hmk.__tagHelperScopeManager.Begin("option", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "81efe279ca2cd0bf7ea6b63a5894cf9bd42ad1bb33a2f76c69ca71ceadb2d899100089", __tagHelperExecutionContext_RenderChildrenAsyncDelegate);
                                 this.ruz.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_OptionTagHelper = this.ruz.hmk.CreateTagHelper<global::Microsoft.AspNetCore.Mvc.TagHelpers.OptionTagHelper>();
                                 this.ruz.hmk.__tagHelperExecutionContext.Add(this.ruz.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_OptionTagHelper);
                                 // The label is Start, but the Value is the same
