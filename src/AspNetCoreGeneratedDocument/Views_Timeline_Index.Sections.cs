@@ -182,7 +182,7 @@ __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Name = (string)__tagHelper
             __tagHelperExecutionContext.AddTagHelperAttribute(__tagHelperAttribute_56);
 // Each option list must be an IEnumerable of SelectListItem. Its items become the select's option
 // elements in their original order.
-__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = (IEnumerable<global::Microsoft.AspNetCore.Mvc.Rendering.SelectListItem>)Model.CharacterRoleOptions;
+__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = Model.CharacterRoleOptions;
             __tagHelperExecutionContext.AddTagHelperAttribute("asp-items", __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items, global::Microsoft.AspNetCore.Razor.TagHelpers.HtmlAttributeValueStyle.DoubleQuotes);
             await __tagHelperRunner.RunAsync(__tagHelperExecutionContext);
             // Only when the helper has not set its own content is the body rendered into the
@@ -205,7 +205,7 @@ __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = (IEnumerable<globa
 // name attribute and option list differ.
 __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Name = (string)__tagHelperAttribute_57.Value;
             __tagHelperExecutionContext.AddTagHelperAttribute(__tagHelperAttribute_57);
-__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = (IEnumerable<global::Microsoft.AspNetCore.Mvc.Rendering.SelectListItem>)Model.PresenceTypeOptions;
+__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = Model.PresenceTypeOptions;
             __tagHelperExecutionContext.AddTagHelperAttribute("asp-items", __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items, global::Microsoft.AspNetCore.Razor.TagHelpers.HtmlAttributeValueStyle.DoubleQuotes);
             await __tagHelperRunner.RunAsync(__tagHelperExecutionContext);
             if (!__tagHelperExecutionContext.Output.IsContentModified)
@@ -226,7 +226,7 @@ __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = (IEnumerable<globa
 // each.
 __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Name = (string)__tagHelperAttribute_33.Value;
             __tagHelperExecutionContext.AddTagHelperAttribute(__tagHelperAttribute_33);
-__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = (IEnumerable<global::Microsoft.AspNetCore.Mvc.Rendering.SelectListItem>)Model.LocationOptions;
+__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = Model.LocationOptions;
             __tagHelperExecutionContext.AddTagHelperAttribute("asp-items", __Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items, global::Microsoft.AspNetCore.Razor.TagHelpers.HtmlAttributeValueStyle.DoubleQuotes);
             await __tagHelperRunner.RunAsync(__tagHelperExecutionContext);
             if (!__tagHelperExecutionContext.Output.IsContentModified)

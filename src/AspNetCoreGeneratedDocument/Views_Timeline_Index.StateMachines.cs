@@ -95,7 +95,7 @@ global::System.Runtime.CompilerServices.IAsyncStateMachine
                                 // differ.
                                 this.rtz.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Name = (string)global::AspNetCoreGeneratedDocument.Views_Timeline_Index.__tagHelperAttribute_70.Value;
                                 this.rtz.hmk.__tagHelperExecutionContext.AddTagHelperAttribute(global::AspNetCoreGeneratedDocument.Views_Timeline_Index.__tagHelperAttribute_70);
-                                this.rtz.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = (global::System.Collections.Generic.IEnumerable<global::Microsoft.AspNetCore.Mvc.Rendering.SelectListItem>)this.rtz.hmk.Model.LocationRelationshipTypeOptions;
+                                this.rtz.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items = this.rtz.hmk.Model.LocationRelationshipTypeOptions;
                                 this.rtz.hmk.__tagHelperExecutionContext.AddTagHelperAttribute("asp-items", this.rtz.hmk.__Microsoft_AspNetCore_Mvc_TagHelpers_SelectTagHelper.Items, global::Microsoft.AspNetCore.Razor.TagHelpers.HtmlAttributeValueStyle.DoubleQuotes);
                                 awaiter = this.rtz.hmk.__tagHelperRunner.RunAsync(this.rtz.hmk.__tagHelperExecutionContext).GetAwaiter();
                                 // If RunAsync has already completed, execution goes straight on to
