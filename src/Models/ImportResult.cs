@@ -1,8 +1,5 @@
-using System.Data;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Dapper;
-using MySqlConnector;
 
 namespace PlotLine.Models;
 
