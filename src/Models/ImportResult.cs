@@ -3,7 +3,7 @@ using System.Text.Json.Serialization;
 
 namespace PlotLine.Models;
 
-#region public sealed record ImportResult : IEquatable<ImportResult>
+#region ImportResult
 /// <summary>
 /// Summary of a novel-project bootstrap import.
 /// </summary>
