@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.DataProtection;
-using Microsoft.AspNetCore.Mvc.Rendering;
 using PlotLine.Data;
 using PlotLine.Services;
 

@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using PlotLine.Services;
+using PlotLine.ViewModels;
 
 namespace PlotLine.Controllers;
 
@@ -27,7 +28,7 @@ public sealed class WriterController : Controller
 
     [HttpPost]
     [ValidateAntiForgeryToken]
-    public async Task<IActionResult> SaveChapterGoal(PlotLine.ViewModels.ChapterGoalEditViewModel model)
+    public async Task<IActionResult> SaveChapterGoal(ChapterGoalEditViewModel model)
     {
         await _writerWorkspace.SaveChapterGoalAsync(model);
         // This redirects back to the chapter workflow page, so a refresh does not resubmit the
